@@ -1,0 +1,637 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+[AddComponentMenu("Shooter Engine/Level/Enemy Respawn")]
+[Serializable]
+public class EnemyRespawn : MonoBehaviour
+{
+	public RespawnIf respawnType = RespawnIf.AllCases;
+
+	public int foundItemNumber = 1;
+
+	public float timeFrom;
+
+	public float timeTo = 1f;
+
+	public bool oneTimeRespawn = true;
+
+	public float spawnRange = 50f;
+
+	public float disableRange = 200f;
+
+	public float enableMinRange = 150f;
+
+	public float updateInterval = 1f;
+
+	public string gizmoName;
+
+	public GameObject[] enemyPrefab;
+
+	public GameObject respawnEffect;
+
+	public AudioClip respawnSound;
+
+	public GameObject respawnPoint;
+
+	public float respawnDelayMin;
+
+	public float respawnDelayMax;
+
+	public int numberOfEnemies = 1;
+
+	public float radius = 5f;
+
+	public bool spawnInGrid;
+
+	public int gridX = 3;
+
+	public int gridY = 2;
+
+	public float spacing = 5f;
+
+	public bool selectEnemyWeapon = true;
+
+	public int weaponIndex;
+
+	public bool setSightRange;
+
+	public float sightRange = 40f;
+
+	public bool setAttackRange;
+
+	public float attackRange = 50f;
+
+	public bool setRetreat;
+
+	public float retreatProbability = 0.2f;
+
+	public bool setShootRange;
+
+	public float shootRange = 30f;
+
+	public bool setBurstIntervalMin;
+
+	public float burstIntervalMin = 0.5f;
+
+	public bool setBurstIntervalMax;
+
+	public float burstIntervalMax = 1f;
+
+	public bool setBurstTimeMin;
+
+	public float burstTimeMin = 0.05f;
+
+	public bool setBurstTimeMax;
+
+	public float burstTimeMax = 0.3f;
+
+	public bool setShoot;
+
+	public bool shootEnemies = true;
+
+	public bool setMove;
+
+	public bool moveTowardsEnemies = true;
+
+	public bool setSearch;
+
+	public bool searchForEnemies = true;
+
+	public string[] waypointsGroupName = new string[]
+	{
+		"Shared"
+	};
+
+	private Transform t;
+
+	private Transform target;
+
+	private Player player;
+
+	private bool wasOutside = true;
+
+	private bool timeToRespawn = true;
+
+	private List<GameObject> arr = new List<GameObject>();
+
+	private int counter;
+
+	private int randomNumber;
+
+	public virtual void Start()
+	{
+		if (enemyPrefab.Length == 0)
+		{
+			Debug.LogError("Enemy Prefab was not assigned!", base.transform);
+			base.enabled = false;
+		}
+		else
+		{
+			int num = 0;
+			for (int i = 0; i < enemyPrefab.Length; i++)
+			{
+				if (enemyPrefab[i] == null)
+				{
+					Debug.LogError("Enemy Prefab was not assigned!", base.transform);
+					base.enabled = false;
+					return;
+				}
+				CharacterDamage component = enemyPrefab[i].GetComponent<CharacterDamage>();
+				DamageReceiver component2 = enemyPrefab[i].GetComponent<DamageReceiver>();
+				if (component != null)
+				{
+					num++;
+					if (component.isEnemy || component.isBoss)
+					{
+						this.counter++;
+					}
+					else
+					{
+						this.counter--;
+					}
+				}
+				else if (component2 != null)
+				{
+					num++;
+					if (component2.isEnemy || component2.isBoss)
+					{
+						this.counter++;
+					}
+					else
+					{
+						this.counter--;
+					}
+				}
+			}
+			// counter gains 1 for each enemy or boss prefab and loses 1 for each friendly one.
+			// Prefabs with neither damage script add nothing. Only two mixes pass: no prefab has a
+			// script (counter 0, num 0), or all are on one side (|counter| equals the prefab
+			// count). For example, 3 enemies give 3 and pass, while 2 enemies and 1 friend give 1
+			// and are rejected.
+			if ((this.counter == 0 && num != 0) || (this.counter != 0 && Mathf.Abs(this.counter) != this.enemyPrefab.Length))
+			{
+				Debug.LogError("Use only one of three variants of prefabs - enemies, friends, or without CharacterDamage or DamageReciever scripts", base.transform);
+				base.enabled = false;
+			}
+			else
+			{
+				this.t = base.transform;
+				this.target = LevelStatus.playerObject.transform;
+				this.player = LevelStatus.player;
+				// Keeps the re-enable distance below the disable distance; a disableRange of 200
+				// resets it to 150.
+				if (this.enableMinRange >= this.disableRange)
+				{
+					this.enableMinRange = this.disableRange * 0.75f;
+				}
+				// Checks once right away, so a player who starts inside spawnRange does not wait a
+				// full interval.
+				this.CheckEnemies();
+				// One waypoint group is picked per spawner and shared by every unit it spawns, so
+				// the array needs at least one entry.
+				this.randomNumber = UnityEngine.Random.Range(0, this.waypointsGroupName.Length);
+				// A random first delay spreads many spawners' checks across the interval.
+				float time = UnityEngine.Random.Range(0f, this.updateInterval);
+				base.InvokeRepeating("CheckEnemies", time, this.updateInterval);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Runs periodically. It triggers a spawn when the player comes within spawnRange, then turns
+	/// tracked units on or off by their distance from the main camera.
+	/// </summary>
+	public virtual void CheckEnemies()
+	{
+		bool flag = true;
+		float num = Vector3.Distance(this.t.position, this.target.position);
+		// wasOutside is cleared only when a spawn actually completes, so one entry into range
+		// gives at most one group.
+		if (this.wasOutside && num < this.spawnRange)
+		{
+			// Each condition is tested only while the player is in range. ItemFound needs the
+			// found count to equal foundItemNumber exactly.
+			RespawnIf respawnIf = this.respawnType;
+			switch (respawnIf)
+			{
+			case RespawnIf.AllCases:
+				base.StartCoroutine(this.Respawn());
+				break;
+			case RespawnIf.PlayerHasFirstKey:
+				if (this.player.hasFirstKey == flag)
+				{
+					base.StartCoroutine(this.Respawn());
+				}
+				break;
+			default:
+				if (respawnIf != RespawnIf.PlayerUsedFirstKey)
+				{
+					if (respawnIf != RespawnIf.PlayerHasSecondKey)
+					{
+						if (respawnIf != RespawnIf.PlayerUsedSecondKey)
+						{
+							if (respawnIf != RespawnIf.PlayerHasThirdKey)
+							{
+								if (respawnIf != RespawnIf.PlayerUsedThirdKey)
+								{
+									if (respawnIf != RespawnIf.ItemFound)
+									{
+										if (respawnIf == RespawnIf.SpecificTime)
+										{
+											if (this.timeToRespawn)
+											{
+												base.StartCoroutine(this.Respawn());
+											}
+										}
+									}
+									else if (GameStatus.itemsFound == this.foundItemNumber)
+									{
+										base.StartCoroutine(this.Respawn());
+									}
+								}
+								else if (this.player.thirdKeyUsed == flag)
+								{
+									base.StartCoroutine(this.Respawn());
+								}
+							}
+							else if (this.player.hasThirdKey == flag)
+							{
+								base.StartCoroutine(this.Respawn());
+							}
+						}
+						else if (this.player.secondKeyUsed == flag)
+						{
+							base.StartCoroutine(this.Respawn());
+						}
+					}
+					else if (this.player.hasSecondKey == flag)
+					{
+						base.StartCoroutine(this.Respawn());
+					}
+				}
+				else if (this.player.firstKeyUsed == flag)
+				{
+					base.StartCoroutine(this.Respawn());
+				}
+				break;
+			}
+		}
+		if (this.arr.Count > 0)
+		{
+			for (int i = 0; i < this.arr.Count; i++)
+			{
+				if (this.arr[i] != null)
+				{
+					float num2 = Vector3.Distance(this.arr[i].transform.position, Camera.main.transform.position);
+					CharacterDamage component = this.arr[i].GetComponent<CharacterDamage>();
+					DamageReceiver component2 = this.arr[i].GetComponent<DamageReceiver>();
+					// Decides whether a deactivated unit may come back. With no cap (max <= 0) it
+					// always may. Under a cap, there must be room for a full group and the unit
+					// must be farther than enableMinRange from the camera, so it does not appear
+					// right in front of the player.
+					bool flag2 = true;
+					if (this.counter > 0)
+					{
+						flag2 = (LevelStatus.maxEnemies <= 0 || (LevelStatus.enemyAliveCount + this.numberOfEnemies <= LevelStatus.maxEnemies && num2 > this.enableMinRange));
+					}
+					else if (this.counter < 0)
+					{
+						flag2 = (LevelStatus.maxFriends <= 0 || (LevelStatus.friendAliveCount + this.numberOfEnemies <= LevelStatus.maxFriends && num2 > this.enableMinRange));
+					}
+					// Alive counts only track active units, so every deactivation decrements and
+					// every reactivation increments the matching side.
+					if (num2 > this.disableRange && this.arr[i].activeSelf)
+					{
+						this.arr[i].SetActive(false);
+						if (this.counter > 0)
+						{
+							LevelStatus.enemyAliveCount--;
+						}
+						else if (this.counter < 0)
+						{
+							LevelStatus.friendAliveCount--;
+						}
+					}
+					else if (num2 < this.disableRange && !this.arr[i].activeSelf)
+					{
+						if (component != null || component2 != null)
+						{
+							if (flag2)
+							{
+								this.arr[i].SetActive(true);
+								this.arr[i].BroadcastMessage("SelectWeapon", this.weaponIndex, SendMessageOptions.DontRequireReceiver);
+								if (this.counter > 0)
+								{
+									LevelStatus.enemyAliveCount++;
+								}
+								else if (this.counter < 0)
+								{
+									LevelStatus.friendAliveCount++;
+								}
+							}
+						}
+						else
+						{
+							this.arr[i].SetActive(true);
+						}
+					}
+					if (num2 > this.disableRange && !this.timeToRespawn)
+					{
+						Spawner.Destroy(this.arr[i]);
+					}
+					// Dead units stop being tracked here but are not destroyed.
+					if ((component != null && component.hitPoints <= 0) || (component2 != null && component2.hitPoints <= 0))
+					{
+						this.arr.RemoveAt(i);
+					}
+				}
+				else
+				{
+					this.arr.RemoveAt(i);
+				}
+			}
+		}
+		else if (!this.oneTimeRespawn && !this.wasOutside && num > this.spawnRange)
+		{
+			this.wasOutside = true;
+		}
+	}
+
+	/// <summary>
+	/// Spawns one whole group after a random delay. The live cap is checked after the wait because
+	/// counts can change during it. The group only spawns if all of it fits: with max 10 and 8
+	/// alive, a group of 3 is skipped entirely.
+	/// </summary>
+	public virtual IEnumerator Respawn()
+	{
+		yield return new WaitForSeconds(UnityEngine.Random.Range(this.respawnDelayMin, this.respawnDelayMax));
+		bool flag = false;
+		if (this.counter > 0)
+		{
+			flag = (LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + this.numberOfEnemies > LevelStatus.maxEnemies);
+		}
+		else if (this.counter < 0)
+		{
+			flag = (LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + this.numberOfEnemies > LevelStatus.maxFriends);
+		}
+		if (!(this.wasOutside && !flag))
+		{
+			yield break;
+		}
+		if (!this.spawnInGrid)
+		{
+			for (int i = 0; i < this.numberOfEnemies; i++)
+			{
+				// Places units evenly around a circle. For example, 4 units at radius 5 sit at 0,
+				// 90, 180 and 270 degrees around the respawn point.
+				float f = (float)i * 3.14159274f * 2f / (float)this.numberOfEnemies;
+				Vector3 a = new Vector3(Mathf.Cos(f), 0f, Mathf.Sin(f)) * this.radius;
+				Vector3 position = a + this.respawnPoint.transform.position;
+				GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, this.respawnPoint.transform.rotation);
+				this.arr.Add(enemy);
+				// Hands this spawner's object to the unit; units without a receiver ignore it.
+				enemy.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
+				if (this.counter > 0)
+				{
+					LevelStatus.enemyAliveCount++;
+				}
+				else if (this.counter < 0)
+				{
+					LevelStatus.friendAliveCount++;
+				}
+				this.SetParams(enemy);
+				if (this.respawnEffect != null)
+				{
+					Spawner.Spawn(this.respawnEffect, position, this.respawnPoint.transform.rotation);
+				}
+				// The sound plays only when nothing blocks a line from 1 unit above the spawn
+				// point to the camera.
+				if (this.respawnSound != null && !Physics.Linecast(position + Vector3.up, Camera.main.transform.position))
+				{
+					AudioSource.PlayClipAtPoint(this.respawnSound, position);
+				}
+			}
+		}
+		else
+		{
+			for (int j = 0; j < this.gridY; j++)
+			{
+				for (int k = 0; k < this.gridX; k++)
+				{
+					// Grid mode ignores numberOfEnemies and spawns gridX times gridY units; 3 by 2
+					// gives 6, stepping along +X and +Z by spacing, each facing a random
+					// direction.
+					Vector3 a2 = new Vector3((float)k, 0f, (float)j) * this.spacing;
+					Vector3 position2 = a2 + this.respawnPoint.transform.position;
+					GameObject enemy2 = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position2, Quaternion.AngleAxis((float)UnityEngine.Random.Range(0, 360), Vector3.up));
+					this.arr.Add(enemy2);
+					enemy2.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
+					if (this.counter > 0)
+					{
+						LevelStatus.enemyAliveCount++;
+					}
+					else if (this.counter < 0)
+					{
+						LevelStatus.friendAliveCount++;
+					}
+					this.SetParams(enemy2);
+					if (this.respawnEffect != null)
+					{
+						Spawner.Spawn(this.respawnEffect, position2, this.respawnPoint.transform.rotation);
+					}
+					if (this.respawnSound != null && !Physics.Linecast(position2 + Vector3.up, Camera.main.transform.position))
+					{
+						AudioSource.PlayClipAtPoint(this.respawnSound, position2);
+					}
+				}
+			}
+		}
+		// Blocks further spawns until CheckEnemies rearms the spawner.
+		this.wasOutside = false;
+		yield break;
+	}
+
+	/// <summary>
+	/// Applies only the overrides whose toggle is set. Only the first matching AI type is used, in
+	/// the order FriendlyAI, EnemyAI, AnimalAI, SentryGun.
+	/// </summary>
+	public virtual void SetParams(GameObject enemy)
+	{
+		if (this.selectEnemyWeapon)
+		{
+			enemy.BroadcastMessage("SelectWeapon", this.weaponIndex, SendMessageOptions.DontRequireReceiver);
+		}
+		FriendlyAI component = enemy.GetComponent<FriendlyAI>();
+		EnemyAI component2 = enemy.GetComponent<EnemyAI>();
+		AnimalAI component3 = enemy.GetComponent<AnimalAI>();
+		SentryGun component4 = enemy.GetComponent<SentryGun>();
+		if (component != null)
+		{
+			if (this.setAttackRange)
+			{
+				component.attackRange = this.attackRange;
+			}
+			if (this.setShootRange)
+			{
+				component.shootRange = this.shootRange;
+			}
+			if (this.setBurstIntervalMin)
+			{
+				component.burstIntervalMin = this.burstIntervalMin;
+			}
+			if (this.setBurstIntervalMax)
+			{
+				component.burstIntervalMax = this.burstIntervalMax;
+			}
+			if (this.setBurstTimeMin)
+			{
+				component.burstTimeMin = this.burstTimeMin;
+			}
+			if (this.setBurstTimeMax)
+			{
+				component.burstTimeMax = this.burstTimeMax;
+			}
+			if (this.setShoot)
+			{
+				component.shootEnemies = this.shootEnemies;
+			}
+			if (this.setMove)
+			{
+				component.moveTowardsEnemies = this.moveTowardsEnemies;
+			}
+			if (this.setSearch)
+			{
+				component.searchForEnemies = this.searchForEnemies;
+			}
+			component.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
+		}
+		else if (component2 != null)
+		{
+			if (this.setAttackRange)
+			{
+				component2.attackRange = this.attackRange;
+			}
+			if (this.setShootRange)
+			{
+				component2.shootRange = this.shootRange;
+			}
+			if (this.setBurstIntervalMin)
+			{
+				component2.burstIntervalMin = this.burstIntervalMin;
+			}
+			if (this.setBurstIntervalMax)
+			{
+				component2.burstIntervalMax = this.burstIntervalMax;
+			}
+			if (this.setBurstTimeMin)
+			{
+				component2.burstTimeMin = this.burstTimeMin;
+			}
+			if (this.setBurstTimeMax)
+			{
+				component2.burstTimeMax = this.burstTimeMax;
+			}
+			if (this.setShoot)
+			{
+				component2.shootEnemies = this.shootEnemies;
+			}
+			if (this.setMove)
+			{
+				component2.moveTowardsEnemies = this.moveTowardsEnemies;
+			}
+			if (this.setSearch)
+			{
+				component2.searchForEnemies = this.searchForEnemies;
+			}
+			component2.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
+		}
+		else if (component3 != null)
+		{
+			if (this.setSightRange)
+			{
+				component3.sightRange = this.sightRange;
+			}
+			if (this.setAttackRange)
+			{
+				component3.attackRange = this.attackRange;
+			}
+			if (this.setRetreat)
+			{
+				component3.retreatProbability = this.retreatProbability;
+			}
+			component3.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
+		}
+		else if (component4 != null && this.setAttackRange)
+		{
+			component4.attackRange = this.attackRange;
+		}
+	}
+
+	/// <summary>
+	/// Matches the unit by reference.
+	/// </summary>
+	public virtual void RemoveEnemy(GameObject enemy)
+	{
+		for (int i = 0; i < this.arr.Count; i++)
+		{
+			if (enemy == this.arr[i])
+			{
+				this.arr.RemoveAt(i);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Destroys all tracked units and subtracts the active ones from the alive counts, keeping the
+	/// global counts balanced when this spawner goes away.
+	/// </summary>
+	public virtual void OnDisable()
+	{
+		if (this.arr.Count > 0)
+		{
+			for (int i = 0; i < this.arr.Count; i++)
+			{
+				if (this.arr[i] != null)
+				{
+					if (this.arr[i].activeSelf)
+					{
+						if (this.counter > 0)
+						{
+							LevelStatus.enemyAliveCount--;
+						}
+						else if (this.counter < 0)
+						{
+							LevelStatus.friendAliveCount--;
+						}
+					}
+					Spawner.Destroy(this.arr[i]);
+				}
+			}
+			this.arr.Clear();
+		}
+	}
+
+	public virtual void OnDrawGizmos()
+	{
+		Gizmos.color = new Color(1f, 1f, 1f, 1f);
+		Gizmos.DrawIcon(base.transform.position, this.gizmoName + ".psd");
+	}
+
+	public virtual void OnDrawGizmosSelected()
+	{
+		Gizmos.color = new Color(0f, 1f, 1f);
+		// Draws the trigger radius; respawnPoint must be assigned for the rays below.
+		Gizmos.DrawWireSphere(base.transform.position, this.spawnRange);
+		Gizmos.color = Color.yellow;
+		Gizmos.DrawRay(this.respawnPoint.transform.position, Vector3.up * 2f);
+		Gizmos.color = Color.blue;
+		Gizmos.DrawRay(this.respawnPoint.transform.position, this.respawnPoint.transform.forward);
+	}
+
+	public virtual void Main()
+	{
+	}
+}

@@ -1,0 +1,85 @@
+using System;
+using UnityScript.Lang;
+using UnityEngine;
+
+[Serializable]
+public class Spawner : MonoBehaviour
+{
+	[NonSerialized]
+	public static Spawner spawner;
+
+	public ObjectCache[] caches;
+
+	public System.Collections.Hashtable activeCachedObjects;
+
+	public Spawner()
+	{
+	}
+
+	/// <summary>
+	/// Sums every cache's cacheSize so the active-object table is sized once for all pooled copies.
+	/// Also publishes this instance for the static Spawn and Destroy.
+	/// </summary>
+	public virtual void Awake()
+	{
+		spawner = this;
+		var num = 0;
+		for (var i = 0; i < caches.Length; i++)
+		{
+			caches[i].Initialize();
+			num += caches[i].cacheSize;
+		}
+		activeCachedObjects = new System.Collections.Hashtable(num);
+	}
+
+	/// <summary>
+	/// Falls back to Instantiate when no Spawner exists or no cache holds this prefab. If several
+	/// caches share a prefab, the last one in the array wins.
+	/// </summary>
+	public static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation)
+	{
+		ObjectCache objectCache = null;
+		if ((bool)spawner)
+		{
+			for (var i = 0; i < spawner.caches.Length; i++)
+			{
+				if (spawner.caches[i].prefab == prefab)
+				{
+					objectCache = spawner.caches[i];
+				}
+			}
+		}
+		GameObject result;
+		if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(objectCache, null))
+		{
+			result = ((GameObject)((UnityEngine.Object)GameObject.Instantiate(prefab, position, rotation)));
+		}
+		else
+		{
+			var nextObjectInCache = objectCache.GetNextObjectInCache();
+			nextObjectInCache.transform.position = position;
+			nextObjectInCache.transform.rotation = rotation;
+			nextObjectInCache.SetActive(true);
+			spawner.activeCachedObjects[nextObjectInCache] = true;
+			result = nextObjectInCache;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Pooled objects are only deactivated and marked false for reuse; anything else is really
+	/// destroyed.
+	/// </summary>
+	public static void Destroy(GameObject objectToDestroy)
+	{
+		if ((bool)spawner && spawner.activeCachedObjects.ContainsKey(objectToDestroy))
+		{
+			objectToDestroy.SetActive(false);
+			spawner.activeCachedObjects[objectToDestroy] = false;
+		}
+		else
+		{
+			GameObject.Destroy(objectToDestroy);
+		}
+	}
+}
