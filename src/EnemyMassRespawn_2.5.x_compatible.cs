@@ -387,3 +387,5 @@ public class EnemyMassRespawn : MonoBehaviour
 	}
 
 }
+
+public enum SpawnIf { AllCases, PlayerHasFirstKey, PlayerUsedFirstKey, PlayerHasSecondKey, PlayerUsedSecondKey, PlayerHasThirdKey, PlayerUsedThirdKey, ItemFound, SpecificTime }

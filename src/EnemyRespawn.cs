@@ -635,3 +635,5 @@ public class EnemyRespawn : MonoBehaviour
 	{
 	}
 }
+
+public enum RespawnIf { AllCases, PlayerHasFirstKey, PlayerUsedFirstKey, PlayerHasSecondKey, PlayerUsedSecondKey, PlayerHasThirdKey, PlayerUsedThirdKey, ItemFound, SpecificTime }

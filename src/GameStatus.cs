@@ -506,3 +506,5 @@ public class GameStatus : MonoBehaviour
 		Destroy(gameObject);
 	}
 }
+
+public enum GameType { FirstPerson, ThirdPerson, Undefined }

@@ -500,7 +500,7 @@ player.InfoText(negativeScore.gameOverText);
 
 // Gives the player three seconds to read the game over text.
 yield return new WaitForSeconds(3);
-((cw) FindObjectOfType(typeof(cw))).GameOver();
+((PauseMenuGUI) FindObjectOfType(typeof(PauseMenuGUI))).GameOver();
 }
 else
 {

@@ -71,3 +71,5 @@ public class MainMenu
 	[NonSerialized]
 	public Rect originalPixelRect;
 }
+
+public enum WhenGameOver { RestartLevelMenu, GameOverMenu }

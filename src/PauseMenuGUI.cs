@@ -210,7 +210,7 @@ public class PauseMenuGUI : MonoBehaviour
         if (player == null || !player.gameObject.activeInHierarchy)
             return;
 
-        InGameMenuSettings menu = gameStatus.ingameMenu;
+        IngameMenu menu = gameStatus.ingameMenu;
 
         GUILayout.BeginArea(new Rect((Screen.width - menu.ingameWidth) * 0.5f, Screen.height * 0.05f, menu.ingameWidth, menu.ingameHeight), string.Empty, menu.backGuiStyle);
         GUILayout.BeginVertical();
@@ -680,3 +680,5 @@ public class PauseMenuGUI : MonoBehaviour
             AudioListener.pause = pause;
     }
 }
+
+public enum Page { None, Main, LoadLevels, Options, Credits }

@@ -294,3 +294,5 @@ public class Radar : MonoBehaviour
 		}
 	}
 }
+
+public enum PathType { None, Internal, AStar }

@@ -431,7 +431,7 @@ public class Trigger : MonoBehaviour
 			player.InfoText(infoText);
 			// Leaves the message on screen for 3 seconds before the game-over screen.
 			yield return new WaitForSeconds(3);
-			((GUIComponent)FindObjectOfType(typeof(GUIComponent))).GameOver();
+			((PauseMenuGUI)FindObjectOfType(typeof(PauseMenuGUI))).GameOver();
 		}
 		else if (enum3 == ActionType.PlayIntroMovie)
 		{
@@ -510,3 +510,7 @@ public class Trigger : MonoBehaviour
 		return result;
 	}
 }
+
+public enum TriggerType { ActionKey, OnCollide, FromStart, OnDamage, OnDetonate, PlayerDetectedEnemy, PlayerHasFirstKey, PlayerUsedFirstKey, PlayerHasSecondKey, PlayerUsedSecondKey, PlayerHasThirdKey, PlayerUsedThirdKey, ItemFound, OnDisable }
+
+public enum ActionType { PlayAudio, StopAudio, AudioPlayStopTrigger, AudioPlayPauseTrigger, AudioChangeVolTrigger, PlayAnimation, StopAnimation, AnimationPlayStopTrigger, SetActive, SetInactive, ActiveInactiveTrigger, BroadcastMsgDetonate, DestroyObject, InfoText, GameOver, PlayIntroMovie, PlayIntroCamera, OpenLevelStatusGate, AnimatedCamera, LevelCompleted, SetNewRadarTarget }

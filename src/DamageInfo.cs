@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// What a hit or a fall does: the damage, the direction it came from, and whether it is heavy.
+/// </summary>
+public class DamageInfo
+{
+	public float damage;
+	public Vector3 direction;
+	public bool heavyDamage;
+	/// <summary>
+	/// Every caller passes false; kept as the callers write it.
+	/// </summary>
+	public bool reserved;
+
+	public DamageInfo(float damage, Vector3 direction, bool heavyDamage, bool reserved)
+	{
+		this.damage = damage;
+		this.direction = direction;
+		this.heavyDamage = heavyDamage;
+		this.reserved = reserved;
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+[System.Serializable]
+public class FPSMovement
+{
+	public bool useKeyboard = true;
+	public bool defaultIsWalk;
+	public Joystick movementJoystick;
+	public Joystick jumpJoystick;
+	public Joystick fireJoystick;
+	public float walkMultiplier;
+	public float crouchMultiplier;
+	public float maxRotationSpeed = 540;
+	
+	/// <summary>
+	/// Speed factor applied in water deeper than depthToReduceSpeed.
+	/// </summary>
+	public float waterMultiplier = 0.6f;
+	public float depthToReduceSpeed = 0.6f;
+}

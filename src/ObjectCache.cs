@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A pool of inactive copies of one prefab that Spawner hands out in place of new instances.
+/// </summary>
+[Serializable]
+public class ObjectCache
+{
+	public GameObject prefab;
+	public int cacheSize = 10;
+	private GameObject[] objects;
+	private int cacheIndex;
+
+	public virtual void Initialize()
+	{
+		objects = new GameObject[cacheSize];
+		for (int i = 0; i < cacheSize; i++)
+		{
+			objects[i] = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			objects[i].SetActive(false);
+		}
+	}
+
+	/// <summary>
+	/// Takes the copies in turn, skipping ones in use; when all are in use the next in turn is reused.
+	/// </summary>
+	public virtual GameObject GetNextObjectInCache()
+	{
+		GameObject obj = null;
+		for (int i = 0; i < cacheSize; i++)
+		{
+			obj = objects[cacheIndex];
+			cacheIndex = (cacheIndex + 1) % cacheSize;
+			if (!obj.activeSelf)
+				break;
+		}
+		return obj;
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+[System.Serializable]
+public class TPSIdle
+{	
+	public AnimationClip[] idleAnimations;
+	public Transform idleAnimSpine;
+	public AudioClip[] idleSounds;
+	public float idleTimeThreshold = 5f;
+
+	[System.NonSerialized]
+	public bool doWaiting;
+	[System.NonSerialized]
+	public float idleTimer;
+	[System.NonSerialized]
+	public string waitingAnimation;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[System.Serializable]
+public class TPSLeftHand
+{
+	/// <summary>
+	/// Keeps the left hand on the weapon; the other flags extend this to jumps and idles.
+	/// </summary>
+	public bool alwaysSnapHandToWeapon;
+	public bool includingJump = true;
+	public bool includingIdle = true;
+}
