@@ -43,7 +43,7 @@ namespace UnityEngine
 		{
 			scene.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear(); log.Clear();
 			levelToLoad = null; quit = false;
-			Time.Reset(); Input.Reset(); GUI.Reset(); Screen.Reset(); QualitySettings.level = 3;
+			Time.Reset(); Input.Reset(); GUI.Reset(); Screen.Reset(); Physics.Reset(); QualitySettings.level = 3;
 			AudioListener.volume = 1f; AudioListener.pause = false;
 			Application.loadedLevelName = "";
 		}
@@ -123,6 +123,7 @@ namespace UnityEngine
 		{
 			if (b.awoken) return;
 			b.awoken = true;
+			Object.Fill(b, 0);
 			Call(b, "Awake");
 			if (b && b.enabled && b.gameObject.activeInHierarchy) Call(b, "OnEnable");
 		}
@@ -188,10 +189,12 @@ namespace UnityEngine
 			if (m == null) return false;
 			object result;
 			try { result = m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null); }
-			catch (TargetInvocationException e) { Log("exception in " + target.GetType().Name + "." + name + ": " + e.InnerException); return true; }
+			catch (TargetInvocationException e) { Log("exception in " + target.GetType().Name + "." + name + ": " + Brief(e.InnerException)); return true; }
 			if (result is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
 			return true;
 		}
+
+		static string Brief(Exception e) => e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim();
 
 		internal static bool Deliver(GameObject go, string name, object arg)
 		{
@@ -219,7 +222,7 @@ namespace UnityEngine
 			{
 				bool moved;
 				try { moved = c.stack.Peek().MoveNext(); }
-				catch (Exception e) { Log("exception in coroutine of " + c.owner.GetType().Name + ": " + e); c.done = true; return; }
+				catch (Exception e) { Log("exception in coroutine of " + c.owner.GetType().Name + ": " + Brief(e)); c.done = true; return; }
 				if (!moved) { c.stack.Pop(); continue; }
 				object y = c.stack.Peek().Current;
 				if (y is WaitForSeconds w) { c.waitUntil = Time.time + w.seconds; return; }

@@ -52,6 +52,8 @@ namespace UnityEngine
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
+			// a clip added under another name is a copy that carries that name
+			if (clip.name != newName) clip = new AnimationClip { name = newName, length = clip.length };
 			states.RemoveAll(s => s.name == newName);
 			states.Add(new AnimationState { name = newName, clip = clip, wrapMode = wrapMode });
 			if (this.clip == null) this.clip = clip;

@@ -68,7 +68,7 @@ namespace UnityEngine
 			var map = new Dictionary<object, object>();
 			GameObject copy = CopyHierarchy(src.transform, null, map);
 			foreach (var pair in map.ToList())
-				if (pair.Key is Component from && !(from is Transform)) CopyFields(from, pair.Value, map);
+				if (pair.Key is Component from && !(from is Transform)) { CopyFields(from, pair.Value, map); Fill(pair.Value, 0); }
 			if (place != null) place(copy.transform);
 			Engine.Wake(copy);
 			return original is GameObject ? copy : (Object)map[original];
@@ -108,6 +108,38 @@ namespace UnityEngine
 		{
 			foreach (var f in SerializedFields(from.GetType()))
 				if (TryCopy(f.GetValue(from), f.FieldType, map, out object v)) f.SetValue(to, v);
+		}
+
+		/// <summary>As a loaded scene has them: no saved array, string or data object of a game
+		/// script is null (arrays are empty, data objects are made).</summary>
+		internal static void Fill(object o, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = o.GetType(); t != null && t.Namespace != "UnityEngine" && t != typeof(object); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsNotSerialized || f.IsInitOnly) continue;
+					Type ft = f.FieldType;
+					object v = f.GetValue(o);
+					if (ft == typeof(string)) { if (v == null) f.SetValue(o, ""); }
+					else if (ft.IsArray)
+					{
+						var arr = (Array)v ?? Array.CreateInstance(ft.GetElementType(), 0);
+						f.SetValue(o, arr);
+						for (int i = 0; i < arr.Length; i++)
+							if (Made(ft.GetElementType(), arr.GetValue(i), depth, out object e)) arr.SetValue(e, i);
+					}
+					else if (Made(ft, v, depth, out object made)) f.SetValue(o, made);
+				}
+		}
+
+		static bool Made(Type t, object v, int depth, out object made)
+		{
+			made = v;
+			if (t.IsValueType || typeof(Object).IsAssignableFrom(t) || !t.IsDefined(typeof(SerializableAttribute), false) || t.IsArray) return false;
+			if (made == null) made = Activator.CreateInstance(t);
+			Fill(made, depth + 1);
+			return true;
 		}
 
 		static bool TryCopy(object value, Type type, Dictionary<object, object> map, out object result)
@@ -186,6 +218,7 @@ namespace UnityEngine
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (GetComponent(r.type) == null) AddComponent(r.type);
 			var c = (Component)Activator.CreateInstance(type);
+			Fill(c, 0);
 			Attach(c);
 			Engine.Added(c);
 			return c;

@@ -106,6 +106,7 @@ namespace UnityEngine
 	public class Physics
 	{
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+		internal static void Reset() => touching.Clear();
 
 		internal static IEnumerable<Collider> All() =>
 			Engine.scene.Where(g => g && g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.Live).ToList();
@@ -156,6 +157,7 @@ namespace UnityEngine
 				if (tmin > tmax) { t = 0; return false; }
 			}
 			t = tmin;
+			if (axis < 0) return false;
 			if (axis >= 0)
 			{
 				float s = -Math.Sign(d[axis]);
