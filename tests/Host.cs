@@ -25,6 +25,12 @@ static class Host
 		Engine.Step(1f / 60f);
 	}
 
+	/// <summary>Starts on the first-person level with more objects built into it.</summary>
+	public static void StartLevelWith(System.Action extra)
+	{
+		Start("Level01", () => Engine.RegisterScene("Level01", () => { Scenes.Level(false); extra(); }));
+	}
+
 	public static void Frame() => Engine.Step(1f / 60f);
 	public static void Wait(float seconds) => Engine.Run(seconds);
 	public static bool Shows(string line) => GUI.Screen.Contains(line);

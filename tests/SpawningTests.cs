@@ -1,0 +1,139 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Spawning, pooling, dropping and the level's enemy tallies.</summary>
+public class SpawningTests
+{
+	static GameObject Crate() => Engine.Prefab(() =>
+	{
+		var crate = new GameObject("Crate");
+		Scenes.Box(crate, Vector3.one, false);
+		return crate;
+	});
+
+	[Fact]
+	public void PooledPrefabsAreHandedOutInTurnAndReusedAfterDestroy()
+	{
+		GameObject prefab = null;
+		Host.StartLevelWith(() =>
+		{
+			prefab = Crate();
+			((Spawner)Object.FindObjectOfType(typeof(Spawner))).caches = new[] { new ObjectCache { prefab = prefab, cacheSize = 2 } };
+		});
+		var first = Spawner.Spawn(prefab, new Vector3(1, 0, 0), Quaternion.identity);
+		var second = Spawner.Spawn(prefab, new Vector3(2, 0, 0), Quaternion.identity);
+		Assert.NotSame(first, second);
+		Assert.True(first.activeSelf);
+		Assert.Equal(2f, second.transform.position.x);
+		Spawner.Destroy(first);
+		Assert.False(first.activeSelf);
+		Assert.Same(first, Spawner.Spawn(prefab, Vector3.zero, Quaternion.identity));
+		var free = Spawner.Spawn(Crate(), Vector3.zero, Quaternion.identity);
+		Spawner.Destroy(free);
+		Host.Frame();
+		Assert.True(free == null);
+	}
+
+	[Fact]
+	public void RespawnerSpawnsItsGridGroupWhenThePlayerComesNear()
+	{
+		Host.Start("Level01");
+		Host.Wait(0.5f);
+		var enemies = GameObject.FindGameObjectsWithTag("Enemy");
+		Assert.Equal(2, enemies.Length);
+		Assert.Equal(new[] { 20f, 25f }, enemies.Select(e => e.transform.position.z).OrderBy(z => z));
+		Assert.Equal(2, GameStatus.enemiesOnLevel);
+		Assert.Equal(2, LevelStatus.enemyAliveCount);
+	}
+
+	[Fact]
+	public void RespawnerSkipsAGroupThatDoesNotFitTheAliveCap()
+	{
+		Host.StartLevelWith(() => ((LevelStatus)Object.FindObjectOfType(typeof(LevelStatus))).maxEnemiesOnLevel = 1);
+		Host.Wait(2f);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
+	}
+
+	[Fact]
+	public void RespawnerRefusesMixedEnemyAndFriendPrefabs()
+	{
+		Host.StartLevelWith(() =>
+		{
+			var friend = Scenes.EnemyPrefab();
+			friend.GetComponent<CharacterDamage>().isEnemy = false;
+			var respawn = (EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn));
+			respawn.enemyPrefab = new[] { respawn.enemyPrefab[0], friend };
+		});
+		Host.Frame();
+		Assert.Contains(Engine.TakeLog(), l => l.StartsWith("error: Use only one of three variants"));
+		Assert.False(Host.Find<EnemyRespawn>() != null);
+	}
+
+	[Fact]
+	public void DisablingTheRespawnerRemovesItsUnitsAndTheirAliveCount()
+	{
+		Host.Start("Level01");
+		Host.Wait(0.5f);
+		var respawn = Host.Find<EnemyRespawn>();
+		respawn.enabled = false;
+		Host.Frame();
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
+		Assert.Equal(0, LevelStatus.enemyAliveCount);
+	}
+
+	[Fact]
+	public void KilledUnitCountsLeavesItsSpawnerAndGoesAfterItsDeathClip()
+	{
+		Host.Start("Level01");
+		Host.Wait(0.5f);
+		var enemy = GameObject.FindGameObjectsWithTag("Enemy").OrderBy(e => e.transform.position.z).First();
+		enemy.SendMessage("ApplyDamage", new DamageInfo(50, Vector3.forward, false, false));
+		Assert.Equal(1, GameStatus.enemiesKilled);
+		Assert.Equal(1, LevelStatus.enemyAliveCount);
+		Host.Frame();
+		Assert.Equal(1.5f, enemy.GetComponent<CharacterDamage>().deathTime);
+		enemy.SendMessage("ApplyDamage", new DamageInfo(50, Vector3.forward, false, false));
+		Assert.Equal(1, GameStatus.enemiesKilled);
+		Host.Wait(1.6f);
+		Assert.True(enemy == null);
+	}
+
+	[Fact]
+	public void MassRespawnerSpawnsOneAtATimeUpToItsNumber()
+	{
+		Host.StartLevelWith(() =>
+		{
+			var mass = Scenes.Obj("Wave", null, 0, 0, -20).AddComponent<EnemyMassRespawn>();
+			mass.enemyPrefab = new[] { Scenes.EnemyPrefab() };
+			mass.respawnPoint = new[] { mass.gameObject };
+			mass.numberOfEnemies = 3;
+			mass.startRateEnemies = 1;
+			mass.respawnRate = 1f;
+			mass.respawnDelayMin = mass.respawnDelayMax = 0.5f;
+		});
+		Host.Wait(0.2f);
+		int before = GameObject.FindGameObjectsWithTag("Enemy").Count(e => e.transform.position.z < 0);
+		Host.Wait(8f);
+		int after = GameObject.FindGameObjectsWithTag("Enemy").Count(e => e.transform.position.z < 0);
+		Assert.True(before < 3, "spawned all at once");
+		Assert.Equal(3, after);
+		Assert.Equal(5, GameStatus.enemiesOnLevel);
+	}
+
+	[Fact]
+	public void DroppableDropsItsPrefabWhichLandsOnTheFloor()
+	{
+		Host.StartLevelWith(() =>
+		{
+			var box = Scenes.Obj("Barrel", null, 5, 0, 0).AddComponent<Droppable>();
+			box.delay = 0.5f;
+			box.dropPrefab = Engine.Prefab(() => new GameObject("Medkit")).AddComponent<DroppableMover>();
+		});
+		Host.Wait(0.4f);
+		Assert.Null(GameObject.Find("Medkit(Clone)"));
+		Host.Wait(3f);
+		var dropped = GameObject.Find("Medkit(Clone)");
+		Assert.Equal(0f, dropped.transform.position.y, 3);
+	}
+}
