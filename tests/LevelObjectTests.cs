@@ -1,0 +1,232 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Triggers, info text, speech, radar, pickups, the level goals and the gate.</summary>
+public class LevelObjectTests
+{
+	static Trigger AddTrigger(string name, float x, float z, TriggerType type, ActionType action, GameObject target = null)
+	{
+		var go = Scenes.Obj(name, null, x, 0.5f, z);
+		var trigger = go.AddComponent<Trigger>();
+		trigger.triggerType = type;
+		trigger.actionType = action;
+		trigger.actionObject = target;
+		return trigger;
+	}
+
+	[Fact]
+	public void ActionKeyTriggerNeedsReachAndSightOfThePlayer()
+	{
+		Host.Start("Level01");
+		Host.Press("Action");
+		Assert.True(Host.Shows("text: Reactor offline. Clear the station."));
+		Host.Start("Level01");
+		LevelStatus.player.transform.position = new Vector3(-1, 0, 0);
+		Host.Press("Action");
+		Assert.False(Host.Shows("text: Reactor offline. Clear the station."));
+	}
+
+	[Fact]
+	public void ActionKeyTriggerIsBlockedByAWallBetween()
+	{
+		Host.StartLevelWith(() => Scenes.Box(Scenes.Obj("Wall", null, 0.75f, 0.5f, 0), new Vector3(0.1f, 3, 3), false));
+		Host.Press("Action");
+		Assert.False(Host.Shows("text: Reactor offline. Clear the station."));
+	}
+
+	[Fact]
+	public void ToggleTriggerActsEachTimeUnlessOneTimeUse()
+	{
+		GameObject door = null;
+		Trigger toggle = null;
+		Host.StartLevelWith(() =>
+		{
+			door = Scenes.Obj("Door", null, 0, 0, 30);
+			toggle = AddTrigger("Switch", 0, -1, TriggerType.ActionKey, ActionType.ActiveInactiveTrigger, door);
+		});
+		Host.Press("Action");
+		Assert.False(door.activeSelf);
+		Host.Press("Action");
+		Assert.True(door.activeSelf);
+		toggle.oneTimeUse = true;
+		Host.Press("Action");
+		Host.Press("Action");
+		Assert.False(door.activeSelf);
+	}
+
+	[Fact]
+	public void CollideTriggerFiresWhenThePlayerWalksIn()
+	{
+		GameObject lamp = null;
+		Host.StartLevelWith(() =>
+		{
+			lamp = Scenes.Obj("Lamp", null, 0, 0, 30);
+			lamp.SetActive(false);
+			Scenes.Box(AddTrigger("Plate", 0, 2, TriggerType.OnCollide, ActionType.SetActive, lamp).gameObject, Vector3.one, true);
+		});
+		Host.Wait(0.2f);
+		Assert.False(lamp.activeSelf);
+		Host.Hold("Vertical", 0.6f);
+		Assert.True(lamp.activeSelf);
+	}
+
+	[Fact]
+	public void DetonateAndItemFoundTriggersFire()
+	{
+		GameObject bomb = null, crate = null, lamp = null;
+		Host.StartLevelWith(() =>
+		{
+			bomb = Scenes.Obj("Bomb", null, 0, 0, 40);
+			crate = Scenes.Obj("Crate", null, 0, 0, 41);
+			AddTrigger("Fuse", 0, 40, TriggerType.OnDetonate, ActionType.DestroyObject, crate).transform.parent = bomb.transform;
+			AddTrigger("Detonator", 0, -1, TriggerType.ActionKey, ActionType.BroadcastMsgDetonate, bomb);
+			lamp = Scenes.Obj("Lamp", null, 0, 0, 30);
+			lamp.SetActive(false);
+			AddTrigger("Sensor", 0, 30, TriggerType.ItemFound, ActionType.SetActive, lamp);
+		});
+		Host.Press("Action");
+		Host.Frame();
+		Assert.True(crate == null);
+		GameStatus.itemsFound = 1;
+		Host.Frame();
+		Assert.True(lamp.activeSelf);
+	}
+
+	[Fact]
+	public void InfoTextStaysThenFadesThenClears()
+	{
+		Host.Start("Level01");
+		var text = Host.Find<TimedFadeText>();
+		var gui = text.GetComponent<GUIText>();
+		LevelStatus.player.InfoText("Hello");
+		Host.Wait(4.9f);
+		Assert.Equal("Hello", gui.text);
+		Assert.Equal(1f, gui.material.color.a);
+		Host.Wait(1.2f);
+		Assert.InRange(gui.material.color.a, 0.3f, 0.6f);
+		Host.Wait(1f);
+		Assert.Equal("", gui.text);
+	}
+
+	[Fact]
+	public void FadeCurveEasesFromFullToNothing()
+	{
+		var text = new TimedFadeText();
+		text.fadeTime = 2f;
+		typeof(TimedFadeText).GetField("time", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(text, 0.5f);
+		Assert.Equal(Mathf.SmoothStep(0, 1, 0.75f), text.CalculateAlpha());
+	}
+
+	[Fact]
+	public void ItemPickupCountsSpeaksAndGoes()
+	{
+		Host.Start("Level01");
+		var item = GameObject.Find("Keycard");
+		Host.Hold("Vertical", 1f);
+		Assert.Equal(1, GameStatus.itemsFound);
+		Assert.True(item == null);
+		Host.Wait(1.1f);
+		Assert.Contains("sound: player: got it", Engine.TakeLog());
+	}
+
+	[Fact]
+	public void SpeechTriggerPlaysItsLineOnce()
+	{
+		Host.StartLevelWith(() =>
+		{
+			LevelStatus.playerObject = null;
+			var zone = Scenes.Obj("Zone", null, 0, 1, 2);
+			Scenes.Box(zone, Vector3.one, true);
+			zone.AddComponent<PlayerSpeechTrigger>();
+			((PlayerSpeech)Object.FindObjectOfType(typeof(PlayerSpeech))).triggeredSound = new[] { Scenes.Sound("player: what was that") };
+		});
+		Engine.TakeLog();
+		Host.Hold("Vertical", 0.6f);
+		Host.Hold("Vertical", 1f, -1f);
+		Host.Hold("Vertical", 1f);
+		Assert.Single(Engine.TakeLog(), l => l == "sound: player: what was that");
+	}
+
+	[Fact]
+	public void RadarShowsEnemyBlipsAndGoesOffWhilePaused()
+	{
+		Host.Start("Level01");
+		Host.Wait(1.6f);
+		Assert.True(Host.Shows("image: enemy blip"));
+		Host.Press("escape");
+		Host.Frame();
+		Assert.False(Host.Shows("image: enemy blip"));
+	}
+
+	[Fact]
+	public void ExitUnlocksOnlyWhenEveryGoalHolds()
+	{
+		Host.Start("Level01");
+		var level = Host.Find<LevelStatus>();
+		var unlocked = typeof(LevelStatus).GetField("unlocked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		level.needToFindAllItems = true;
+		GameStatus.enemiesKilled = 2;
+		Host.Frame();
+		Assert.False((bool)unlocked.GetValue(level));
+		GameStatus.itemsFound = 1;
+		Host.Frame();
+		Assert.True((bool)unlocked.GetValue(level));
+		Assert.True(GameObject.Find("LevelGoal").activeSelf);
+	}
+
+	[Fact]
+	public void ItemTallyComesFromPickupsWhenTheInspectorCountIsZero()
+	{
+		Host.StartLevelWith(() => Scenes.Box(Scenes.Obj("Disk", null, 9, 0, 9), Vector3.one, true).gameObject.AddComponent<Pickup>());
+		Assert.Equal(2, GameStatus.itemsOnLevel);
+		Host.StartLevelWith(() => ((LevelStatus)Object.FindObjectOfType(typeof(LevelStatus))).itemsNeeded = 5);
+		Assert.Equal(5, GameStatus.itemsOnLevel);
+	}
+
+	[Fact]
+	public void GateOpensOnceWithItsTextAndSound()
+	{
+		GameObject gate = null;
+		Host.StartLevelWith(() =>
+		{
+			gate = Scenes.Obj("Gate", null, 0, 0, 15);
+			var level = (LevelStatus)Object.FindObjectOfType(typeof(LevelStatus));
+			level.needToKillAllEnemies = false;
+			level.needToFindAllItems = true;
+			level.gate.gateObject = gate;
+			level.gate.gateType = GateType.AllEnemiesKilled;
+			level.gate.gateText = "Gate open";
+			level.gate.gateSound = Scenes.Sound("gate");
+		});
+		GameStatus.enemiesKilled = 2;
+		Host.Frame();
+		Assert.False(gate.activeSelf);
+		Assert.True(Host.Shows("text: Gate open"));
+		Assert.Single(Engine.TakeLog(), l => l == "sound: gate");
+		Host.Frame();
+		Assert.DoesNotContain("sound: gate", Engine.TakeLog());
+	}
+
+	[Fact]
+	public void PositiveScoreUnlocksAndNegativeScoreEndsTheGame()
+	{
+		Host.Start("Level01");
+		var level = Host.Find<LevelStatus>();
+		level.scoreNeeded = 100;
+		level.negativeScore.negativeScoreNeeded = -50;
+		level.negativeScore.gameOverText = "Too many hostages lost";
+		level.StartCoroutine(level.LevelScore(60, true));
+		level.StartCoroutine(level.LevelScore(60, true));
+		Host.Frame();
+		Assert.Equal(120, GameStatus.levelScore);
+		Assert.True(GameObject.Find("LevelGoal").activeSelf);
+		level.StartCoroutine(level.LevelScore(-30, true));
+		Assert.Equal(1f, Time.timeScale);
+		level.StartCoroutine(level.LevelScore(-20, true));
+		Host.Frame();
+		Assert.True(Host.Shows("text: Too many hostages lost"));
+		Host.Wait(3.1f);
+		Assert.True(Host.Shows("label: Game Over"));
+	}
+}
