@@ -169,6 +169,8 @@ public static class Scenes
 		return weapon;
 	}
 
+	const int PlayerLayer = 8;
+
 	static Player PlayerRoot(out GameObject root)
 	{
 		root = Obj("Player");
@@ -179,6 +181,7 @@ public static class Scenes
 		root.AddComponent<AudioSource>();
 		var player = root.AddComponent<Player>();
 		root.AddComponent<PlayerWeapons>();
+		root.layer = PlayerLayer;
 		var speech = root.AddComponent<PlayerSpeech>();
 		speech.getItemSound = new[] { Sound("player: got it") };
 		speech.atLevelStartSound = new[] { Sound("player: let's go") };
@@ -208,6 +211,8 @@ public static class Scenes
 		anim.playerObject = arms.transform;
 		anim.fpsMovement.walkMultiplier = 0.5f;
 		anim.fpsMovement.crouchMultiplier = 0.5f;
+		// not a whole number of 60 Hz frames: the fall timer stops at a value equal to the threshold
+		anim.fpsJumping.fallTimeThreshold = 0.21f;
 		anim.fpsAnims = new FPSAnims[2];
 		for (int i = 0; i < 2; i++)
 		{
@@ -228,7 +233,7 @@ public static class Scenes
 	static Player TpsPlayer()
 	{
 		Player player = PlayerRoot(out GameObject root);
-		Anim(root, Clip("LocomotionSystem"), Clip("normal"), Clip("normalAim"), Clip("normalFire"), Clip("jump"));
+		Anim(root, Clip("LocomotionSystem"), Clip("normal"), Clip("normalAim"), Clip("normalFire"), Clip("crouch"), Clip("crouchAim"), Clip("crouchFire"), Clip("jump"));
 		root.AddComponent<LegAnimator>();
 		root.AddComponent<HeadLookController>();
 		var fstTarget = Obj("HeadTarget", root.transform, 0, 1.7f, 0.2f);
@@ -236,7 +241,7 @@ public static class Scenes
 		var camera = Obj("PlayerCamera", root.transform, 0.5f, 1.6f, -2.4f);
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
-		camera.AddComponent<CameraAimTargets>();
+		camera.AddComponent<CameraAimTargets>().layerMask = ~(1 << PlayerLayer);
 		var tpsCam = camera.AddComponent<TPSCamera>();
 		tpsCam.fstTarget = fstTarget.transform;
 		tpsCam.thdTarget = thdTarget.transform;
@@ -249,12 +254,14 @@ public static class Scenes
 		var anim = root.AddComponent<TPSAnimation>();
 		anim.tpsMovement.walkMultiplier = 0.5f;
 		anim.tpsMovement.crouchMultiplier = 0.5f;
+		anim.tpsJumping.fallTimeThreshold = 0.21f;
 		anim.tpsJumping.jumpingAnimation = root.GetComponent<Animation>()["jump"].clip;
 		anim.tpsAnims = new TPSAnims[2];
 		for (int i = 0; i < 2; i++)
 			anim.tpsAnims[i] = new TPSAnims
 			{
 				normalGroup = "normal", normalAimGroup = "normalAim", normalFireGroup = "normalFire", reloadAnim = Clip("reload"),
+				crouchGroup = "crouch", crouchAimGroup = "crouchAim", crouchFireGroup = "crouchFire",
 				crouchReloadAnim = Clip("crouch reload"), changeWeaponAnim = Clip("change weapon", 0.5f), crouchChangeWeapon = Clip("crouch change weapon", 0.5f),
 			};
 		player.tpsCam = tpsCam;

@@ -10,6 +10,10 @@ public class CameraAimTargets : MonoBehaviour
 {
 	public float minDistance = 1f;
 	public float maxDistance = 1000f;
+	/// <summary>
+	/// Layers the view ray can meet; leave out the player's own layer for a third-person camera.
+	/// </summary>
+	public LayerMask layerMask = -1;
 	[NonSerialized]
 	public static bool aimed;
 	[NonSerialized]
@@ -21,7 +25,7 @@ public class CameraAimTargets : MonoBehaviour
 	public virtual void Update()
 	{
 		RaycastHit hit;
-		tooClose = Physics.Raycast(transform.position, transform.forward, out hit, maxDistance, -1) && hit.distance < minDistance;
+		tooClose = Physics.Raycast(transform.position, transform.forward, out hit, maxDistance, layerMask.value) && hit.distance < minDistance;
 		aimed = !tooClose;
 	}
 }

@@ -49,6 +49,8 @@ namespace UnityEngine
 		public float height = 2f;
 		public float radius = 0.5f;
 		public float slopeLimit = 45f;
+		/// <summary>Ground this close below still counts: the controller settles onto it.</summary>
+		public float skinWidth = 0.08f;
 		public bool isGrounded { get; private set; }
 		public Vector3 velocity { get; private set; }
 
@@ -74,7 +76,7 @@ namespace UnityEngine
 				{
 					var (cmin, cmax) = c.Bounds();
 					bool under = target.x + radius > cmin.x && target.x - radius < cmax.x && target.z + radius > cmin.z && target.z - radius < cmax.z;
-					if (under && cmax.y <= bottom + 0.01f + 0.3f && cmax.y >= bottom + motion.y - 0.01f && cmax.y > best) best = cmax.y;
+					if (under && cmax.y <= bottom + 0.01f + 0.3f && cmax.y >= bottom + motion.y - skinWidth && cmax.y > best) best = cmax.y;
 				}
 				if (!float.IsNegativeInfinity(best))
 				{

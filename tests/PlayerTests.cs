@@ -1,0 +1,346 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The player, its weapons and cameras, and the AI animation.</summary>
+public class PlayerTests
+{
+	static Player StartFps()
+	{
+		Host.Start("Level01");
+		Host.Wait(0.5f);
+		return LevelStatus.player;
+	}
+
+	static Weapon Rifle(Player player) => player.weapons[0].weapon;
+
+	[Fact]
+	public void FirstPersonPlayerRunsFasterThanHeWalks()
+	{
+		Player player = StartFps();
+		Host.Hold("Vertical", 1f);
+		float run = player.transform.position.z;
+		Host.Wait(0.5f);
+		player.transform.position = Vector3.zero;
+		Input.Hold("left shift");
+		Host.Hold("Vertical", 1f);
+		Input.Release("left shift");
+		float walk = player.transform.position.z;
+		Assert.InRange(run, 3f, 6.5f);
+		Assert.InRange(walk, 1f, run * 0.6f);
+	}
+
+	[Fact]
+	public void StickInputIsSquaredAndDiagonalsCapped()
+	{
+		Player player = StartFps();
+		Input.Hold("Vertical", 0.5f);
+		Host.Frame();
+		Assert.Equal(0.25f, player.fpsAnim.directionVector.z, 3);
+		Input.Hold("Horizontal", 1f);
+		Input.Hold("Vertical", 1f);
+		Host.Frame();
+		Assert.Equal(1f, player.fpsAnim.directionVector.magnitude, 3);
+	}
+
+	[Fact]
+	public void CrouchShrinksTheControllerAndStandingRestoresIt()
+	{
+		Player player = StartFps();
+		var controller = player.GetComponent<CharacterController>();
+		Host.Press("Crouch");
+		Assert.Equal(0.9f, controller.height);
+		Assert.Equal(0.47f, controller.center.y);
+		Host.Press("Crouch");
+		Assert.Equal(2f, controller.height);
+		Assert.Equal(1f, controller.center.y);
+	}
+
+	[Fact]
+	public void JumpLeavesTheGroundAndLands()
+	{
+		Player player = StartFps();
+		Host.Press("Jump");
+		Host.Wait(0.2f);
+		Assert.True(player.transform.position.y > 0.3f);
+		Host.Wait(1f);
+		Assert.Equal(0f, player.transform.position.y, 3);
+		Assert.True(player.fpsAnim.grounded);
+	}
+
+	[Fact]
+	public void LongFallsInjureAndVeryLongFallsKill()
+	{
+		Player player = StartFps();
+		player.transform.position = new Vector3(0, 4, 0);
+		Host.Wait(2f);
+		Assert.Equal(100f, player.playerHealth.hitPoints);
+		player.transform.position = new Vector3(0, 5.5f, 0);
+		Host.Wait(2f);
+		Assert.Equal(50f, player.playerHealth.hitPoints);
+		player.transform.position = new Vector3(0, 9f, 0);
+		Host.Wait(2f);
+		Assert.Equal(1, GameStatus.playerDeaths);
+		Assert.Equal(2, player.playerHealth.lives);
+	}
+
+	[Fact]
+	public void DeathWithLivesLeftRespawnsAndWithoutEndsTheGame()
+	{
+		Player player = StartFps();
+		player.transform.position = new Vector3(3, 0, 3);
+		player.ApplyDamage(new DamageInfo(30, Vector3.forward, false, false));
+		Assert.Equal(70f, player.playerHealth.hitPoints);
+		player.ApplyDamage(new DamageInfo(100, Vector3.forward, false, false));
+		Assert.True(player.isDead);
+		Assert.False(player.playerGUI.crosshairGUI.enabled);
+		player.ApplyDamage(new DamageInfo(100, Vector3.forward, false, false));
+		Host.Frame();
+		Assert.False(player.isDead);
+		Assert.Equal(100f, player.playerHealth.hitPoints);
+		Assert.Equal(Vector3.zero, player.transform.position);
+		Assert.Equal(2, player.playerHealth.lives);
+		Assert.Equal(1, GameStatus.playerDeaths);
+		player.playerHealth.lives = 1;
+		player.ApplyDamage(new DamageInfo(100, Vector3.forward, false, false));
+		Host.Frame();
+		Assert.True(Host.Shows("label: Game Over"));
+	}
+
+	[Fact]
+	public void MouseLookTurnsThePlayerAndStopsAtTheLimits()
+	{
+		Player player = StartFps();
+		Host.Hold("Mouse X", 0.5f, 0.5f);
+		Assert.InRange(player.transform.eulerAngles.y, 30f, 62f);
+		Host.Hold("Mouse Y", 2f, -1f);
+		Assert.Equal(60f, player.fpsCam.y);
+		Assert.Equal(-60f, FPSCamera.ClampAngle(-420f, -60f, 60f));
+	}
+
+	[Fact]
+	public void FirstFirePressRaisesTheWeaponAndTheNextFires()
+	{
+		Player player = StartFps();
+		Host.Press("Fire1");
+		Assert.True(player.fpsAnim.aim);
+		Assert.Equal(30, Rifle(player).bulletsLeft);
+		Host.Hold("Fire1", 0.05f);
+		Assert.Equal(29, Rifle(player).bulletsLeft);
+	}
+
+	[Fact]
+	public void RaisedWeaponLowersItselfWhileRunningWithoutShooting()
+	{
+		Player player = StartFps();
+		Host.Press("Fire1");
+		Host.Hold("Vertical", 1.5f);
+		Assert.True(player.fpsAnim.aim);
+		Host.Hold("Vertical", 1f);
+		Assert.False(player.fpsAnim.aim);
+	}
+
+	[Fact]
+	public void FireModesShootAutoSingleAndBurst()
+	{
+		Player player = StartFps();
+		Weapon rifle = Rifle(player);
+		Host.Press("Fire1");
+		Host.Hold("Fire1", 0.5f);
+		Assert.InRange(30 - rifle.bulletsLeft, 4, 6);
+		rifle.bulletsLeft = 30;
+		rifle.burstMode = BurstMode.Single;
+		Host.Frame();
+		Host.Hold("Fire1", 0.5f);
+		Assert.Equal(29, rifle.bulletsLeft);
+		rifle.burstMode = BurstMode.Burst;
+		Host.Frame();
+		Host.Hold("Fire1", 0.5f);
+		Assert.Equal(26, rifle.bulletsLeft);
+	}
+
+	[Fact]
+	public void EmptyWeaponReloadsFromItsClipsThenReportsEmpty()
+	{
+		Player player = StartFps();
+		Weapon rifle = Rifle(player);
+		rifle.bulletsLeft = 0;
+		rifle.clips = 1;
+		Host.Press("Fire1");
+		Host.Hold("Fire1", 0.05f);
+		Assert.True(FPSAnimation.busy);
+		Host.Wait(2.1f);
+		Assert.Equal(0, rifle.clips);
+		Assert.Equal(30, rifle.bulletsLeft);
+		Assert.False(FPSAnimation.busy);
+		rifle.bulletsLeft = 0;
+		Host.Hold("Fire1", 0.05f);
+		Assert.True(player.fpsAnim.gunIsEmpty);
+	}
+
+	[Fact]
+	public void ShotsDamageWhatTheyHit()
+	{
+		Player player = StartFps();
+		var enemy = GameObject.FindGameObjectsWithTag("Enemy").OrderBy(e => e.transform.position.z).First();
+		Host.Press("Fire1");
+		Host.Hold("Fire1", 0.05f);
+		Assert.Equal(20f, enemy.GetComponent<CharacterDamage>().hitPoints);
+	}
+
+	[Fact]
+	public void SwitchingBetweenPrimaryAndSecondaryChangesTheShownWeapon()
+	{
+		Player player = StartFps();
+		var switcher = player.gameObject.AddComponent<SwitchWeapons>();
+		player.switchWeapons = new[] { switcher };
+		switcher.SwitchWeapon();
+		Assert.Equal(1, player.currentWeapon);
+		Assert.False(player.primary);
+		Assert.False(Rifle(player).gameObject.activeSelf);
+		Assert.True(player.weapons[1].weapon.gameObject.activeSelf);
+		Assert.True(FPSAnimation.busy);
+		switcher.SwitchWeapon();
+		Assert.True(player.primary);
+	}
+
+	[Fact]
+	public void DownSightZoomsToTheScopeAndShowsOptics()
+	{
+		Player player = StartFps();
+		Rifle(player).scopeTexture = Scenes.Tex("scope");
+		Input.Hold("Fire2");
+		Host.Wait(1.5f);
+		Assert.True(FPSCamera.downSight);
+		Assert.True(Rifle(player).inScope);
+		Assert.Equal(20f, player.fpsCam.GetComponent<Camera>().fieldOfView);
+		Input.Release("Fire2");
+		Host.Wait(1.5f);
+		Assert.False(Rifle(player).inScope);
+		Assert.InRange(player.fpsCam.GetComponent<Camera>().fieldOfView, 58f, 60f);
+	}
+
+	[Fact]
+	public void ZoomNarrowsTheViewAndScalesTheLook()
+	{
+		Player player = StartFps();
+		Host.Hold("Zoom", 1f);
+		Assert.InRange(player.fpsCam.GetComponent<Camera>().fieldOfView, 40f, 41f);
+		Host.Frame();
+		Assert.InRange(FPSCamera.fovMultiplier, 0.66f, 0.7f);
+	}
+
+	[Fact]
+	public void ThirdPersonPlayerShootsAndSwitchesToFirstPersonView()
+	{
+		Host.Start("Level02");
+		Host.Wait(1f);
+		Player player = LevelStatus.player;
+		Host.KillEnemies();
+		Assert.Equal(2, GameStatus.enemiesKilled);
+		Host.Hold("Vertical", 1f);
+		Assert.True(player.transform.position.z > 1f);
+		Host.Press("Camera");
+		Host.Frame();
+		Assert.False(player.tpsCam.startThirdPerson);
+		Assert.Same(player.tpsCam.fstTarget, player.tpsCam.transform.parent);
+	}
+
+	[Fact]
+	public void ThirdPersonCameraIsPulledInByAWallBehind()
+	{
+		Host.Start("Level02");
+		Host.Wait(1f);
+		float free = LevelStatus.player.tpsCam.currentDistance;
+		Host.Start("Level02", () => Engine.RegisterScene("Level02", () =>
+		{
+			Scenes.Level(true);
+			Scenes.Box(Scenes.Obj("Wall", null, 0, 1, -0.8f), new Vector3(10, 4, 0.1f), false);
+		}));
+		Host.Wait(1f);
+		Assert.True(LevelStatus.player.tpsCam.currentDistance < free - 0.5f);
+	}
+
+	[Fact]
+	public void ThirdPersonCrouchShrinksTheController()
+	{
+		Host.Start("Level02");
+		Host.Wait(1f);
+		Player player = LevelStatus.player;
+		Host.Press("Crouch");
+		Assert.True(player.tpsAnim.crouch);
+		Assert.Equal(0.9f, player.GetComponent<CharacterController>().height);
+	}
+
+	[Fact]
+	public void OrbitCameraFramesTheTaggedObjectsAndOrbitsWithSpace()
+	{
+		Host.Start("StartMenu");
+		Host.Wait(3f);
+		var cam = Camera.main.transform;
+		Assert.InRange(Vector3.Angle(cam.forward, -cam.position), 0f, 1f);
+		float yaw = cam.eulerAngles.y;
+		Input.Hold("Mouse X", 1f);
+		Host.Wait(0.2f);
+		Assert.Equal(yaw, cam.eulerAngles.y, 3);
+		Host.Hold("space", 0.2f);
+		Assert.NotEqual(yaw, cam.eulerAngles.y);
+	}
+
+	public class MobileBloom : MonoBehaviour { }
+
+	[Fact]
+	public void RagdollCameraTakesTheEffectStatesOfThePlayerCamera()
+	{
+		Player player = StartFps();
+		player.fpsCam.gameObject.AddComponent<MobileBloom>().enabled = false;
+		var ragdoll = Scenes.Obj("RagdollCamera");
+		ragdoll.AddComponent<MobileBloom>();
+		ragdoll.AddComponent<InheritedRagdollCameraEffects>();
+		Host.Frame();
+		Assert.False(ragdoll.GetComponent<MobileBloom>().enabled);
+	}
+
+	static GameObject SidedEnemy(bool heavyOnly)
+	{
+		var prefab = Scenes.EnemyPrefab();
+		var ai = prefab.GetComponent<AIAnimation>();
+		foreach (var side in new[] { "Front", "Back", "Left", "Right" })
+		{
+			var clip = new[] { Scenes.Clip("hit " + side, 0.5f) };
+			typeof(AIDamage).GetField((heavyOnly ? "impactHeavy" : "impact") + side).SetValue(ai.aiDamage, clip);
+			typeof(AIDamage).GetField("death" + side).SetValue(ai.aiDamage, new[] { Scenes.Clip("death " + side, 2f) });
+		}
+		return prefab;
+	}
+
+	[Fact]
+	public void AiPlaysTheHitAndDeathClipOfTheSideItWasHitFrom()
+	{
+		Host.Start("Level01");
+		var enemy = (GameObject)Object.Instantiate(SidedEnemy(false), new Vector3(10, 0, 10), Quaternion.identity);
+		Host.Frame();
+		var ai = enemy.GetComponent<AIAnimation>();
+		enemy.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.right, false, false));
+		Host.Frame();
+		Assert.True(enemy.GetComponent<Animation>().IsPlaying("impactLeft0"));
+		Host.Wait(0.6f);
+		Assert.False(ai.busy);
+		enemy.SendMessage("ApplyDamage", new DamageInfo(100, Vector3.forward, false, false));
+		Host.Frame();
+		Assert.True(enemy.GetComponent<Animation>().IsPlaying("deathBack0"));
+		Assert.Equal(2f, enemy.GetComponent<CharacterDamage>().deathTime);
+	}
+
+	[Fact]
+	public void AiFallsBackToHeavyHitsWhenOnlyThoseExist()
+	{
+		Host.Start("Level01");
+		var enemy = (GameObject)Object.Instantiate(SidedEnemy(true), new Vector3(10, 0, 10), Quaternion.identity);
+		Host.Frame();
+		enemy.SendMessage("ApplyDamage", new DamageInfo(10, -Vector3.forward, false, false));
+		Host.Frame();
+		Assert.True(enemy.GetComponent<Animation>().IsPlaying("impactHeavyFront0"));
+		Assert.True(enemy.GetComponent<AIAnimation>().aiDamage.noRepeat);
+	}
+}
