@@ -198,4 +198,54 @@ public class GameFlowTests
 		Host.Frame();
 		Assert.False(LevelStatus.introIsPlaying);
 	}
+	[Fact]
+	public void LevelScoreComesFromKillsAndTimeAndAddsToTheTotals()
+	{
+		Host.Start("Level01");
+		var status = Host.Find<GameStatus>();
+		GameStatus.enemiesKilled = 1;
+		GameStatus.timeOnLevelStart = Time.time - 10f;
+		GameStatus.totalScore = 5;
+		status.GetScore(LevelStatus.player);
+		Assert.Equal(1, GameStatus.enemiesLeftAlive);
+		Assert.Equal(Mathf.RoundToInt(100000 * (50 / 10f)), GameStatus.levelScore);
+		Assert.Equal(5 + GameStatus.levelScore, GameStatus.totalScore);
+		Assert.Equal(2, GameStatus.totalEnemies);
+		Assert.Equal(GameStatus.totalScore, PlayerPrefs.GetInt("1totalScore"));
+	}
+
+	[Fact]
+	public void FinishingALevelClearsTheDoneFlagOfLaterLevels()
+	{
+		Host.Start("Level01", () => PlayerPrefs.SetInt("Level02", 3));
+		var status = Host.Find<GameStatus>();
+		Assert.True(status.levels[1].levelDone);
+		status.GetScore(LevelStatus.player);
+		Assert.True(status.levels[0].levelDone);
+		Assert.False(status.levels[1].levelDone);
+		Assert.Equal(0, PlayerPrefs.GetInt("Level02"));
+	}
+
+	[Fact]
+	public void OneGameStatusIsKeptAcrossLoadsWithItsSavedSensitivity()
+	{
+		Host.Start("Level01", () => PlayerPrefs.SetFloat("mouseSensitivityX", 7.5f));
+		var status = Host.Find<GameStatus>();
+		Assert.Equal(7.5f, GameStatus.mouseSensitivityX);
+		Engine.LoadScene("Score");
+		Host.Frame();
+		Assert.Single(Object.FindObjectsOfType(typeof(GameStatus)));
+		Assert.Same(status, Host.Find<GameStatus>());
+	}
+
+	[Fact]
+	public void LevelNameShowsASecondAfterTheStartForFiveSeconds()
+	{
+		Host.Start("Level01");
+		Assert.False(Host.Shows("label: Tiberius Station"));
+		Host.Wait(1.1f);
+		Assert.True(Host.Shows("label: Tiberius Station"));
+		Host.Wait(5f);
+		Assert.False(Host.Shows("label: Tiberius Station"));
+	}
 }

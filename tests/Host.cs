@@ -14,6 +14,7 @@ static class Host
 		GameStatus.isLoading = false;
 		GameStatus.fade = false;
 		GameStatus.gameType = GameType.FirstPerson;
+		new GameStatus().ResetTotalScore();
 		FPSAnimation.busy = false;
 		TPSAnimation.busy = false;
 		FPSCamera.downSight = false;

@@ -159,17 +159,144 @@ public class LevelObjectTests
 		Assert.False(Host.Shows("image: enemy blip"));
 	}
 
+	static Radar RouteRadar(PathType type)
+	{
+		var radar = (Radar)Object.FindObjectOfType(typeof(Radar));
+		radar.routePathfinding = type;
+		radar.repathInterval = 0.1f;
+		Scenes.Obj("Route", radar.transform).AddComponent<LineRenderer>();
+		radar.target = Scenes.Obj("Beacon", null, 40, 0, 40).transform;
+		radar.arrow = Scenes.Obj("Arrow", radar.transform).transform;
+		radar.arrow.gameObject.AddComponent<Renderer>();
+		return radar;
+	}
+
+	[Fact]
+	public void RadarDrawsTheRouteToItsTargetByEitherPathfinder()
+	{
+		Radar radar = null;
+		Host.StartLevelWith(() =>
+		{
+			radar = RouteRadar(PathType.Internal);
+			GameObject.FindWithTag("Player").AddComponent<NavMeshAgent>();
+		});
+		Host.Wait(0.5f);
+		var line = radar.GetComponentInChildren<LineRenderer>();
+		Assert.True(line.enabled);
+		Assert.Equal(new Vector3(40, 50, 40), line.points[1]);
+		Assert.True(radar.arrow.gameObject.activeSelf);
+		Host.StartLevelWith(() =>
+		{
+			radar = RouteRadar(PathType.AStar);
+			GameObject.FindWithTag("Player").AddComponent<RouteFinder>();
+		});
+		Host.Wait(0.5f);
+		Assert.Equal(new Vector3(40, 0, 40), LevelStatus.player.path[1]);
+		Assert.Equal(2, radar.GetComponentInChildren<LineRenderer>().points.Length);
+	}
+
+	[Fact]
+	public void AudioAndAnimationActionsPlayStopAndToggle()
+	{
+		GameObject speaker = null, fan = null;
+		Host.StartLevelWith(() =>
+		{
+			speaker = Scenes.Obj("Speaker", null, 0, 0, 30);
+			speaker.AddComponent<AudioSource>().clip = Scenes.Sound("alarm", 10);
+			fan = Scenes.Obj("Fan", null, 0, 0, 31);
+			Scenes.Anim(fan, Scenes.Clip("spin", 10));
+			AddTrigger("AlarmButton", 0, -1, TriggerType.ActionKey, ActionType.AudioPlayStopTrigger, speaker);
+			AddTrigger("FanButton", 0, 1, TriggerType.ActionKey, ActionType.AnimationPlayStopTrigger, fan);
+		});
+		Host.Press("Action");
+		Assert.True(speaker.GetComponent<AudioSource>().isPlaying);
+		Assert.True(fan.GetComponent<Animation>().isPlaying);
+		Host.Press("Action");
+		Assert.False(speaker.GetComponent<AudioSource>().isPlaying);
+		Assert.False(fan.GetComponent<Animation>().isPlaying);
+	}
+
+	[Fact]
+	public void KeyFlagAndDisableTriggersFire()
+	{
+		GameObject lamp = null, door = null;
+		Trigger onDisable = null;
+		Host.StartLevelWith(() =>
+		{
+			lamp = Scenes.Obj("Lamp", null, 0, 0, 30);
+			lamp.SetActive(false);
+			AddTrigger("Lock", 5, 5, TriggerType.PlayerHasFirstKey, ActionType.SetActive, lamp);
+			door = Scenes.Obj("Door", null, 0, 0, 31);
+			onDisable = AddTrigger("Guard", 6, 6, TriggerType.OnDisable, ActionType.SetInactive, door);
+		});
+		Host.Frame();
+		Assert.False(lamp.activeSelf);
+		LevelStatus.player.hasFirstKey = true;
+		Host.Frame();
+		Assert.True(lamp.activeSelf);
+		onDisable.enabled = false;
+		Host.Frame();
+		Assert.False(door.activeSelf);
+	}
+
+	[Fact]
+	public void GameOverActionShowsItsTextThenTheGameOverMenu()
+	{
+		Host.StartLevelWith(() => AddTrigger("Trap", 0, -1, TriggerType.ActionKey, ActionType.GameOver));
+		Host.Press("Action");
+		Assert.True(Host.Shows("text: MISSION FAILED"));
+		Host.Wait(3.1f);
+		Assert.True(Host.Shows("label: Game Over"));
+	}
+
+	[Fact]
+	public void NewRadarTargetActionPointsTheRadarAtItsObject()
+	{
+		GameObject beacon = null;
+		Host.StartLevelWith(() =>
+		{
+			beacon = Scenes.Obj("Beacon", null, 30, 0, 30);
+			AddTrigger("Uplink", 0, -1, TriggerType.ActionKey, ActionType.SetNewRadarTarget, beacon);
+		});
+		Host.Press("Action");
+		Assert.Same(beacon.transform, Host.Find<Radar>().target);
+	}
+
+	[Fact]
+	public void PlayerIsSilentUnderWater()
+	{
+		Host.StartLevelWith(() => Scenes.Obj("Lake").AddComponent<UnderwaterEffects>().waterLevel = 5);
+		Host.Frame();
+		Engine.TakeLog();
+		GameStatus.itemsFound = 1;
+		LevelStatus.player.SendMessage("GetItem");
+		Host.Wait(2f);
+		Assert.DoesNotContain("sound: player: got it", Engine.TakeLog());
+	}
+
 	[Fact]
 	public void ExitUnlocksOnlyWhenEveryGoalHolds()
 	{
-		Host.Start("Level01");
+		GameObject reactor = null;
+		Host.StartLevelWith(() =>
+		{
+			reactor = Scenes.Obj("Reactor", null, 0, 0, 50);
+			var goals = (LevelStatus)Object.FindObjectOfType(typeof(LevelStatus));
+			goals.needToFindAllItems = true;
+			goals.needToOpenAllDoors = true;
+			goals.needToDestroyObjects = true;
+			goals.objectsToDestroy = new[] { reactor };
+		});
 		var level = Host.Find<LevelStatus>();
 		var unlocked = typeof(LevelStatus).GetField("unlocked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		level.needToFindAllItems = true;
+		Player player = LevelStatus.player;
 		GameStatus.enemiesKilled = 2;
+		GameStatus.itemsFound = 1;
+		player.firstKeyUsed = player.secondKeyUsed = player.thirdKeyUsed = true;
 		Host.Frame();
 		Assert.False((bool)unlocked.GetValue(level));
-		GameStatus.itemsFound = 1;
+		Object.Destroy(reactor);
+		Host.Frame();
 		Host.Frame();
 		Assert.True((bool)unlocked.GetValue(level));
 		Assert.True(GameObject.Find("LevelGoal").activeSelf);
