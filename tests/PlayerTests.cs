@@ -343,4 +343,155 @@ public class PlayerTests
 		Assert.True(enemy.GetComponent<Animation>().IsPlaying("impactHeavyFront0"));
 		Assert.True(enemy.GetComponent<AIAnimation>().aiDamage.noRepeat);
 	}
+	[Fact]
+	public void ThirdPersonPlayerPlaysHitAndDeathClipsOfTheHitSide()
+	{
+		Host.Start("Level02", () => Engine.RegisterScene("Level02", () =>
+		{
+			Scenes.Level(true);
+			var damage = ((TPSAnimation)Object.FindObjectOfType(typeof(TPSAnimation))).tpsDamage;
+			foreach (var side in new[] { "Front", "Back", "Left", "Right" })
+			{
+				typeof(TPSDamage).GetField("impact" + side).SetValue(damage, new[] { Scenes.Clip("hit " + side, 0.5f) });
+				typeof(TPSDamage).GetField("death" + side).SetValue(damage, new[] { Scenes.Clip("fall " + side, 2f) });
+			}
+		}));
+		Host.Wait(1f);
+		Player player = LevelStatus.player;
+		var animation = player.GetComponent<Animation>();
+		player.ApplyDamage(new DamageInfo(10, Vector3.right, false, false));
+		Host.Frame();
+		Assert.True(animation.IsPlaying("impactLeft0"));
+		Host.Wait(0.6f);
+		player.ApplyDamage(new DamageInfo(100, Vector3.forward, false, false));
+		Host.Frame();
+		Assert.True(animation.IsPlaying("deathBack0"));
+		Assert.Equal(2f, player.deathTime);
+		Host.Wait(1.5f);
+		Assert.True(player.isDead);
+		Host.Wait(0.6f);
+		Assert.False(player.isDead);
+	}
+
+	[Fact]
+	public void IdleClipPlaysAfterTheIdleTimeWithNoEnemyInSight()
+	{
+		Host.StartLevelWith(() => ((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).enabled = false);
+		Host.Wait(0.5f);
+		Player player = LevelStatus.player;
+		var arms = player.fpsAnim.fpsAnims[0].animatedMesh;
+		Host.Wait(4f);
+		Assert.False(arms.IsPlaying("idle"));
+		Host.Wait(1.6f);
+		Assert.True(arms.IsPlaying("idle"));
+		Host.Hold("Vertical", 0.2f);
+		Assert.False(arms.IsPlaying("idle"));
+	}
+
+	[Fact]
+	public void LadderIsClimbedAndItsTopLetsThePlayerOff()
+	{
+		GameObject top = null;
+		Host.StartLevelWith(() =>
+		{
+			var ladder = Scenes.Obj("Ladder", null, 0, 2, 0.9f);
+			ladder.tag = "Ladder";
+			Scenes.Box(ladder, new Vector3(1, 4, 1), true);
+			top = Scenes.Obj("LadderTop", null, 0, 4.6f, 0.9f);
+			top.tag = "TopLadder";
+			Scenes.Box(top, new Vector3(1, 0.2f, 1), true);
+			top.AddComponent<LadderTop>();
+		});
+		Player player = LevelStatus.player;
+		Host.Frame();
+		Assert.Contains("Ladder!", Engine.TakeLog());
+		Host.Hold("Vertical", 0.6f);
+		Assert.True(player.transform.position.y > 2.5f);
+		Assert.Contains("OffLadder!", Engine.TakeLog());
+		Assert.False(top.GetComponent<Collider>().isTrigger);
+	}
+
+	[Fact]
+	public void MovePlayerWalksThePlayerToAPoint()
+	{
+		Player player = StartFps();
+		player.fpsAnim.StartCoroutine(player.fpsAnim.MovePlayer(new Vector3(0, 0, 5), 0.5f));
+		Assert.True(player.fpsAnim.moved);
+		Host.Wait(3f);
+		Assert.False(player.fpsAnim.moved);
+		Assert.InRange(player.transform.position.z, 4.3f, 5.5f);
+	}
+
+	[Fact]
+	public void DefusingCrouchesHidesTheWeaponAndRestoresBoth()
+	{
+		Player player = StartFps();
+		player.SendMessage("DeactivateBomb", 2f);
+		Host.Wait(0.6f);
+		Assert.True(player.fpsAnim.crouch);
+		Assert.False(Rifle(player).gameObject.activeSelf);
+		Host.Wait(2f);
+		Assert.False(player.fpsAnim.crouch);
+		Assert.True(Rifle(player).gameObject.activeSelf);
+		Assert.False(FPSAnimation.busy);
+	}
+
+	public class Steps : MonoBehaviour
+	{
+		public int count;
+		public void OnFootStrike() { count++; }
+	}
+
+	[Fact]
+	public void WalkingStrikesFootsteps()
+	{
+		Player player = StartFps();
+		var steps = player.gameObject.AddComponent<Steps>();
+		Host.Hold("Vertical", 1.5f);
+		Assert.InRange(steps.count, 3, 12);
+	}
+
+	[Fact]
+	public void AiTurnsTowardItsFacingDirectionAtItsTurnRate()
+	{
+		Host.Start("Level01");
+		var enemy = (GameObject)Object.Instantiate(Scenes.EnemyPrefab(), new Vector3(10, 0, 10), Quaternion.identity);
+		Host.Frame();
+		enemy.GetComponent<AIAnimation>().RotateTowards(Vector3.right);
+		Host.Wait(0.1f);
+		Assert.InRange(enemy.transform.eulerAngles.y, 50f, 58f);
+		Host.Wait(0.2f);
+		Assert.Equal(90f, enemy.transform.eulerAngles.y, 1);
+	}
+
+	[Fact]
+	public void AiWalksWithItsNoLocomotionWalkClip()
+	{
+		Host.Start("Level01");
+		var enemy = (GameObject)Object.Instantiate(Scenes.EnemyPrefab(), new Vector3(10, 0, 10), Quaternion.identity);
+		Host.Frame();
+		var ai = enemy.GetComponent<AIAnimation>();
+		ai.SetSpeed(1.6f);
+		for (int i = 0; i < 60; i++)
+		{
+			ai.MoveTowards(Vector3.forward);
+			Host.Frame();
+		}
+		Assert.InRange(enemy.transform.position.z, 11f, 11.7f);
+		Assert.True(enemy.GetComponent<Animation>().IsPlaying("enemy walk"));
+	}
+
+	[Fact]
+	public void AiStateIsResetWhenItIsEnabledAgain()
+	{
+		Host.Start("Level01");
+		var enemy = (GameObject)Object.Instantiate(SidedEnemy(true), new Vector3(10, 0, 10), Quaternion.identity);
+		Host.Frame();
+		var ai = enemy.GetComponent<AIAnimation>();
+		enemy.SendMessage("ApplyDamage", new DamageInfo(10, Vector3.forward, true, false));
+		Assert.True(ai.busy && ai.aiDamage.noRepeat);
+		enemy.SetActive(false);
+		enemy.SetActive(true);
+		Assert.False(ai.busy || ai.aiDamage.noRepeat);
+	}
 }
