@@ -136,4 +136,38 @@ public class SpawningTests
 		var dropped = GameObject.Find("Medkit(Clone)");
 		Assert.Equal(0f, dropped.transform.position.y, 3);
 	}
+	[Fact]
+	public void RespawnerHidesUnitsFarFromTheCameraAndShowsThemAgain()
+	{
+		Host.StartLevelWith(() => ((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).disableRange = 10);
+		Host.Wait(2.2f);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
+		Assert.Equal(0, LevelStatus.enemyAliveCount);
+		LevelStatus.player.transform.position = new Vector3(0, 0, 12);
+		Host.Wait(1.1f);
+		Assert.Single(GameObject.FindGameObjectsWithTag("Enemy"));
+		Assert.Equal(1, LevelStatus.enemyAliveCount);
+	}
+
+	[Fact]
+	public void RespawnerWaitsForItsConditionAndSetsTheUnitsAi()
+	{
+		Host.StartLevelWith(() =>
+		{
+			var respawn = (EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn));
+			respawn.respawnType = RespawnIf.PlayerHasFirstKey;
+			respawn.setAttackRange = true;
+			respawn.attackRange = 77;
+			respawn.setShootRange = true;
+			respawn.shootRange = 12;
+		});
+		Host.Wait(1.5f);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
+		LevelStatus.player.hasFirstKey = true;
+		Host.Wait(1.1f);
+		var enemies = GameObject.FindGameObjectsWithTag("Enemy");
+		Assert.Equal(2, enemies.Length);
+		Assert.All(enemies, e => Assert.Equal(77f, e.GetComponent<EnemyAI>().attackRange));
+		Assert.All(enemies, e => Assert.Equal(12f, e.GetComponent<EnemyAI>().shootRange));
+	}
 }
