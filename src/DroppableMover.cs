@@ -22,10 +22,10 @@ public class DroppableMover : MonoBehaviour
 	{
 		if (!moving)
 			return;
-		velocity += Vector3.down * gravity * Time.deltaTime;
+		velocity += -Vector3.up * gravity * Time.deltaTime;
 		Vector3 step = velocity * Time.deltaTime;
 		RaycastHit hit;
-		if (step.y < 0 && Physics.Raycast(transform.position, Vector3.down, out hit, -step.y, -1))
+		if (step.y < 0 && Physics.Raycast(transform.position, -Vector3.up, out hit, -step.y, -1))
 		{
 			transform.position = hit.point;
 			moving = false;

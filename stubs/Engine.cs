@@ -240,15 +240,13 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float timeSinceLevelLoad { get; internal set; }
-		public static int frameCount { get; private set; }
 		internal static void Advance(float dt)
 		{
 			deltaTime = dt * timeScale;
 			time += deltaTime;
 			timeSinceLevelLoad += deltaTime;
-			frameCount++;
 		}
-		internal static void Reset() { time = deltaTime = timeSinceLevelLoad = 0f; timeScale = 1f; frameCount = 0; }
+		internal static void Reset() { time = deltaTime = timeSinceLevelLoad = 0f; timeScale = 1f; }
 	}
 
 	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, IPhonePlayer, Android }

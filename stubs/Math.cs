@@ -8,11 +8,6 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
-		public static Vector2 zero => new Vector2(0, 0);
-		public float magnitude => (float)Math.Sqrt(x * x + y * y);
-		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public override string ToString() => $"({x:F1}, {y:F1})";
 	}
 
@@ -20,11 +15,9 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) : this(x, y, 0) { }
 		public static Vector3 zero => new Vector3(0, 0, 0);
 		public static Vector3 one => new Vector3(1, 1, 1);
 		public static Vector3 up => new Vector3(0, 1, 0);
-		public static Vector3 down => new Vector3(0, -1, 0);
 		public static Vector3 forward => new Vector3(0, 0, 1);
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public float sqrMagnitude => x * x + y * y + z * z;
@@ -168,7 +161,6 @@ namespace UnityEngine
 			}
 			return q;
 		}
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
 		{
@@ -178,7 +170,6 @@ namespace UnityEngine
 			float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
 			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => Lerp(a, b, t);
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -219,7 +210,6 @@ namespace UnityEngine
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0f, 1f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float InverseLerp(float a, float b, float v) => a == b ? 0f : Clamp01((v - a) / (b - a));
@@ -255,8 +245,6 @@ namespace UnityEngine
 	public sealed class Random
 	{
 		static System.Random rng = new System.Random(1);
-		/// <summary>Host: seeds the generator.</summary>
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static float value => (float)rng.NextDouble();
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
@@ -267,10 +255,6 @@ namespace UnityEngine
 				float z = Range(-1f, 1f), a = Range(0f, 2f * Mathf.PI), r = (float)Math.Sqrt(1f - z * z);
 				return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z);
 			}
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get { float a = Range(0f, 2f * Mathf.PI), r = (float)Math.Sqrt(value); return new Vector2(r * Mathf.Cos(a), r * Mathf.Sin(a)); }
 		}
 	}
 
@@ -284,7 +268,6 @@ namespace UnityEngine
 		public static Color blue => new Color(0, 0, 1);
 		public static Color green => new Color(0, 1, 0);
 		public static Color yellow => new Color(1, 0.92f, 0.016f);
-		public static Color red => new Color(1, 0, 0);
 	}
 
 	public struct Rect
@@ -293,8 +276,6 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 		public float xMin { get => x; set { width += x - value; x = value; } }
 		public float xMax { get => x + width; set => width = value - x; }
-		public float yMin => y;
-		public float yMax => y + height;
 		public override string ToString() => $"({x:F0}, {y:F0}, {width:F0}, {height:F0})";
 	}
 

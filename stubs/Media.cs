@@ -164,7 +164,6 @@ namespace UnityEngine
 		internal Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
 		public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-		public Color GetPixel(int x, int y) => pixels[y * width + x];
 		public void Apply() { }
 	}
 

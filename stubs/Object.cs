@@ -181,7 +181,6 @@ namespace UnityEngine
 		string tagValue = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool quiet)
 		{
@@ -199,7 +198,6 @@ namespace UnityEngine
 		public Transform transform => (Transform)components[0];
 		public GameObject gameObject => this;
 		public string tag { get => tagValue; set => tagValue = value; }
-		public bool CompareTag(string t) => tagValue == t;
 		public bool activeSelf => activeSelfValue;
 		public bool activeInHierarchy => activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -238,7 +236,6 @@ namespace UnityEngine
 		public Camera camera => GetComponent<Camera>();
 		public Rigidbody rigidbody => GetComponent<Rigidbody>();
 		public Renderer renderer => GetComponent<Renderer>();
-		public Collider collider => GetComponent<Collider>();
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
@@ -261,7 +258,6 @@ namespace UnityEngine
 		}
 
 		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) =>
 			Engine.scene.Where(g => g && g.activeInHierarchy && g.tag == tag).ToArray();
 		public static GameObject Find(string name) => Engine.scene.FirstOrDefault(g => g && g.activeInHierarchy && g.name == name);
@@ -272,13 +268,11 @@ namespace UnityEngine
 		[field: NonSerialized] public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-		public new string name { get => gameObject.name; set => gameObject.name = value; }
 		public Animation animation => gameObject.animation;
 		public AudioSource audio => gameObject.audio;
 		public Camera camera => gameObject.camera;
 		public Rigidbody rigidbody => gameObject.rigidbody;
 		public Renderer renderer => gameObject.renderer;
-		public Collider collider => gameObject.collider;
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
 		public Component GetComponent(string type) => gameObject.GetComponent(type);
@@ -331,15 +325,12 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
-		public void StopAllCoroutines() { foreach (var c in Engine.coroutines.Where(c => c.owner == this)) c.done = true; }
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, at = Time.time + time, repeat = -1f });
 		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
 			Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, at = Time.time + time, repeat = repeatRate });
-		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
-		public static void print(object message) => Debug.Log(message);
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Transform parentValue;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -373,8 +364,6 @@ namespace UnityEngine
 		public Transform root => parentValue == null ? this : parentValue.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public Transform Find(string n) => children.FirstOrDefault(c => c.gameObject.name == n);
-		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
 		public Vector3 position
 		{
@@ -387,7 +376,6 @@ namespace UnityEngine
 			set => localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value, Vector3.up); }
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 right => rotation * Vector3.right;
@@ -406,9 +394,5 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
-		public void Translate(Vector3 d) => position += TransformDirection(d);
-		public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position, Vector3.up);
-		public void LookAt(Transform target) => LookAt(target.position);
 	}
 }

@@ -65,7 +65,7 @@ public class CharacterMotor : MonoBehaviour
 	{
 		CharacterController controller = GetComponent<CharacterController>();
 		RaycastHit hit;
-		return grounded && Physics.Raycast(transform.position + controller.center, Vector3.down, out hit, controller.height, -1)
+		return grounded && Physics.Raycast(transform.position + controller.center, -Vector3.up, out hit, controller.height, -1)
 			&& Vector3.Angle(hit.normal, Vector3.up) > controller.slopeLimit;
 	}
 }
