@@ -1,28 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// The player's hit and death clips: the same set as the AI's.
+/// </summary>
 [System.Serializable]
-public class TPSDamage
+public class TPSDamage : AIDamage
 {
-	public AnimationClip[] impactFront;
-	public AnimationClip[] impactBack;
-	public AnimationClip[] impactLeft;
-	public AnimationClip[] impactRight;
-	
-	public AnimationClip[] impactHeavyFront;
-	public AnimationClip[] impactHeavyBack;
-	public AnimationClip[] impactHeavyLeft;
-	public AnimationClip[] impactHeavyRight;
-	
-	[System.NonSerialized]
-	public bool noRepeat;
-	[System.NonSerialized]
-	public AnimationClip damageAnimation;
-	
-	public bool stopOnImpact = true;
-	public float impactForce = 0.02f;
-	
-	public AnimationClip[] deathFront;
-	public AnimationClip[] deathBack;
-	public AnimationClip[] deathLeft;
-	public AnimationClip[] deathRight;
 }

@@ -1,17 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// The player's idle clips and sounds: the same set as the AI's.
+/// </summary>
 [System.Serializable]
-public class TPSIdle
-{	
-	public AnimationClip[] idleAnimations;
-	public Transform idleAnimSpine;
-	public AudioClip[] idleSounds;
-	public float idleTimeThreshold = 5f;
-
-	[System.NonSerialized]
-	public bool doWaiting;
-	[System.NonSerialized]
-	public float idleTimer;
-	[System.NonSerialized]
-	public string waitingAnimation;
+public class TPSIdle : AIIdle
+{
 }

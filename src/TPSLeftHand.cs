@@ -1,12 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// The player's left-hand snapping: the same flags as the AI's.
+/// </summary>
 [System.Serializable]
-public class TPSLeftHand
+public class TPSLeftHand : AILeftHand
 {
-	/// <summary>
-	/// Keeps the left hand on the weapon; the other flags extend this to jumps and idles.
-	/// </summary>
-	public bool alwaysSnapHandToWeapon;
-	public bool includingJump = true;
-	public bool includingIdle = true;
 }

@@ -1,23 +1,11 @@
 using UnityEngine;
 
+/// <summary>
+/// The first-person movement settings, plus the walk factor in use.
+/// </summary>
 [System.Serializable]
-public class TPSMovement
+public class TPSMovement : FPSMovement
 {
-	public bool useKeyboard = true;
-	public bool defaultIsWalk;
-	public Joystick movementJoystick;
-	public Joystick jumpJoystick;
-	public Joystick fireJoystick;
-	public float walkMultiplier;
-	public float crouchMultiplier;
-	public float maxRotationSpeed = 540;
-	
-	/// <summary>
-	/// Speed factor applied in water deeper than depthToReduceSpeed.
-	/// </summary>
-	public float waterMultiplier = 0.6f;
-	public float depthToReduceSpeed = 0.6f;
-
 	[System.NonSerialized]
 	public float currWalkMultiplier;
 }
