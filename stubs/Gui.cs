@@ -66,6 +66,7 @@ namespace UnityEngine
 			return true;
 		}
 		static string Text(string line) => line.Substring(line.IndexOf(": ") + 2);
+		internal static string Name(Texture t) => !t ? "" : t.name != "" ? t.name : t.width + "x" + t.height + " texture";
 
 		internal static void Reset() { pass.Clear(); last = new List<string>(); clicks.Clear(); sliders.Clear(); }
 		internal static void BeginPass() { pass = new List<string>(); sliderIndex = 0; }
@@ -94,7 +95,7 @@ namespace UnityEngine
 
 		public static void Label(Rect position, string text) => Add("label", text);
 		public static void Label(Rect position, string text, GUIStyle style) => Add("label", text);
-		public static void DrawTexture(Rect position, Texture image) => Add("image", image ? image.name : "");
+		public static void DrawTexture(Rect position, Texture image) => Add("image", Name(image));
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) => DrawTexture(position, image);
 	}
 
@@ -112,7 +113,7 @@ namespace UnityEngine
 		public static void EndScrollView() { }
 		public static void FlexibleSpace() { }
 		public static void Label(string text, params GUILayoutOption[] options) => GUI.Add("label", text);
-		public static void Label(Texture image, params GUILayoutOption[] options) => GUI.Add("image", image ? image.name : "");
+		public static void Label(Texture image, params GUILayoutOption[] options) => GUI.Add("image", GUI.Name(image));
 		public static void Box(string text, params GUILayoutOption[] options) => GUI.Add("box", text);
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{

@@ -275,6 +275,53 @@ public class LevelObjectTests
 	}
 
 	[Fact]
+	public void FriendAnswersThePlayersLineAfterIt()
+	{
+		Host.StartLevelWith(() =>
+		{
+			((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).enabled = false;
+			var friend = Scenes.Obj("Sergeant", null, 2, 0, 0);
+			friend.tag = "Friend";
+			friend.AddComponent<CharacterController>().center = new Vector3(0, 1, 0);
+			friend.AddComponent<AudioSource>();
+			friend.AddComponent<FriendlyAI>().conversationSound = new[] { Scenes.Sound("friend: copy that") };
+			var speech = (PlayerSpeech)Object.FindObjectOfType(typeof(PlayerSpeech));
+			speech.conversationSound = new[] { Scenes.Sound("player: status?", 0.5f) };
+			speech.conversationInterval = 1f;
+		});
+		Host.Wait(1.2f);
+		Assert.Contains("sound: player: status?", Engine.TakeLog());
+		Host.Wait(0.6f);
+		Assert.Contains("sound: friend: copy that", Engine.TakeLog());
+	}
+
+	[Fact]
+	public void DestroyingADamageObjectCountsItAndFiresTheDamageTrigger()
+	{
+		GameObject barrel = null, lamp = null;
+		Host.StartLevelWith(() =>
+		{
+			barrel = Scenes.Obj("Barrel", null, 3, 0, 3);
+			barrel.tag = "Damage";
+			var receiver = barrel.AddComponent<DamageReceiver>();
+			receiver.hitPoints = 20;
+			receiver.isEnemy = true;
+			lamp = Scenes.Obj("Lamp", null, 0, 0, 30);
+			lamp.SetActive(false);
+			AddTrigger("Sensor", 5, 5, TriggerType.OnDamage, ActionType.SetActive, lamp);
+		});
+		barrel.SendMessage("ApplyDamage", new DamageInfo(15, Vector3.forward, false, false));
+		Host.Frame();
+		Assert.True(barrel != null);
+		barrel.SendMessage("ApplyDamage", new DamageInfo(15, Vector3.forward, false, false));
+		Host.Frame();
+		Assert.True(barrel == null);
+		Assert.Equal(1, GameStatus.enemiesKilled);
+		Host.Wait(0.6f);
+		Assert.True(lamp.activeSelf);
+	}
+
+	[Fact]
 	public void ExitUnlocksOnlyWhenEveryGoalHolds()
 	{
 		GameObject reactor = null;
