@@ -191,24 +191,28 @@ public static class Scenes
 	static Player FpsPlayer()
 	{
 		Player player = PlayerRoot(out GameObject root);
-		var camera = Obj("PlayerCamera", root.transform, 0, 1.6f, 0);
+		// the head carries the view: it bobs while walking and lowers when crouching
+		var head = Obj("Head", root.transform, 0, 1.6f, 0);
+		var camera = Obj("PlayerCamera", head.transform);
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraAimTargets>();
 		var fpsCam = camera.AddComponent<FPSCamera>();
+		fpsCam.headBobObject = head.transform;
 		var arms = Obj("Arms", camera.transform);
-		fpsCam.downSightObject = arms.transform;
+		var holder = Obj("WeaponHolder", arms.transform);
+		fpsCam.downSightObject = holder.transform;
 		string[] names = { "stand", "standAim", "standShoot", "walk", "walkAim", "walkShoot", "run", "runAim", "runShoot", "reload", "changeWeapon" };
 		var jump = Clip("jump", 1f);
 		var idle = Clip("idle", 2f);
 		var animation = Anim(arms.gameObject, jump, idle, Clip("deactivate"));
 		player.weapons = new[]
 		{
-			new Weapons { hasWeapon = true, weapon = Gun("Rifle", arms.transform, BurstMode.Auto, true) },
-			new Weapons { hasWeapon = true, weapon = Gun("Pistol", arms.transform, BurstMode.Single, false) },
+			new Weapons { hasWeapon = true, weapon = Gun("Rifle", holder.transform, BurstMode.Auto, true) },
+			new Weapons { hasWeapon = true, weapon = Gun("Pistol", holder.transform, BurstMode.Single, false) },
 		};
 		var anim = root.AddComponent<FPSAnimation>();
-		anim.playerObject = arms.transform;
+		anim.playerObject = head.transform;
 		anim.fpsMovement.walkMultiplier = 0.5f;
 		anim.fpsMovement.crouchMultiplier = 0.5f;
 		// not a whole number of 60 Hz frames: the fall timer stops at a value equal to the threshold
@@ -233,6 +237,13 @@ public static class Scenes
 	static Player TpsPlayer()
 	{
 		Player player = PlayerRoot(out GameObject root);
+		// The third-person scripts move the object tagged Player up and down (crouch, landing), so
+		// the tag is on the model under the controller, which is what sight lines hit.
+		root.tag = "Untagged";
+		var model = Obj("Model", root.transform);
+		model.tag = "Player";
+		model.layer = PlayerLayer;
+		Box(model, new Vector3(1.1f, 2, 1.1f), false).center = new Vector3(0, 1, 0);
 		Anim(root, Clip("LocomotionSystem"), Clip("normal"), Clip("normalAim"), Clip("normalFire"), Clip("crouch"), Clip("crouchAim"), Clip("crouchFire"), Clip("jump"));
 		root.AddComponent<LegAnimator>();
 		root.AddComponent<HeadLookController>();

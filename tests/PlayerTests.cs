@@ -51,6 +51,8 @@ public class PlayerTests
 		Host.Press("Crouch");
 		Assert.Equal(0.9f, controller.height);
 		Assert.Equal(0.47f, controller.center.y);
+		Host.Wait(1f);
+		Assert.Equal(0.8f, player.fpsAnim.playerObject.localPosition.y, 2);
 		Host.Press("Crouch");
 		Assert.Equal(2f, controller.height);
 		Assert.Equal(1f, controller.center.y);
@@ -493,5 +495,70 @@ public class PlayerTests
 		enemy.SetActive(false);
 		enemy.SetActive(true);
 		Assert.False(ai.busy || ai.aiDamage.noRepeat);
+	}
+	[Fact]
+	public void ScrollZoomsTheThirdPersonCameraWithinItsLimitsWhenItDoesNotSelectWeapons()
+	{
+		Host.Start("Level02");
+		GameStatus.scrollSelectsWeapons = false;
+		Host.Hold("Mouse ScrollWheel", 2f);
+		Assert.Equal(0.35f, LevelStatus.player.tpsCam.currentDistance, 2);
+		Host.Hold("Mouse ScrollWheel", 2f, -1f);
+		Assert.Equal(2.4f, LevelStatus.player.tpsCam.currentDistance, 1);
+		GameStatus.scrollSelectsWeapons = true;
+	}
+
+	[Fact]
+	public void StickyDownSightRequestHoldsTheSightWithoutTheButton()
+	{
+		Player player = StartFps();
+		player.fpsCam.DownSight();
+		Host.Frame();
+		Assert.True(FPSCamera.downSight);
+		player.fpsCam.DownSight();
+		Host.Frame();
+		Assert.False(FPSCamera.downSight);
+	}
+
+	[Fact]
+	public void HeadBobsWhileMovingAndSettlesWhenStill()
+	{
+		Player player = StartFps();
+		var camera = player.fpsAnim.playerObject;
+		Vector3 rest = camera.localPosition;
+		Input.Hold("Vertical");
+		Host.Wait(0.4f);
+		Assert.True((camera.localPosition - rest).magnitude > 0.01f);
+		Input.Release("Vertical");
+		Host.Wait(2f);
+		Assert.True((camera.localPosition - rest).magnitude < 0.01f);
+	}
+
+	[Fact]
+	public void ThirdPersonFallDamagesThePlayer()
+	{
+		Host.Start("Level02");
+		Host.Wait(1f);
+		Player player = LevelStatus.player;
+		player.transform.position = new Vector3(0, 5.5f, 0);
+		Host.Wait(2f);
+		Assert.Equal(50f, player.playerHealth.hitPoints);
+	}
+
+	[Fact]
+	public void AiReloadsForTheGivenTime()
+	{
+		Host.Start("Level01");
+		var prefab = Scenes.EnemyPrefab();
+		prefab.GetComponent<AIAnimation>().aiAnims[0].reloadAnim = Scenes.Clip("enemy reload");
+		var enemy = (GameObject)Object.Instantiate(prefab, new Vector3(10, 0, 10), Quaternion.identity);
+		Host.Frame();
+		var ai = enemy.GetComponent<AIAnimation>();
+		enemy.SendMessage("Reloading", 1f);
+		Assert.True(ai.busy);
+		Assert.True(enemy.GetComponent<Animation>().IsPlaying("reload0"));
+		Host.Wait(1.1f);
+		Assert.False(ai.busy);
+		Assert.False(enemy.GetComponent<Animation>().IsPlaying("reload0"));
 	}
 }

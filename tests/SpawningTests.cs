@@ -100,28 +100,6 @@ public class SpawningTests
 	}
 
 	[Fact]
-	public void MassRespawnerSpawnsOneAtATimeUpToItsNumber()
-	{
-		Host.StartLevelWith(() =>
-		{
-			var mass = Scenes.Obj("Wave", null, 0, 0, -20).AddComponent<EnemyMassRespawn>();
-			mass.enemyPrefab = new[] { Scenes.EnemyPrefab() };
-			mass.respawnPoint = new[] { mass.gameObject };
-			mass.numberOfEnemies = 3;
-			mass.startRateEnemies = 1;
-			mass.respawnRate = 1f;
-			mass.respawnDelayMin = mass.respawnDelayMax = 0.5f;
-		});
-		Host.Wait(0.2f);
-		int before = GameObject.FindGameObjectsWithTag("Enemy").Count(e => e.transform.position.z < 0);
-		Host.Wait(8f);
-		int after = GameObject.FindGameObjectsWithTag("Enemy").Count(e => e.transform.position.z < 0);
-		Assert.True(before < 3, "spawned all at once");
-		Assert.Equal(3, after);
-		Assert.Equal(5, GameStatus.enemiesOnLevel);
-	}
-
-	[Fact]
 	public void DroppableDropsItsPrefabWhichLandsOnTheFloor()
 	{
 		Host.StartLevelWith(() =>
@@ -169,5 +147,42 @@ public class SpawningTests
 		Assert.Equal(2, enemies.Length);
 		Assert.All(enemies, e => Assert.Equal(77f, e.GetComponent<EnemyAI>().attackRange));
 		Assert.All(enemies, e => Assert.Equal(12f, e.GetComponent<EnemyAI>().shootRange));
+	}
+	[Fact]
+	public void MassWaveSpawnsSlowerAtFirstClosesAndReopensAfterThePlayerLeaves()
+	{
+		EnemyMassRespawn mass = null;
+		Host.StartLevelWith(() =>
+		{
+			((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).enabled = false;
+			mass = Scenes.Obj("Wave", null, 0, 0, -20).AddComponent<EnemyMassRespawn>();
+			mass.enemyPrefab = new[] { Scenes.EnemyPrefab() };
+			mass.respawnPoint = new[] { mass.gameObject };
+			mass.numberOfEnemies = 3;
+			mass.startRateEnemies = 3;
+			mass.respawnRate = 1f;
+			mass.respawnDelayMin = mass.respawnDelayMax = 0.5f;
+			mass.updateInterval = 0.1f;
+			mass.oneTimeRespawn = false;
+		});
+		System.Func<int> alive = () => GameObject.FindGameObjectsWithTag("Enemy").Length;
+		Assert.Equal(3, GameStatus.enemiesOnLevel);
+		Host.Wait(2f);
+		Assert.Equal(1, alive());
+		Host.Wait(1f);
+		Assert.Equal(2, alive());
+		Host.Wait(1.5f);
+		Assert.Equal(3, alive());
+		Host.Wait(3f);
+		Assert.Equal(3, alive());
+		foreach (var enemy in GameObject.FindGameObjectsWithTag("Enemy"))
+			enemy.SendMessage("ApplyDamage", new DamageInfo(100, Vector3.forward, false, false));
+		Host.Wait(2f);
+		Assert.Equal(0, alive());
+		LevelStatus.player.transform.position = new Vector3(0, 0, 60);
+		Host.Wait(0.5f);
+		LevelStatus.player.transform.position = Vector3.zero;
+		Host.Wait(1f);
+		Assert.Equal(1, alive());
 	}
 }
