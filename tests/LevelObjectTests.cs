@@ -322,6 +322,26 @@ public class LevelObjectTests
 	}
 
 	[Fact]
+	public void PlayerSpeaksOnSeeingEnemiesAndTalksNoMoreOftenThanItsInterval()
+	{
+		Host.StartLevelWith(() =>
+		{
+			var speech = (PlayerSpeech)Object.FindObjectOfType(typeof(PlayerSpeech));
+			speech.atLevelStartSound = new AudioClip[0];
+			speech.enemyDetectionSound = new[] { Scenes.Sound("player: contact", 0.2f) };
+			speech.enemyTalkSound = new[] { Scenes.Sound("player: keep firing", 0.2f) };
+			speech.enemyTalkInterval = 4f;
+		});
+		Host.Wait(2.5f);
+		var log = Engine.TakeLog();
+		Assert.Single(log, l => l == "sound: player: contact");
+		Assert.DoesNotContain("sound: player: keep firing", log);
+		Assert.True(LevelStatus.player.GetComponent<PlayerSpeech>().wasDetected);
+		Host.Wait(3.5f);
+		Assert.Single(Engine.TakeLog(), l => l == "sound: player: keep firing");
+	}
+
+	[Fact]
 	public void ExitUnlocksOnlyWhenEveryGoalHolds()
 	{
 		GameObject reactor = null;

@@ -36,14 +36,13 @@ public class SpawningTests
 	}
 
 	[Fact]
-	public void RespawnerSpawnsItsGridGroupWhenThePlayerComesNear()
+	public void RespawnerSpawnsItsWholeGridWhateverItsNumberWhenThePlayerComesNear()
 	{
-		Host.Start("Level01");
+		Host.StartLevelWith(() => ((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).numberOfEnemies = 5);
 		Host.Wait(0.5f);
 		var enemies = GameObject.FindGameObjectsWithTag("Enemy");
-		Assert.Equal(2, enemies.Length);
 		Assert.Equal(new[] { 20f, 25f }, enemies.Select(e => e.transform.position.z).OrderBy(z => z));
-		Assert.Equal(2, GameStatus.enemiesOnLevel);
+		Assert.Equal(5, GameStatus.enemiesOnLevel);
 		Assert.Equal(2, LevelStatus.enemyAliveCount);
 	}
 
