@@ -46,7 +46,6 @@ namespace UnityEngine
 		public List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 
 		public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name);
 
@@ -55,7 +54,7 @@ namespace UnityEngine
 			// a clip added under another name is a copy that carries that name
 			if (clip.name != newName) clip = new AnimationClip { name = newName, length = clip.length };
 			states.RemoveAll(s => s.name == newName);
-			states.Add(new AnimationState { name = newName, clip = clip, wrapMode = wrapMode });
+			states.Add(new AnimationState { name = newName, clip = clip });
 			if (this.clip == null) this.clip = clip;
 		}
 

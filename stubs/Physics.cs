@@ -1,4 +1,4 @@
-// Stand-in for the game engine's physics: plain box and sphere colliders in world space, rays and
+// Stand-in for the game engine's physics: plain box colliders in world space, rays and
 // lines against them, a character controller stopped by what is below it, and trigger messages.
 using System;
 using System.Collections.Generic;
@@ -8,17 +8,13 @@ namespace UnityEngine
 {
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		public bool isTrigger;
 		public bool enabled = true;
 		public Vector3 center;
 		/// <summary>World-space box this collider fills.</summary>
-		internal virtual (Vector3 min, Vector3 max) Bounds()
-		{
-			Vector3 c = transform.TransformPoint(center), h = Vector3.Scale(transform.lossyScale, Vector3.one) * 0.5f;
-			return (c - h, c + h);
-		}
+		internal abstract (Vector3 min, Vector3 max) Bounds();
 		internal bool Live => this && enabled && gameObject.activeInHierarchy;
 	}
 
@@ -29,16 +25,6 @@ namespace UnityEngine
 		{
 			Vector3 c = transform.TransformPoint(center), s = transform.lossyScale;
 			Vector3 h = new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)) * 0.5f;
-			return (c - h, c + h);
-		}
-	}
-
-	public class SphereCollider : Collider
-	{
-		public float radius = 0.5f;
-		internal override (Vector3 min, Vector3 max) Bounds()
-		{
-			Vector3 c = transform.TransformPoint(center), h = Vector3.one * radius;
 			return (c - h, c + h);
 		}
 	}
