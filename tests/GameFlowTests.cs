@@ -32,6 +32,11 @@ public class GameFlowTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Host.Find<TimedFadeText>().GetComponent<GUIText>().enabled);
 		Assert.Equal(GameStatus.mouseSensitivityX, PlayerPrefs.GetFloat("mouseSensitivityX"));
+		LevelStatus.player.transform.position = new Vector3(5, 0, 5);
+		Host.Press("escape");
+		Host.Click("Restart Level");
+		Host.Wait(1.5f);
+		Assert.Equal(Vector3.zero, LevelStatus.player.transform.position);
 	}
 
 	[Fact]
@@ -54,15 +59,21 @@ public class GameFlowTests
 		Host.Frame();
 		Assert.Equal(0.25f, AudioListener.volume);
 		Host.Click("Graphics");
+		Assert.True(Host.Shows("button: 1280x720"));
+		Host.Click("Switch to fullscreen mode");
+		Assert.True(Screen.fullScreen);
 		Host.Click("Increase");
 		Assert.Equal(4, QualitySettings.GetQualityLevel());
 		Host.Click("Game");
 		bool radar = GameStatus.showRadar;
 		Host.Click("Show Radar");
 		Assert.Equal(!radar, GameStatus.showRadar);
+		Host.Click("System");
+		Assert.True(Host.Shows("label: Render Textures: False"));
 		Host.Click("Back");
 		Assert.True(Host.Shows("button: New Game"));
 		GameStatus.showRadar = true;
+		GameStatus.fullscreenMode = false;
 	}
 
 	[Fact]
@@ -247,5 +258,22 @@ public class GameFlowTests
 		Assert.True(Host.Shows("label: Tiberius Station"));
 		Host.Wait(5f);
 		Assert.False(Host.Shows("label: Tiberius Station"));
+	}
+	[Fact]
+	public void IntroMovieShowsOverTheLevelUntilItEnds()
+	{
+		Host.StartLevelWith(() =>
+		{
+			var level = (LevelStatus)Object.FindObjectOfType(typeof(LevelStatus));
+			level.intro.introType = IntroType.IntroMovie;
+			level.intro.introOnLevelStart = true;
+			level.intro.introMovie = new MovieTexture { name = "briefing", duration = 2f };
+		});
+		Host.Wait(0.5f);
+		Assert.True(Host.Shows("image: briefing"));
+		Assert.True(LevelStatus.introIsPlaying);
+		Host.Wait(1.7f);
+		Assert.False(Host.Shows("image: briefing"));
+		Assert.False(LevelStatus.introIsPlaying);
 	}
 }

@@ -149,11 +149,21 @@ public class LevelObjectTests
 	}
 
 	[Fact]
-	public void RadarShowsEnemyBlipsAndGoesOffWhilePaused()
+	public void RadarShowsBlipsAndTheFloorMapScaledAndGoesOffWhilePaused()
 	{
-		Host.Start("Level01");
+		Host.StartLevelWith(() =>
+		{
+			var radar = (Radar)Object.FindObjectOfType(typeof(Radar));
+			radar.mapMaterial = new Material();
+			radar.floors = new[] { new Floors { floorHeight = -10, floorTexture = Scenes.Tex("ground floor") }, new Floors { floorHeight = 3, floorTexture = Scenes.Tex("upper deck") } };
+		});
+		var radar = Host.Find<Radar>();
+		Radar.radarScale = 2f;
 		Host.Wait(1.6f);
 		Assert.True(Host.Shows("image: enemy blip"));
+		Assert.Equal(60f, radar.radarCamera.GetComponent<Camera>().orthographicSize);
+		Assert.Equal("ground floor", radar.mapMaterial.mainTexture.name);
+		Radar.radarScale = 1f;
 		Host.Press("escape");
 		Host.Frame();
 		Assert.False(Host.Shows("image: enemy blip"));
