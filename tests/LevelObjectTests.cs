@@ -380,10 +380,21 @@ public class LevelObjectTests
 	}
 
 	[Fact]
-	public void ItemTallyComesFromPickupsWhenTheInspectorCountIsZero()
+	public void TalliesComeFromSpawnersAndPickupsWhenTheInspectorCountsAreZero()
 	{
-		Host.StartLevelWith(() => Scenes.Box(Scenes.Obj("Disk", null, 9, 0, 9), Vector3.one, true).gameObject.AddComponent<Pickup>());
+		Host.StartLevelWith(() =>
+		{
+			Scenes.Box(Scenes.Obj("Disk", null, 9, 0, 9), Vector3.one, true).gameObject.AddComponent<Pickup>();
+			var boss = Scenes.EnemyPrefab();
+			boss.GetComponent<CharacterDamage>().isEnemy = false;
+			boss.GetComponent<CharacterDamage>().isBoss = true;
+			var lair = Scenes.Obj("Lair", null, 0, 0, 90).AddComponent<EnemyMassRespawn>();
+			lair.enemyPrefab = new[] { boss };
+			lair.numberOfEnemies = 4;
+		});
 		Assert.Equal(2, GameStatus.itemsOnLevel);
+		Assert.Equal(4, GameStatus.bossesOnLevel);
+		Assert.Equal(2, GameStatus.enemiesOnLevel);
 		Host.StartLevelWith(() => ((LevelStatus)Object.FindObjectOfType(typeof(LevelStatus))).itemsNeeded = 5);
 		Assert.Equal(5, GameStatus.itemsOnLevel);
 	}
