@@ -8,16 +8,14 @@ public class DamageInfo
 	public float damage;
 	public Vector3 direction;
 	public bool heavyDamage;
-	/// <summary>
-	/// Every caller passes false; kept as the callers write it.
-	/// </summary>
-	public bool reserved;
 
+	/// <summary>
+	/// Every caller passes false as the last argument; it is kept as the callers write it.
+	/// </summary>
 	public DamageInfo(float damage, Vector3 direction, bool heavyDamage, bool reserved)
 	{
 		this.damage = damage;
 		this.direction = direction;
 		this.heavyDamage = heavyDamage;
-		this.reserved = reserved;
 	}
 }
