@@ -215,8 +215,6 @@ public static class Scenes
 		anim.playerObject = head.transform;
 		anim.fpsMovement.walkMultiplier = 0.5f;
 		anim.fpsMovement.crouchMultiplier = 0.5f;
-		// not a whole number of 60 Hz frames: the fall timer stops at a value equal to the threshold
-		anim.fpsJumping.fallTimeThreshold = 0.21f;
 		anim.fpsAnims = new FPSAnims[2];
 		for (int i = 0; i < 2; i++)
 		{
@@ -265,7 +263,6 @@ public static class Scenes
 		var anim = root.AddComponent<TPSAnimation>();
 		anim.tpsMovement.walkMultiplier = 0.5f;
 		anim.tpsMovement.crouchMultiplier = 0.5f;
-		anim.tpsJumping.fallTimeThreshold = 0.21f;
 		anim.tpsJumping.jumpingAnimation = root.GetComponent<Animation>()["jump"].clip;
 		anim.tpsAnims = new TPSAnims[2];
 		for (int i = 0; i < 2; i++)

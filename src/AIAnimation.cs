@@ -257,7 +257,7 @@ public class AIAnimation : MonoBehaviour
 					a[aiJumping.jumpingAnimation.name].wrapMode = WrapMode.ClampForever;
 				}
 			}
-			else if (!grounded && aiJumping.fallingTimer > aiJumping.fallTimeThreshold)
+			else if (!grounded && aiJumping.fallingTimer >= aiJumping.fallTimeThreshold)
 			{
 				aiJumping.fallingTimer = aiJumping.fallingTimer + Time.deltaTime;
 				// The landing sound is armed only after half a second in the air.

@@ -182,13 +182,12 @@ public class EnemyMassRespawn : MonoBehaviour
 					CharacterDamage damage = arr[i].GetComponent<CharacterDamage>();
 					DamageReceiver receiver = arr[i].GetComponent<DamageReceiver>();
 					bool canEnable = true;
-					// An inactive object may be woken only while the matching cap is positive and
-					// not yet reached. A cap of zero or less blocks waking but does not block
-					// spawning in Respawn.
+					// An inactive object may always be woken when the matching cap is zero or less;
+					// under a cap, only while it is not yet reached.
 					if (counter > 0)
-						canEnable = !(LevelStatus.maxEnemies <= 0) && LevelStatus.enemyAliveCount < LevelStatus.maxEnemies && camDistance > enableMinRange;
+						canEnable = LevelStatus.maxEnemies <= 0 || (LevelStatus.enemyAliveCount < LevelStatus.maxEnemies && camDistance > enableMinRange);
 					else if (counter < 0)
-						canEnable = !(LevelStatus.maxFriends <= 0) && LevelStatus.friendAliveCount < LevelStatus.maxFriends && camDistance > enableMinRange;
+						canEnable = LevelStatus.maxFriends <= 0 || (LevelStatus.friendAliveCount < LevelStatus.maxFriends && camDistance > enableMinRange);
 					// Hiding or waking is measured from the main camera, not from this spawner or
 					// the player.
 					if (!(camDistance <= disableRange) && arr[i].activeSelf)

@@ -351,7 +351,7 @@ public class FPSAnimation : MonoBehaviour
 					fpsAnims[player.currentWeapon].animatedMesh[fpsAnims[player.currentWeapon].jumpingAnimation.name].wrapMode = WrapMode.ClampForever;
 				}
 			}
-			else if (!grounded && fpsJumping.fallingTimer > fpsJumping.fallTimeThreshold)
+			else if (!grounded && fpsJumping.fallingTimer >= fpsJumping.fallTimeThreshold)
 			{
 				fpsJumping.fallingTimer += Time.deltaTime;
 				// During a long fall the view model drops to the crouched height, or 0.2 below it
@@ -696,7 +696,7 @@ public class FPSAnimation : MonoBehaviour
 			// Flattened so height differences neither tilt the turn nor block arrival.
 			direction.y = 0f;
 			float angle = Vector3.Angle(t.forward, direction);
-			float distance = Vector3.Distance(t.position, position);
+			float distance = direction.magnitude;
 			if (angle < 5f && distance <= minDistance)
 			{
 				cm.inputMoveDirection = Vector3.zero;

@@ -390,7 +390,7 @@ public class GameStatus : MonoBehaviour
 			// running totals.
 			enemiesLeftAlive = enemiesOnLevel - enemiesKilled;
 			levelTime = Time.time - timeOnLevelStart;
-			levelScore += Mathf.RoundToInt(100000 * ((100 * enemiesKilled - 50 * enemiesLeftAlive / 1 + playerDeaths) / levelTime));
+			levelScore += Mathf.RoundToInt(100000 * ((100 * enemiesKilled - 50 * enemiesLeftAlive) / (1 + playerDeaths) / levelTime));
 			
 			totalEnemies += enemiesOnLevel;
 			totalEnemiesKilled += enemiesKilled;

@@ -252,7 +252,7 @@ if (!unlocked)
 // The exit unlocks only when every enabled goal holds; a goal that is switched off always passes.
 // Enemies and bosses must both match the killed tallies.
 if (needToKillAllEnemies ? GameStatus.enemiesOnLevel == GameStatus.enemiesKilled && GameStatus.bossesOnLevel == GameStatus.bossesKilled : !needToKillAllEnemies)
-if (!needToFindAllItems ? !needToFindAllItems : GameStatus.itemsFound == GameStatus.itemsOnLevel)
+if (!needToFindAllItems ? !needToFindAllItems : GameStatus.itemsFound >= GameStatus.itemsOnLevel)
 if (needToOpenAllDoors ? player.firstKeyUsed && player.secondKeyUsed && player.thirdKeyUsed : !needToOpenAllDoors)
 if (!needToDestroyObjects ? !needToDestroyObjects : CheckObjects())
 {
@@ -271,7 +271,7 @@ StartCoroutine(OpenGate());
 }
 else if (gType == GateType.AllItemsFound)
 {
-if (gate.gateObject!=null && !gate.gateUsed && !unlocked && GameStatus.itemsFound == GameStatus.itemsOnLevel)
+if (gate.gateObject!=null && !gate.gateUsed && !unlocked && GameStatus.itemsFound >= GameStatus.itemsOnLevel)
 StartCoroutine(OpenGate());
 }
 else if (gType == GateType.AllDoorsOpened)
@@ -481,7 +481,7 @@ if (showScoreInfo && player!=null)
 player.InfoText("Score + "+score);
 
 // Reaching scoreNeeded also unlocks the exit; a scoreNeeded of zero disables this path.
-if (scoreNeeded>0 && GameStatus.levelScore >= scoreNeeded)
+if (scoreNeeded>0 && GameStatus.levelScore >= scoreNeeded && !unlocked)
 {
 StartCoroutine(UnlockLevelExit());
 unlocked = true;

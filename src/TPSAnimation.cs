@@ -628,7 +628,7 @@ public class TPSAnimation : MonoBehaviour
 					a[tpsJumping.jumpingAnimation.name].wrapMode = WrapMode.ClampForever;
 				}
 			}
-			else if (!grounded && tpsJumping.fallingTimer > tpsJumping.fallTimeThreshold)
+			else if (!grounded && tpsJumping.fallingTimer >= tpsJumping.fallTimeThreshold)
 			{
 				tpsJumping.fallingTimer += Time.deltaTime;
 				// The landing sound is armed only after 0.5 s of falling. The injured and dead
@@ -1155,7 +1155,7 @@ public class TPSAnimation : MonoBehaviour
 			Vector3 direction = position - t.position;
 			direction.y = 0f;
 			float angle = Vector3.Angle(t.forward, direction);
-			float distance = Vector3.Distance(t.position, position);
+			float distance = direction.magnitude;
 			if (!(angle >= 5f) && !(distance > minDistance))
 			{
 				break;

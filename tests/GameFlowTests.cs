@@ -210,16 +210,17 @@ public class GameFlowTests
 		Assert.False(LevelStatus.introIsPlaying);
 	}
 	[Fact]
-	public void LevelScoreComesFromKillsAndTimeAndAddsToTheTotals()
+	public void LevelScoreComesFromKillsDeathsAndTimeAndAddsToTheTotals()
 	{
 		Host.Start("Level01");
 		var status = Host.Find<GameStatus>();
 		GameStatus.enemiesKilled = 1;
+		GameStatus.playerDeaths = 1;
 		GameStatus.timeOnLevelStart = Time.time - 10f;
 		GameStatus.totalScore = 5;
 		status.GetScore(LevelStatus.player);
 		Assert.Equal(1, GameStatus.enemiesLeftAlive);
-		Assert.Equal(Mathf.RoundToInt(100000 * (50 / 10f)), GameStatus.levelScore);
+		Assert.Equal(Mathf.RoundToInt(100000 * (50 / 2 / 10f)), GameStatus.levelScore);
 		Assert.Equal(5 + GameStatus.levelScore, GameStatus.totalScore);
 		Assert.Equal(2, GameStatus.totalEnemies);
 		Assert.Equal(GameStatus.totalScore, PlayerPrefs.GetInt("1totalScore"));

@@ -354,11 +354,14 @@ public class LevelObjectTests
 	[Fact]
 	public void ExitUnlocksOnlyWhenEveryGoalHolds()
 	{
-		GameObject reactor = null;
+		GameObject reactor = null, gate = null;
 		Host.StartLevelWith(() =>
 		{
 			reactor = Scenes.Obj("Reactor", null, 0, 0, 50);
+			gate = Scenes.Obj("Gate", null, 0, 0, 15);
 			var goals = (LevelStatus)Object.FindObjectOfType(typeof(LevelStatus));
+			goals.gate.gateObject = gate;
+			goals.gate.gateType = GateType.AllItemsFound;
 			goals.needToFindAllItems = true;
 			goals.needToOpenAllDoors = true;
 			goals.needToDestroyObjects = true;
@@ -368,10 +371,11 @@ public class LevelObjectTests
 		var unlocked = typeof(LevelStatus).GetField("unlocked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		Player player = LevelStatus.player;
 		GameStatus.enemiesKilled = 2;
-		GameStatus.itemsFound = 1;
+		GameStatus.itemsFound = 2; // one more than the level needs
 		player.firstKeyUsed = player.secondKeyUsed = player.thirdKeyUsed = true;
 		Host.Frame();
 		Assert.False((bool)unlocked.GetValue(level));
+		Assert.False(gate.activeSelf);
 		Object.Destroy(reactor);
 		Host.Frame();
 		Host.Frame();
@@ -424,18 +428,23 @@ public class LevelObjectTests
 	}
 
 	[Fact]
-	public void PositiveScoreUnlocksAndNegativeScoreEndsTheGame()
+	public void PositiveScoreUnlocksOnceAndNegativeScoreEndsTheGame()
 	{
 		Host.Start("Level01");
 		var level = Host.Find<LevelStatus>();
 		level.scoreNeeded = 100;
 		level.negativeScore.negativeScoreNeeded = -50;
 		level.negativeScore.gameOverText = "Too many hostages lost";
+		level.exitGateway = Scenes.Obj("ExitDoor");
+		level.unlockedGateSound = Scenes.Sound("exit unlocked");
 		level.StartCoroutine(level.LevelScore(60, true));
 		level.StartCoroutine(level.LevelScore(60, true));
 		Host.Frame();
-		Assert.Equal(120, GameStatus.levelScore);
+		level.StartCoroutine(level.LevelScore(10, true));
+		Host.Frame();
+		Assert.Equal(130, GameStatus.levelScore);
 		Assert.True(GameObject.Find("LevelGoal").activeSelf);
+		Assert.Single(Engine.TakeLog(), l => l == "sound: exit unlocked");
 		level.StartCoroutine(level.LevelScore(-30, true));
 		Assert.Equal(1f, Time.timeScale);
 		level.StartCoroutine(level.LevelScore(-20, true));

@@ -77,10 +77,10 @@ public class PlayerTests
 		player.transform.position = new Vector3(0, 4, 0);
 		Host.Wait(2f);
 		Assert.Equal(100f, player.playerHealth.hitPoints);
-		player.transform.position = new Vector3(0, 5.5f, 0);
+		player.transform.position = new Vector3(0, 5f, 0);
 		Host.Wait(2f);
 		Assert.Equal(50f, player.playerHealth.hitPoints);
-		player.transform.position = new Vector3(0, 9f, 0);
+		player.transform.position = new Vector3(0, 8f, 0);
 		Host.Wait(2f);
 		Assert.Equal(1, GameStatus.playerDeaths);
 		Assert.Equal(2, player.playerHealth.lives);
@@ -414,14 +414,20 @@ public class PlayerTests
 	}
 
 	[Fact]
-	public void MovePlayerWalksThePlayerToAPoint()
+	public void MovePlayerWalksThePlayerToARaisedPoint()
 	{
 		Player player = StartFps();
-		player.fpsAnim.StartCoroutine(player.fpsAnim.MovePlayer(new Vector3(0, 0, 5), 0.5f));
+		player.fpsAnim.StartCoroutine(player.fpsAnim.MovePlayer(new Vector3(0, 1, 5), 0.5f));
 		Assert.True(player.fpsAnim.moved);
 		Host.Wait(3f);
 		Assert.False(player.fpsAnim.moved);
 		Assert.InRange(player.transform.position.z, 4.3f, 5.5f);
+		Host.Start("Level02");
+		player = LevelStatus.player;
+		player.tpsAnim.StartCoroutine(player.tpsAnim.MovePlayer(new Vector3(0, 1, 5), 0.5f));
+		Host.Wait(3f);
+		Assert.InRange(player.transform.position.z, 4.3f, 5.5f);
+		Assert.Equal(Vector3.zero, player.GetComponent<CharacterMotor>().inputMoveDirection);
 	}
 
 	[Fact]
@@ -535,14 +541,25 @@ public class PlayerTests
 	}
 
 	[Fact]
-	public void ThirdPersonFallDamagesThePlayer()
+	public void ThirdPersonAndAiFallsDamageAtTheDefaultThreshold()
 	{
 		Host.Start("Level02");
 		Host.Wait(1f);
 		Player player = LevelStatus.player;
-		player.transform.position = new Vector3(0, 5.5f, 0);
+		player.transform.position = new Vector3(0, 5f, 0);
+		var prefab = Scenes.EnemyPrefab();
+		var jump = Scenes.Clip("enemy jump");
+		prefab.GetComponent<Animation>().AddClip(jump, jump.name);
+		prefab.GetComponent<AIAnimation>().aiJumping.jumpingAnimation = jump;
+		var enemy = (GameObject)Object.Instantiate(prefab, new Vector3(10, 5, 10), Quaternion.identity);
+		var damage = enemy.GetComponent<CharacterDamage>();
+		damage.hitPoints = 60;
 		Host.Wait(2f);
 		Assert.Equal(50f, player.playerHealth.hitPoints);
+		Assert.Equal(10f, damage.hitPoints);
+		player.transform.position = new Vector3(0, 8f, 0);
+		Host.Wait(2f);
+		Assert.Equal(1, GameStatus.playerDeaths);
 	}
 
 	[Fact]

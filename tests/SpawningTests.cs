@@ -184,4 +184,29 @@ public class SpawningTests
 		Host.Wait(1f);
 		Assert.Equal(1, alive());
 	}
+
+	[Fact]
+	public void MassWaveUnitsHiddenByDistanceComeBackWithoutACap()
+	{
+		Host.StartLevelWith(() =>
+		{
+			((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).enabled = false;
+			var mass = Scenes.Obj("Wave", null, 0, 0, 20).AddComponent<EnemyMassRespawn>();
+			mass.enemyPrefab = new[] { Scenes.EnemyPrefab() };
+			mass.respawnPoint = new[] { mass.gameObject };
+			mass.numberOfEnemies = 1;
+			mass.respawnDelayMin = mass.respawnDelayMax = 0f;
+			mass.disableRange = 30;
+			mass.updateInterval = 0.1f;
+		});
+		Host.Wait(0.5f);
+		Assert.Single(GameObject.FindGameObjectsWithTag("Enemy"));
+		LevelStatus.player.transform.position = new Vector3(0, 0, -40);
+		Host.Wait(0.3f);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
+		LevelStatus.player.transform.position = Vector3.zero;
+		Host.Wait(0.3f);
+		Assert.Single(GameObject.FindGameObjectsWithTag("Enemy"));
+		Assert.Equal(1, LevelStatus.enemyAliveCount);
+	}
 }
