@@ -70,7 +70,7 @@ public static class Scenes
 	{
 		Status();
 		Obj("Menu").AddComponent<PauseMenuGUI>().isMainMenu = true;
-		MainCamera("Camera", 0, 3, -10).AddComponent<MouseOrbitZoom>();
+		MainCamera("Camera", 0, 3, -10).AddComponent<MouseOrbitZoom>().minDistance = 10; // keeps the station in view
 		Obj("Station", null, 0, 0, 0).tag = "InCamera";
 	}
 
@@ -213,8 +213,6 @@ public static class Scenes
 		};
 		var anim = root.AddComponent<FPSAnimation>();
 		anim.playerObject = head.transform;
-		anim.fpsMovement.walkMultiplier = 0.5f;
-		anim.fpsMovement.crouchMultiplier = 0.5f;
 		anim.fpsAnims = new FPSAnims[2];
 		for (int i = 0; i < 2; i++)
 		{
@@ -261,8 +259,7 @@ public static class Scenes
 			new Weapons { hasWeapon = true, weapon = Gun("Pistol", hands.transform, BurstMode.Single, false) },
 		};
 		var anim = root.AddComponent<TPSAnimation>();
-		anim.tpsMovement.walkMultiplier = 0.5f;
-		anim.tpsMovement.crouchMultiplier = 0.5f;
+		anim.crouchedPlayerObjectY = -0.8f; // crouching lowers the model (standing at 0)
 		anim.tpsJumping.jumpingAnimation = root.GetComponent<Animation>()["jump"].clip;
 		anim.tpsAnims = new TPSAnims[2];
 		for (int i = 0; i < 2; i++)

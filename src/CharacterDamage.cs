@@ -15,6 +15,21 @@ public class CharacterDamage : MonoBehaviour
 	[HideInInspector]
 	public float deathTime;
 	private GameObject spawner;
+	private float startHitPoints;
+
+	public virtual void Awake()
+	{
+		startHitPoints = hitPoints;
+	}
+
+	/// <summary>
+	/// A dead one that a pool enables again starts with the hit points it was made with.
+	/// </summary>
+	public virtual void OnEnable()
+	{
+		if (hitPoints <= 0)
+			hitPoints = startHitPoints;
+	}
 
 	public virtual void ApplyDamage(DamageInfo damageInfo)
 	{

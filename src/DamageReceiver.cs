@@ -9,6 +9,21 @@ public class DamageReceiver : MonoBehaviour
 	public bool isEnemy;
 	public bool isBoss;
 	private GameObject spawner;
+	private float startHitPoints;
+
+	public virtual void Awake()
+	{
+		startHitPoints = hitPoints;
+	}
+
+	/// <summary>
+	/// A dead one that a pool enables again starts with the hit points it was made with.
+	/// </summary>
+	public virtual void OnEnable()
+	{
+		if (hitPoints <= 0)
+			hitPoints = startHitPoints;
+	}
 
 	public virtual void ApplyDamage(DamageInfo damageInfo)
 	{

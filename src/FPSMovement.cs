@@ -8,8 +8,8 @@ public class FPSMovement
 	public Joystick movementJoystick;
 	public Joystick jumpJoystick;
 	public Joystick fireJoystick;
-	public float walkMultiplier;
-	public float crouchMultiplier;
+	public float walkMultiplier = 0.5f;
+	public float crouchMultiplier = 0.5f;
 	public float maxRotationSpeed = 540;
 	
 	/// <summary>

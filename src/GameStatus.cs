@@ -158,12 +158,6 @@ public class GameStatus : MonoBehaviour
 
 			pauseEffect = mainMenu.pauseFilterEffect;
 			autoselectWeapon = autoselectWeapons;
-			
-			// The sensitivity PauseMenuGUI.UnPauseGame saved comes back on the next start.
-			if (PlayerPrefs.HasKey("mouseSensitivityX"))
-				mouseSensitivityX = PlayerPrefs.GetFloat("mouseSensitivityX");
-			if (PlayerPrefs.HasKey("mouseSensitivityY"))
-				mouseSensitivityY = PlayerPrefs.GetFloat("mouseSensitivityY");
 		}
 	}
 

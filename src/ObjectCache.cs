@@ -27,14 +27,15 @@ public class ObjectCache
 	/// </summary>
 	public virtual GameObject GetNextObjectInCache()
 	{
-		GameObject obj = null;
+		int start = cacheIndex;
 		for (int i = 0; i < cacheSize; i++)
 		{
-			obj = objects[cacheIndex];
+			GameObject obj = objects[cacheIndex];
 			cacheIndex = (cacheIndex + 1) % cacheSize;
 			if (!obj.activeSelf)
-				break;
+				return obj;
 		}
-		return obj;
+		cacheIndex = (start + 1) % cacheSize;
+		return objects[start];
 	}
 }

@@ -74,6 +74,14 @@ public class Weapon : MonoBehaviour
 		shoot = false;
 	}
 
+	/// <summary>
+	/// A reload cut short by switching away starts again when the weapon is next fired.
+	/// </summary>
+	public virtual void OnDisable()
+	{
+		reloading = false;
+	}
+
 	public virtual IEnumerator Reload()
 	{
 		reloading = true;

@@ -69,6 +69,7 @@ namespace UnityEngine
 		{
 			Time.Advance(dt);
 			Input.BeginFrame();
+			var resume = coroutines.ToList(); // one started in this frame first resumes in the next
 			foreach (var b in Live().Where(b => !b.started).ToList())
 				if (b && !b.started && b.enabled && b.gameObject.activeInHierarchy) { b.started = true; Call(b, "Start"); }
 			Physics.Step();
@@ -80,7 +81,7 @@ namespace UnityEngine
 					if (inv.repeat > 0) inv.at += inv.repeat; else invokes.Remove(inv);
 					if (Running(inv.target)) Call(inv.target, inv.method);
 				}
-			foreach (var c in coroutines.ToList()) if (!c.done) Resume(c);
+			foreach (var c in resume) if (!c.done) Resume(c);
 			coroutines.RemoveAll(c => c.done);
 			foreach (var b in Live().ToList()) if (Running(b) && b.started) Call(b, "LateUpdate");
 			GUI.BeginPass();

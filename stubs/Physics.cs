@@ -128,7 +128,7 @@ namespace UnityEngine
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) => Linecast(start, end, out hitInfo, -1);
 		public static bool Linecast(Vector3 start, Vector3 end) => Linecast(start, end, out _, -1);
 
-		// Ray against an axis-aligned box; a ray starting inside hits where it leaves.
+		// Ray against an axis-aligned box; a ray starting inside it does not hit it.
 		static bool Slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float t, out Vector3 normal)
 		{
 			float tmin = 0f, tmax = float.PositiveInfinity;

@@ -239,11 +239,10 @@ public class GameFlowTests
 	}
 
 	[Fact]
-	public void OneGameStatusIsKeptAcrossLoadsWithItsSavedSensitivity()
+	public void OneGameStatusIsKeptAcrossLoads()
 	{
-		Host.Start("Level01", () => PlayerPrefs.SetFloat("mouseSensitivityX", 7.5f));
+		Host.Start("Level01");
 		var status = Host.Find<GameStatus>();
-		Assert.Equal(7.5f, GameStatus.mouseSensitivityX);
 		Engine.LoadScene("Score");
 		Host.Frame();
 		Assert.Single(Object.FindObjectsOfType(typeof(GameStatus)));

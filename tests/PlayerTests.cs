@@ -44,7 +44,7 @@ public class PlayerTests
 	}
 
 	[Fact]
-	public void CrouchShrinksTheControllerAndStandingRestoresIt()
+	public void CrouchShrinksTheControllerAndSlowsThePlayerAndStandingRestoresIt()
 	{
 		Player player = StartFps();
 		var controller = player.GetComponent<CharacterController>();
@@ -53,6 +53,8 @@ public class PlayerTests
 		Assert.Equal(0.47f, controller.center.y);
 		Host.Wait(1f);
 		Assert.Equal(0.8f, player.fpsAnim.playerObject.localPosition.y, 2);
+		Host.Hold("Vertical", 1f);
+		Assert.InRange(player.transform.position.z, 1f, 3f);
 		Host.Press("Crouch");
 		Assert.Equal(2f, controller.height);
 		Assert.Equal(1f, controller.center.y);
@@ -181,6 +183,22 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void ReloadCutShortBySwitchingAwayStartsAgainOnReturn()
+	{
+		Player player = StartFps();
+		Weapon rifle = Rifle(player);
+		rifle.bulletsLeft = 0;
+		Host.Press("Fire1");
+		Host.Hold("Fire1", 0.05f);
+		PlayerWeapons.NextWeapon();
+		Host.Wait(1f);
+		PlayerWeapons.NextWeapon();
+		Host.Wait(3f);
+		Host.Hold("Fire1", 2.5f);
+		Assert.Equal(4, rifle.clips);
+	}
+
+	[Fact]
 	public void ShotsDamageWhatTheyHit()
 	{
 		Player player = StartFps();
@@ -191,7 +209,7 @@ public class PlayerTests
 	}
 
 	[Fact]
-	public void SwitchingBetweenPrimaryAndSecondaryChangesTheShownWeapon()
+	public void SwitchingBetweenPrimaryAndSecondaryChangesTheShownWeaponIfOwned()
 	{
 		Player player = StartFps();
 		var switcher = player.gameObject.AddComponent<SwitchWeapons>();
@@ -204,6 +222,10 @@ public class PlayerTests
 		Assert.True(FPSAnimation.busy);
 		switcher.SwitchWeapon();
 		Assert.True(player.primary);
+		player.Drop(1, false);
+		switcher.SwitchWeapon();
+		Assert.Equal(0, player.currentWeapon);
+		Assert.False(player.weapons[1].weapon.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -246,6 +268,23 @@ public class PlayerTests
 		Host.Frame();
 		Assert.False(player.tpsCam.startThirdPerson);
 		Assert.Same(player.tpsCam.fstTarget, player.tpsCam.transform.parent);
+	}
+
+	[Fact]
+	public void ThirdPersonPlayerRunsAgainAfterAimingAndLoweringTheWeapon()
+	{
+		Host.Start("Level02");
+		Host.Wait(1f);
+		Player player = LevelStatus.player;
+		Host.Hold("Vertical", 1f);
+		float run = player.transform.position.z;
+		Host.Press("Fire2");
+		Host.Wait(0.5f);
+		Host.Press("Fire2");
+		Host.Wait(1f);
+		player.transform.position = Vector3.zero;
+		Host.Hold("Vertical", 1f);
+		Assert.InRange(player.transform.position.z, run * 0.9f, run * 1.1f);
 	}
 
 	[Fact]
@@ -396,21 +435,25 @@ public class PlayerTests
 		GameObject top = null;
 		Host.StartLevelWith(() =>
 		{
-			var ladder = Scenes.Obj("Ladder", null, 0, 2, 0.9f);
+			var ladder = Scenes.Obj("Ladder", null, 0, 5, 0.9f);
 			ladder.tag = "Ladder";
-			Scenes.Box(ladder, new Vector3(1, 4, 1), true);
-			top = Scenes.Obj("LadderTop", null, 0, 4.6f, 0.9f);
+			Scenes.Box(ladder, new Vector3(1, 10, 1), true);
+			top = Scenes.Obj("LadderTop", null, 0, 10.6f, 0.9f);
 			top.tag = "TopLadder";
 			Scenes.Box(top, new Vector3(1, 0.2f, 1), true);
 			top.AddComponent<LadderTop>();
+			Scenes.Box(Scenes.Obj("Platform", null, 0, 9.5f, 5), new Vector3(4, 1, 6), false);
 		});
 		Player player = LevelStatus.player;
 		Host.Frame();
 		Assert.Contains("Ladder!", Engine.TakeLog());
 		Host.Hold("Vertical", 0.6f);
 		Assert.True(player.transform.position.y > 2.5f);
+		Host.Hold("Vertical", 1.8f);
 		Assert.Contains("OffLadder!", Engine.TakeLog());
 		Assert.False(top.GetComponent<Collider>().isTrigger);
+		Assert.Equal(10f, player.transform.position.y, 1);
+		Assert.Equal(100f, player.playerHealth.hitPoints);
 	}
 
 	[Fact]

@@ -29,10 +29,36 @@ public class SpawningTests
 		Spawner.Destroy(first);
 		Assert.False(first.activeSelf);
 		Assert.Same(first, Spawner.Spawn(prefab, Vector3.zero, Quaternion.identity));
+		Assert.NotSame(Spawner.Spawn(prefab, Vector3.zero, Quaternion.identity), Spawner.Spawn(prefab, Vector3.zero, Quaternion.identity));
 		var free = Spawner.Spawn(Crate(), Vector3.zero, Quaternion.identity);
 		Spawner.Destroy(free);
 		Host.Frame();
 		Assert.True(free == null);
+	}
+
+	[Fact]
+	public void PooledUnitsComeBackWithTheirHitPointsWhileWoundedOnesKeepTheirs()
+	{
+		GameObject enemy = null, crate = null;
+		Host.StartLevelWith(() =>
+		{
+			enemy = Scenes.EnemyPrefab();
+			crate = Crate();
+			crate.AddComponent<DamageReceiver>().hitPoints = 5;
+			((Spawner)Object.FindObjectOfType(typeof(Spawner))).caches = new[] { new ObjectCache { prefab = enemy, cacheSize = 1 }, new ObjectCache { prefab = crate, cacheSize = 1 } };
+		});
+		var unit = Spawner.Spawn(enemy, new Vector3(5, 0, 5), Quaternion.identity);
+		var box = Spawner.Spawn(crate, new Vector3(-5, 0, 5), Quaternion.identity);
+		unit.SendMessage("ApplyDamage", new DamageInfo(20, Vector3.forward, false, false));
+		unit.SetActive(false);
+		unit.SetActive(true);
+		Assert.Equal(10f, unit.GetComponent<CharacterDamage>().hitPoints);
+		unit.SendMessage("ApplyDamage", new DamageInfo(20, Vector3.forward, false, false));
+		box.SendMessage("ApplyDamage", new DamageInfo(20, Vector3.forward, false, false));
+		Host.Wait(2f);
+		Assert.False(unit.activeSelf || box.activeSelf);
+		Assert.Equal(30f, Spawner.Spawn(enemy, Vector3.zero, Quaternion.identity).GetComponent<CharacterDamage>().hitPoints);
+		Assert.Equal(5f, Spawner.Spawn(crate, Vector3.zero, Quaternion.identity).GetComponent<DamageReceiver>().hitPoints);
 	}
 
 	[Fact]

@@ -56,7 +56,7 @@ public class CharacterMotor : MonoBehaviour
 		}
 		jumpWasHeld = inputJump;
 		controller.Move(velocity * dt);
-		grounded = controller.isGrounded;
+		grounded = controller.isGrounded || ladderClimbing; // a climber stands on the ladder
 		if (grounded && velocity.y < 0f) velocity.y = 0f;
 	}
 
