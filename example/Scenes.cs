@@ -181,6 +181,7 @@ public static class Scenes
 		root.AddComponent<AudioSource>();
 		var player = root.AddComponent<Player>();
 		root.AddComponent<PlayerWeapons>();
+		player.switchWeapons = new[] { root.AddComponent<SwitchWeapons>() };
 		root.layer = PlayerLayer;
 		var speech = root.AddComponent<PlayerSpeech>();
 		speech.getItemSound = new[] { Sound("player: got it") };
@@ -271,10 +272,22 @@ public static class Scenes
 			};
 		player.tpsCam = tpsCam;
 		player.tpsAnim = anim;
+		// dying puts this ragdoll in the player's place and looks through its camera
+		player.ragdoll = Engine.Prefab(() =>
+		{
+			var body = new GameObject("Ragdoll");
+			var view = Obj("RagdollCamera", body.transform, 0.5f, 1.6f, -2.4f);
+			view.AddComponent<Camera>();
+			var ragdollCam = view.AddComponent<TPSCamera>();
+			ragdollCam.ragdollCamera = true;
+			ragdollCam.fstTarget = ragdollCam.thdTarget = Obj("Chest", body.transform, 0, 1, 0).transform;
+			view.AddComponent<InheritedRagdollCameraEffects>();
+			return body;
+		});
 		return player;
 	}
 
-	/// <summary>An enemy as the respawner copies it: tagged Enemy, 30 hit points.</summary>
+	/// <summary>An enemy as the respawner copies it: tagged Enemy, 30 hit points, 50 points of score.</summary>
 	public static GameObject EnemyPrefab()
 	{
 		return Engine.Prefab(() =>
@@ -287,6 +300,7 @@ public static class Scenes
 			enemy.AddComponent<AudioSource>();
 			var damage = enemy.AddComponent<CharacterDamage>();
 			damage.hitPoints = 30;
+			damage.score = 50;
 			enemy.AddComponent<EnemyAI>();
 			enemy.AddComponent<AIWeapons>();
 			var stand = Clip("enemy stand");

@@ -10,6 +10,11 @@ public class CharacterDamage : MonoBehaviour
 	public bool isEnemy = true;
 	public bool isBoss;
 	/// <summary>
+	/// Added to the level score at its death (negative for a unit that must not be hit).
+	/// </summary>
+	public int score;
+	public bool showScoreInfo = true;
+	/// <summary>
 	/// Seconds the body stays after death; AIAnimation writes the death clip length here.
 	/// </summary>
 	[HideInInspector]
@@ -43,21 +48,26 @@ public class CharacterDamage : MonoBehaviour
 
 	public virtual IEnumerator Die()
 	{
-		Killed(gameObject, isEnemy, isBoss, spawner);
+		Killed(gameObject, isEnemy, isBoss, spawner, score, showScoreInfo);
 		yield return new WaitForSeconds(deathTime);
 		Spawner.Destroy(gameObject);
 	}
 
 	/// <summary>
-	/// Counts a death in the level totals. A spawned unit also leaves the alive count of its side,
-	/// which only the spawners raise, and its spawner's list.
+	/// Counts a death in the level totals and its score. A spawned unit also leaves the alive count
+	/// of its side, which only the spawners raise, and its spawner's list.
 	/// </summary>
-	public static void Killed(GameObject dead, bool isEnemy, bool isBoss, GameObject spawner)
+	public static void Killed(GameObject dead, bool isEnemy, bool isBoss, GameObject spawner, int score, bool showScoreInfo)
 	{
 		if (isEnemy)
 			GameStatus.enemiesKilled++;
 		if (isBoss)
 			GameStatus.bossesKilled++;
+		if (score != 0)
+		{
+			LevelStatus levelStatus = (LevelStatus)FindObjectOfType(typeof(LevelStatus));
+			levelStatus.StartCoroutine(levelStatus.LevelScore(score, showScoreInfo));
+		}
 		if (spawner == null)
 			return;
 		if (isEnemy || isBoss)

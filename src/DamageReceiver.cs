@@ -8,6 +8,8 @@ public class DamageReceiver : MonoBehaviour
 	public float hitPoints = 100f;
 	public bool isEnemy;
 	public bool isBoss;
+	public int score;
+	public bool showScoreInfo = true;
 	private GameObject spawner;
 	private float startHitPoints;
 
@@ -32,7 +34,7 @@ public class DamageReceiver : MonoBehaviour
 		hitPoints -= damageInfo.damage;
 		if (hitPoints <= 0)
 		{
-			CharacterDamage.Killed(gameObject, isEnemy, isBoss, spawner);
+			CharacterDamage.Killed(gameObject, isEnemy, isBoss, spawner, score, showScoreInfo);
 			Spawner.Destroy(gameObject);
 		}
 	}

@@ -17,6 +17,10 @@ public class Player : MonoBehaviour
 	public SwitchWeapons[] switchWeapons;
 	public bool primary = true;
 	/// <summary>
+	/// A ragdoll prefab with its own camera, put where the player dies for as long as the death lasts.
+	/// </summary>
+	public GameObject ragdoll;
+	/// <summary>
 	/// Set by a touch "action" button; Trigger reads it like the Action key.
 	/// </summary>
 	[HideInInspector]
@@ -73,6 +77,7 @@ public class Player : MonoBehaviour
 
 	/// <summary>
 	/// With lives left the player comes back where the level started it; with none the game is over.
+	/// A ragdoll takes the player's place and view meanwhile.
 	/// </summary>
 	public virtual IEnumerator Die()
 	{
@@ -81,9 +86,23 @@ public class Player : MonoBehaviour
 		playerHealth.lives--;
 		if (playerHealth.deathHidesGUI)
 			HideGUI(true);
+		LevelStatus levelStatus = (LevelStatus)FindObjectOfType(typeof(LevelStatus));
+		GameObject body = null;
+		if (ragdoll != null)
+		{
+			body = (GameObject)Instantiate(ragdoll, transform.position, transform.rotation);
+			HidePlayer(true);
+			levelStatus.ChangeCamera(body.GetComponentInChildren<Camera>().gameObject);
+		}
 		yield return new WaitForSeconds(deathTime);
 		if (playerHealth.lives > 0)
 		{
+			if (body != null)
+			{
+				Destroy(body);
+				HidePlayer(false);
+				levelStatus.ChangeCamera(fpsCam != null ? fpsCam.gameObject : tpsCam.gameObject);
+			}
 			transform.position = startPosition;
 			transform.rotation = startRotation;
 			playerHealth.hitPoints = playerHealth.maximumHitPoints;

@@ -5,6 +5,39 @@ using UnityEngine;
 [Serializable]
 public class PlayerWeapons : MonoBehaviour
 {
+	private bool scrolled;
+
+	/// <summary>
+	/// The weapon keys the credits list: 1 to 3 select the owned weapon in that slot, F switches
+	/// primary/secondary as the in-game menu does, and while scrollSelectsWeapons is on the scroll
+	/// wheel selects the next or previous owned weapon, one step each time it starts turning.
+	/// </summary>
+	public virtual void Update()
+	{
+		if (!Screen.lockCursor)
+			return;
+		Player player = GetComponent<Player>();
+		for (int i = 0; i < 3 && i < player.weapons.Length; i++)
+		{
+			if (Input.GetKeyDown((i + 1).ToString()) && player.weapons[i].hasWeapon && i != player.currentWeapon)
+				BroadcastMessage("SelectCurrentWeapon", i, SendMessageOptions.DontRequireReceiver);
+		}
+		if (Input.GetKeyDown("f"))
+		{
+			foreach (SwitchWeapons switcher in player.switchWeapons)
+			{
+				if (switcher.primaryIndex == player.currentWeapon || switcher.secondaryIndex == player.currentWeapon)
+					switcher.SwitchWeapon();
+			}
+		}
+		float scroll = GameStatus.scrollSelectsWeapons ? Input.GetAxis("Mouse ScrollWheel") : 0f;
+		if (scroll > 0f && !scrolled)
+			NextWeapon();
+		else if (scroll < 0f && !scrolled)
+			PreviousWeapon();
+		scrolled = scroll != 0f;
+	}
+
 	public static void NextWeapon()
 	{
 		SelectOwned(1);

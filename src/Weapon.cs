@@ -67,6 +67,20 @@ public class Weapon : MonoBehaviour
 			hit.transform.SendMessage("ApplyDamage", new DamageInfo(damage, muzzle.forward, false, false), SendMessageOptions.DontRequireReceiver);
 	}
 
+	/// <summary>
+	/// T steps the fire mode (Auto, Single, Burst) where switchModes allows; R reloads when a clip
+	/// is left and the current one is not full.
+	/// </summary>
+	public virtual void Update()
+	{
+		if (!Screen.lockCursor)
+			return;
+		if (Input.GetKeyDown("t") && switchModes)
+			burstMode = (BurstMode)(((int)burstMode + 1) % 3);
+		if (Input.GetKeyDown("r") && !reloading && clips > 0 && bulletsLeft < bulletsPerClip)
+			StartCoroutine(Reload());
+	}
+
 	public virtual void LateUpdate()
 	{
 		held = firedThisFrame;

@@ -57,6 +57,7 @@ namespace UnityEngine
 			invokes.RemoveAll(i => !i.target);
 			Application.loadedLevelName = name;
 			Time.timeSinceLevelLoad = 0f;
+			RenderSettings.fog = false;
 			Log("scene loaded: " + name);
 			building = true;
 			var before = new HashSet<GameObject>(scene);

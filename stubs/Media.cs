@@ -181,6 +181,12 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 	}
 
+	/// <summary>The loaded scene's render settings: only its fog switch (off in a new scene).</summary>
+	public sealed class RenderSettings
+	{
+		public static bool fog { get; set; }
+	}
+
 	public class Renderer : Component
 	{
 		public bool enabled = true;

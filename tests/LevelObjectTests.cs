@@ -453,4 +453,33 @@ public class LevelObjectTests
 		Host.Wait(3.1f);
 		Assert.True(Host.Shows("label: Game Over"));
 	}
+
+	[Fact]
+	public void KillsScoreTowardsTheGoalAndHittingAHostageCountsAgainstIt()
+	{
+		Host.StartLevelWith(() => ((LevelStatus)Object.FindObjectOfType(typeof(LevelStatus))).scoreNeeded = 50);
+		Host.Wait(0.5f);
+		var enemy = GameObject.FindGameObjectsWithTag("Enemy").OrderBy(e => e.transform.position.z).First();
+		enemy.SendMessage("ApplyDamage", new DamageInfo(50, Vector3.forward, false, false));
+		Host.Frame();
+		Assert.Equal(50, GameStatus.levelScore);
+		Assert.True(GameObject.Find("LevelGoal").activeSelf);
+		var hostage = Scenes.Obj("Hostage").AddComponent<DamageReceiver>();
+		hostage.score = -30;
+		hostage.ApplyDamage(new DamageInfo(100, Vector3.forward, false, false));
+		Assert.Equal(-30, GameStatus.negativeScore);
+	}
+
+	[Fact]
+	public void FogIsOnWhileTheFollowedCameraIsUnderWater()
+	{
+		Host.StartLevelWith(() => Scenes.Obj("Lake").AddComponent<UnderwaterEffects>().waterLevel = 3);
+		Host.Frame();
+		Assert.True(RenderSettings.fog);
+		var sky = Scenes.Obj("SkyCamera", null, 0, 10, 0);
+		sky.AddComponent<Camera>();
+		Host.Find<LevelStatus>().ChangeCamera(sky);
+		Host.Frame();
+		Assert.False(RenderSettings.fog);
+	}
 }

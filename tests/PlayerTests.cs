@@ -212,8 +212,7 @@ public class PlayerTests
 	public void SwitchingBetweenPrimaryAndSecondaryChangesTheShownWeaponIfOwned()
 	{
 		Player player = StartFps();
-		var switcher = player.gameObject.AddComponent<SwitchWeapons>();
-		player.switchWeapons = new[] { switcher };
+		var switcher = player.switchWeapons[0];
 		switcher.SwitchWeapon();
 		Assert.Equal(1, player.currentWeapon);
 		Assert.False(player.primary);
@@ -226,6 +225,37 @@ public class PlayerTests
 		switcher.SwitchWeapon();
 		Assert.Equal(0, player.currentWeapon);
 		Assert.False(player.weapons[1].weapon.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void WeaponKeysSelectSwitchStepTheFireModeAndReload()
+	{
+		Player player = StartFps();
+		Weapon rifle = Rifle(player);
+		Host.Press("2");
+		Assert.Equal(1, player.currentWeapon);
+		Host.Wait(1f);
+		Host.Press("f");
+		Assert.Equal(0, player.currentWeapon);
+		Host.Wait(1f);
+		GameStatus.scrollSelectsWeapons = false;
+		Host.Hold("Mouse ScrollWheel", 0.5f);
+		Assert.Equal(0, player.currentWeapon);
+		GameStatus.scrollSelectsWeapons = true;
+		Host.Hold("Mouse ScrollWheel", 0.5f);
+		Assert.Equal(1, player.currentWeapon);
+		Host.Press("1");
+		Host.Wait(1f);
+		Host.Press("t");
+		Assert.Equal(BurstMode.Single, rifle.burstMode);
+		Host.Press("r");
+		Host.Wait(2.1f);
+		Assert.Equal(5, rifle.clips);
+		rifle.bulletsLeft = 20;
+		Host.Press("r");
+		Host.Wait(2.1f);
+		Assert.Equal(4, rifle.clips);
+		Assert.Equal(30, rifle.bulletsLeft);
 	}
 
 	[Fact]
@@ -353,6 +383,22 @@ public class PlayerTests
 			typeof(AIDamage).GetField("death" + side).SetValue(ai.aiDamage, new[] { Scenes.Clip("death " + side, 2f) });
 		}
 		return prefab;
+	}
+
+	[Fact]
+	public void DeathShowsTheRagdollsCameraUntilThePlayerComesBack()
+	{
+		Host.Start("Level02");
+		Host.Wait(1f);
+		Player player = LevelStatus.player;
+		player.ApplyDamage(new DamageInfo(100, Vector3.forward, false, false));
+		Assert.Equal("Ragdoll(Clone)", Camera.main.transform.root.gameObject.name);
+		Assert.True(Camera.main.GetComponent<TPSCamera>().ragdollCamera);
+		Host.Frame();
+		Host.Frame();
+		Assert.False(player.isDead);
+		Assert.Same(player.tpsCam.gameObject, Camera.main.gameObject);
+		Assert.Null(GameObject.Find("Ragdoll(Clone)"));
 	}
 
 	[Fact]
@@ -500,6 +546,29 @@ public class PlayerTests
 		var steps = player.gameObject.AddComponent<Steps>();
 		Host.Hold("Vertical", 1.5f);
 		Assert.InRange(steps.count, 3, 12);
+	}
+
+	[Fact]
+	public void FootstepsLeavePrintsButNoneInWater()
+	{
+		UnderwaterEffects water = null;
+		Host.StartLevelWith(() =>
+		{
+			var anim = (FPSAnimation)Object.FindObjectOfType(typeof(FPSAnimation));
+			anim.leftFoot = Scenes.Obj("LeftFoot", anim.transform, -0.1f).transform;
+			anim.rightFoot = Scenes.Obj("RightFoot", anim.transform, 0.1f).transform;
+			anim.gameObject.AddComponent<FootPrints>().footPrint = Engine.Prefab(() => new GameObject("Print") { tag = "Print" });
+			water = Scenes.Obj("Lake").AddComponent<UnderwaterEffects>();
+			water.waterLevel = -5;
+		});
+		Host.Hold("Vertical", 1.5f);
+		var prints = GameObject.FindGameObjectsWithTag("Print");
+		Assert.InRange(prints.Length, 3, 12);
+		Assert.Contains(prints, p => p.transform.position.x < 0);
+		Assert.Contains(prints, p => p.transform.position.x > 0);
+		water.waterLevel = 5;
+		Host.Hold("Vertical", 1.5f);
+		Assert.Equal(prints.Length, GameObject.FindGameObjectsWithTag("Print").Length);
 	}
 
 	[Fact]
