@@ -313,18 +313,20 @@ public class AIAnimation : MonoBehaviour
 		Vector3 vector2;
 		if (aiNoLocomotion.hasNoLocomotion)
 		{
+			// A unit without a weapon has no AIWeapons and uses the first set, as locomotion does.
+			int weaponIndex = !hasWeapon ? 0 : aiWeapons.weaponIndex;
 			vector2 = t.InverseTransformDirection(controller.velocity);
 			if (velocityMagnitude <= aiMovement.minMovementSpeed)
 			{
-				a.CrossFade(aiAnims[aiWeapons.weaponIndex].noLocomotionStand.name, 0.3f);
+				a.CrossFade(aiAnims[weaponIndex].noLocomotionStand.name, 0.3f);
 			}
 			else if (cm.movement.maxForwardSpeed <= aiMovement.walkSpeed)
 			{
-				a.CrossFade(aiAnims[aiWeapons.weaponIndex].noLocomotionWalk.name, 0.3f);
+				a.CrossFade(aiAnims[weaponIndex].noLocomotionWalk.name, 0.3f);
 				// Playback speed follows actual speed over walkSpeed, clamped to 0.5 to 2, and
 				// turns negative when moving backwards. At walkSpeed 2 and velocity 3 the factor
 				// is 1.5.
-				a[aiAnims[aiWeapons.weaponIndex].noLocomotionWalk.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.walkSpeed, 0.5f, 2f) * Mathf.Sign(vector2.z);
+				a[aiAnims[weaponIndex].noLocomotionWalk.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.walkSpeed, 0.5f, 2f) * Mathf.Sign(vector2.z);
 				if (grounded && Time.time > aiNoLocomotion.footstepTimer)
 				{
 					// Feet alternate through swapFoot; with no left foot assigned, every step uses
@@ -342,13 +344,13 @@ public class AIAnimation : MonoBehaviour
 					BroadcastMessage("OnFootStrike", SendMessageOptions.DontRequireReceiver);
 					// The next footstep comes after half a clip cycle at the current speed: a 1 s
 					// clip at speed 2 gives a step every 0.25 s.
-					aiNoLocomotion.footstepTimer = Time.time + 0.5f * a[aiAnims[aiWeapons.weaponIndex].noLocomotionWalk.name].length / Mathf.Abs(a[aiAnims[aiWeapons.weaponIndex].noLocomotionWalk.name].speed);
+					aiNoLocomotion.footstepTimer = Time.time + 0.5f * a[aiAnims[weaponIndex].noLocomotionWalk.name].length / Mathf.Abs(a[aiAnims[weaponIndex].noLocomotionWalk.name].speed);
 				}
 			}
 			else if (cm.movement.maxForwardSpeed > aiMovement.walkSpeed)
 			{
-				a.CrossFade(aiAnims[aiWeapons.weaponIndex].noLocomotionRun.name, 0.3f);
-				a[aiAnims[aiWeapons.weaponIndex].noLocomotionRun.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.runSpeed, 0.5f, 2f) * Mathf.Sign(vector2.z);
+				a.CrossFade(aiAnims[weaponIndex].noLocomotionRun.name, 0.3f);
+				a[aiAnims[weaponIndex].noLocomotionRun.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.runSpeed, 0.5f, 2f) * Mathf.Sign(vector2.z);
 				if (grounded && Time.time > aiNoLocomotion.footstepTimer)
 				{
 					if (aiNoLocomotion.leftFoot != null && aiNoLocomotion.swapFoot)
@@ -362,7 +364,7 @@ public class AIAnimation : MonoBehaviour
 						aiNoLocomotion.swapFoot = !aiNoLocomotion.swapFoot;
 					}
 					BroadcastMessage("OnFootStrike", SendMessageOptions.DontRequireReceiver);
-					aiNoLocomotion.footstepTimer = Time.time + 0.5f * a[aiAnims[aiWeapons.weaponIndex].noLocomotionRun.name].length / Mathf.Abs(a[aiAnims[aiWeapons.weaponIndex].noLocomotionRun.name].speed);
+					aiNoLocomotion.footstepTimer = Time.time + 0.5f * a[aiAnims[weaponIndex].noLocomotionRun.name].length / Mathf.Abs(a[aiAnims[weaponIndex].noLocomotionRun.name].speed);
 				}
 			}
 		}

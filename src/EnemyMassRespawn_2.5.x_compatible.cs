@@ -168,6 +168,8 @@ public class EnemyMassRespawn : MonoBehaviour
 					StartCoroutine_Auto(Respawn());
 				break;
 			case SpawnIf.SpecificTime:
+				// The window is in seconds since the level was loaded.
+				timeToRespawn = Time.timeSinceLevelLoad >= timeFrom && Time.timeSinceLevelLoad <= timeTo;
 				if (timeToRespawn) StartCoroutine_Auto(Respawn());
 				break;
 			}
@@ -206,22 +208,23 @@ public class EnemyMassRespawn : MonoBehaviour
 							{
 								arr[i].SetActive(true);
 								// Reactivation resets the weapon choice, so it is selected again.
-								arr[i].BroadcastMessage("SelectWeapon", weaponIndex, SendMessageOptions.DontRequireReceiver);
+								if (selectEnemyWeapon)
+									arr[i].BroadcastMessage("SelectWeapon", weaponIndex, SendMessageOptions.DontRequireReceiver);
 								if (counter > 0) LevelStatus.enemyAliveCount++;
 								else if (counter < 0) LevelStatus.friendAliveCount++;
 							}
 						}
 						else arr[i].SetActive(true);
 					}
-					// This destroys only while timeToRespawn is false, which nothing here ever
-					// sets.
+					// A specific-time spawner checked outside its window destroys its units beyond
+					// disableRange.
 					if (!(camDistance <= disableRange) && !timeToRespawn) Spawner.Destroy(arr[i]);
 					// Dead entries are dropped after the visibility handling above has run for
 					// them in this pass.
 					if ((damage != null && damage.hitPoints <= 0) || (receiver != null && !(receiver.hitPoints > 0)))
-						arr.RemoveAt(i);
+						arr.RemoveAt(i--);
 				}
-				else arr.RemoveAt(i);
+				else arr.RemoveAt(i--);
 			}
 		}
 		else if (!oneTimeRespawn && !wasOutside && !(distance <= spawnRange)) wasOutside = true;

@@ -241,6 +241,8 @@ public class EnemyRespawn : MonoBehaviour
 									{
 										if (respawnIf == RespawnIf.SpecificTime)
 										{
+											// The window is in seconds since the level was loaded.
+											this.timeToRespawn = Time.timeSinceLevelLoad >= this.timeFrom && Time.timeSinceLevelLoad <= this.timeTo;
 											if (this.timeToRespawn)
 											{
 												base.StartCoroutine(this.Respawn());
@@ -322,7 +324,10 @@ public class EnemyRespawn : MonoBehaviour
 							if (flag2)
 							{
 								this.arr[i].SetActive(true);
-								this.arr[i].BroadcastMessage("SelectWeapon", this.weaponIndex, SendMessageOptions.DontRequireReceiver);
+								if (this.selectEnemyWeapon)
+								{
+									this.arr[i].BroadcastMessage("SelectWeapon", this.weaponIndex, SendMessageOptions.DontRequireReceiver);
+								}
 								if (this.counter > 0)
 								{
 									LevelStatus.enemyAliveCount++;
@@ -345,12 +350,12 @@ public class EnemyRespawn : MonoBehaviour
 					// Dead units stop being tracked here but are not destroyed.
 					if ((component != null && component.hitPoints <= 0) || (component2 != null && component2.hitPoints <= 0))
 					{
-						this.arr.RemoveAt(i);
+						this.arr.RemoveAt(i--);
 					}
 				}
 				else
 				{
-					this.arr.RemoveAt(i);
+					this.arr.RemoveAt(i--);
 				}
 			}
 		}
@@ -369,13 +374,15 @@ public class EnemyRespawn : MonoBehaviour
 	{
 		yield return new WaitForSeconds(UnityEngine.Random.Range(this.respawnDelayMin, this.respawnDelayMax));
 		bool flag = false;
+		// A grid is gridX times gridY units, whatever numberOfEnemies says.
+		int group = this.spawnInGrid ? this.gridX * this.gridY : this.numberOfEnemies;
 		if (this.counter > 0)
 		{
-			flag = (LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + this.numberOfEnemies > LevelStatus.maxEnemies);
+			flag = (LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + group > LevelStatus.maxEnemies);
 		}
 		else if (this.counter < 0)
 		{
-			flag = (LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + this.numberOfEnemies > LevelStatus.maxFriends);
+			flag = (LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + group > LevelStatus.maxFriends);
 		}
 		if (!(this.wasOutside && !flag))
 		{

@@ -565,8 +565,10 @@ public class FPSAnimation : MonoBehaviour
 			}
 			// The head-bob frequency is set so one full bob cycle (2π) spans the aim-walk clip
 			// scaled by the multiplier. For example, a clip of 1 s at speed 1 gives π/0.5 = 6.28
-			// rad/s. This reads the walkAim clip even when the plain walk clip is playing.
-			fpsCam.headBobSpeed = walkAnimsSpeed * 3.1415927f / (0.5f * walkHeadBobMultiplier * fpsAnims[player.currentWeapon].animatedMesh["walkAim" + player.currentWeapon].length);
+			// rad/s. This reads the walkAim clip even when the plain walk clip is playing, and the
+			// walk clip when there is no walkAim clip.
+			float walkLength = fpsAnims[player.currentWeapon].animatedMesh[(fpsAnims[player.currentWeapon].walkAimAnim != null ? "walkAim" : "walk") + player.currentWeapon].length;
+			fpsCam.headBobSpeed = walkAnimsSpeed * 3.1415927f / (0.5f * walkHeadBobMultiplier * walkLength);
 			if (grounded && !(Time.time <= footstepTimer))
 			{
 				if (leftFoot != null && swapFoot)
@@ -589,7 +591,7 @@ public class FPSAnimation : MonoBehaviour
 				// The next footstep falls half a clip later, one per stride. For example, a 1 s
 				// clip at speed 1 with multiplier 1 gives a step every 0.5 s. swapFoot alternates
 				// the feet; with no left foot, the right is always used.
-				footstepTimer = Time.time + 0.5f * walkHeadBobMultiplier * fpsAnims[player.currentWeapon].animatedMesh["walkAim" + player.currentWeapon].length / walkAnimsSpeed;
+				footstepTimer = Time.time + 0.5f * walkHeadBobMultiplier * walkLength / walkAnimsSpeed;
 			}
 		}
 		else if (velocityMagnitude > 0.6f && run)
@@ -602,7 +604,8 @@ public class FPSAnimation : MonoBehaviour
 			{
 				fpsAnims[player.currentWeapon].animatedMesh.CrossFade("runAim" + player.currentWeapon, 0.2f);
 			}
-			fpsCam.headBobSpeed = runAnimsSpeed * 3.1415927f / (0.5f * runHeadBobMultiplier * fpsAnims[player.currentWeapon].animatedMesh["runAim" + player.currentWeapon].length);
+			float runLength = fpsAnims[player.currentWeapon].animatedMesh[(fpsAnims[player.currentWeapon].runAimAnim != null ? "runAim" : "run") + player.currentWeapon].length;
+			fpsCam.headBobSpeed = runAnimsSpeed * 3.1415927f / (0.5f * runHeadBobMultiplier * runLength);
 			if (grounded && !(Time.time <= footstepTimer))
 			{
 				if (leftFoot != null && swapFoot)
@@ -622,7 +625,7 @@ public class FPSAnimation : MonoBehaviour
 					swapFoot = !swapFoot;
 				}
 				BroadcastMessage("OnFootStrike", SendMessageOptions.DontRequireReceiver);
-				footstepTimer = Time.time + 0.5f * runHeadBobMultiplier * fpsAnims[player.currentWeapon].animatedMesh["runAim" + player.currentWeapon].length / runAnimsSpeed;
+				footstepTimer = Time.time + 0.5f * runHeadBobMultiplier * runLength / runAnimsSpeed;
 			}
 		}
 		else if (!waiting)
@@ -788,7 +791,7 @@ public class FPSAnimation : MonoBehaviour
 		{
 			yield return new WaitForSeconds(fpsAnims[player.currentWeapon].timeForChangeWeapon);
 		}
-		else
+		else if (fpsAnims[player.currentWeapon].changeWeaponAnim != null)
 		{
 			yield return new WaitForSeconds(fpsAnims[player.currentWeapon].animatedMesh["changeWeapon" + player.currentWeapon].length);
 		}
@@ -833,7 +836,7 @@ public class FPSAnimation : MonoBehaviour
 		}
 		else
 		{
-			yield return new WaitForSeconds(deactivateTime - fpsAnims[player.currentWeapon].animatedMesh["changeWeapon" + player.currentWeapon].length);
+			yield return new WaitForSeconds(deactivateTime - (fpsAnims[player.currentWeapon].changeWeaponAnim != null ? fpsAnims[player.currentWeapon].animatedMesh["changeWeapon" + player.currentWeapon].length : 0f));
 		}
 		fpsAnims[player.currentWeapon].animatedMesh.Stop(fpsAnims[player.currentWeapon].deactivateAnimation.name);
 		BroadcastMessage("SelectCurrentWeapon", player.currentWeapon, SendMessageOptions.DontRequireReceiver);

@@ -207,8 +207,10 @@ public class FPSCamera : MonoBehaviour
 		}
 		
 		// Bob rotation is added on top of the smoothed look angles, and the bob z becomes camera
-		// roll.
-		t.rotation = Quaternion.Euler(inertialY + headBobObject.localRotation.eulerAngles.x, inertialX + headBobObject.localRotation.eulerAngles.y, headBobObject.localRotation.eulerAngles.z);
+		// roll. A camera that bobs itself holds the look in its own rotation, so its rest
+		// rotation is added instead.
+		Vector3 bobAngles = (headBobObject != t ? headBobObject.localRotation : initialLocalRot).eulerAngles;
+		t.rotation = Quaternion.Euler(inertialY + bobAngles.x, inertialX + bobAngles.y, bobAngles.z);
     }
 
     /// <summary>

@@ -63,7 +63,7 @@ enemySpawns = (EnemyRespawn[]) FindObjectsOfType(typeof(EnemyRespawn));
 enemyMassSpawns = (EnemyMassRespawn[]) FindObjectsOfType(typeof(EnemyMassRespawn));
 pickups = (Pickup[]) FindObjectsOfType(typeof(Pickup));
 
-if (Camera.main.gameObject != null)
+if (Camera.main != null)
 {
 mainCamera = Camera.main.gameObject;
 currCamera = mainCamera;
@@ -605,7 +605,7 @@ public void ChangeCamera(GameObject newCamera)
 if (currCamera!=null)
 {
 // Only the active camera carries the MainCamera tag, so Camera.main follows the switch.
-currCamera.tag = string.Empty;
+currCamera.tag = "Untagged";
 currCamera.SetActive(false);
 }
 newCamera.SetActive(true);

@@ -1326,7 +1326,7 @@ public class TPSAnimation : MonoBehaviour
 		}
 		else
 		{
-			yield return new WaitForSeconds(deactivateTime - a["cchangeWeapon" + player.currentWeapon].length);
+			yield return new WaitForSeconds(deactivateTime - a[(!crouch ? "changeWeapon" : "cchangeWeapon") + player.currentWeapon].length);
 		}
 		a.Stop("deactivateUpperBody");
 		BroadcastMessage("SelectCurrentWeapon", player.currentWeapon, SendMessageOptions.DontRequireReceiver);
@@ -1573,6 +1573,8 @@ public class TPSAnimation : MonoBehaviour
 		cm.canControl = true;
 		tpsDamage.noRepeat = false;
 		TPSCamera.downSight = false;
+		// A death in the air or in a heavy hit leaves groundedWeight below 1, where Crouch refuses.
+		groundedWeight = 1f;
 		if (crouch)
 		{
 			Crouch();

@@ -340,8 +340,8 @@ public class TPSCamera : MonoBehaviour
 				if(Physics.Raycast(closerTarget, direction, out h, (!zoom ? GameStatus.scrollSelectsWeapons ? distance : scrollDistance : scrollMinLimit) + closerRadius, lineOfSightMask.value))
 				{
 					// Subtracting closerRadius keeps the camera that far in front of the hit wall;
-					// a hit nearer than closerRadius gives a negative distance.
-					currentDistance = h.distance - closerRadius;
+					// a hit nearer than closerRadius leaves it at the pivot.
+					currentDistance = Mathf.Max(0, h.distance - closerRadius);
 				}
 
 			

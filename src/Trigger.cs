@@ -262,7 +262,8 @@ public class Trigger : MonoBehaviour
 	{
 		if (triggerType == TriggerType.OnDisable)
 		{
-			StartCoroutine(Action());
+			// An object being deactivated or destroyed runs no coroutine, so the player runs it.
+			player.StartCoroutine(Action());
 		}
 	}
 
@@ -448,7 +449,8 @@ public class Trigger : MonoBehaviour
 		else if (enum3 == ActionType.AnimatedCamera)
 		{
 			player.InfoText(infoText);
-			if ((bool)actionObject.camera)
+			// Switching cameras needs the LevelStatus.
+			if ((bool)actionObject.camera && levelStateMachine != null)
 			{
 				var currCamera = player.GetComponentInChildren<Camera>().gameObject;
 				levelStateMachine.ChangeCamera(actionObject);

@@ -229,8 +229,8 @@ public class LevelObjectTests
 	[Fact]
 	public void KeyFlagAndDisableTriggersFire()
 	{
-		GameObject lamp = null, door = null;
-		Trigger onDisable = null;
+		GameObject lamp = null, door = null, hatch = null;
+		Trigger onDisable = null, onDeactivate = null;
 		Host.StartLevelWith(() =>
 		{
 			lamp = Scenes.Obj("Lamp", null, 0, 0, 30);
@@ -238,6 +238,9 @@ public class LevelObjectTests
 			AddTrigger("Lock", 5, 5, TriggerType.PlayerHasFirstKey, ActionType.SetActive, lamp);
 			door = Scenes.Obj("Door", null, 0, 0, 31);
 			onDisable = AddTrigger("Guard", 6, 6, TriggerType.OnDisable, ActionType.SetInactive, door);
+			hatch = Scenes.Obj("Hatch", null, 0, 0, 32);
+			onDeactivate = AddTrigger("Sensor", 7, 7, TriggerType.OnDisable, ActionType.SetInactive, hatch);
+			onDeactivate.actionDelay = 0.5f;
 		});
 		Host.Frame();
 		Assert.False(lamp.activeSelf);
@@ -247,6 +250,9 @@ public class LevelObjectTests
 		onDisable.enabled = false;
 		Host.Frame();
 		Assert.False(door.activeSelf);
+		onDeactivate.gameObject.SetActive(false);
+		Host.Wait(0.6f);
+		Assert.False(hatch.activeSelf);
 	}
 
 	[Fact]

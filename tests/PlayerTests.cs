@@ -330,6 +330,14 @@ public class PlayerTests
 		}));
 		Host.Wait(1f);
 		Assert.True(LevelStatus.player.tpsCam.currentDistance < free - 0.5f);
+		// a wall nearer than closerRadius keeps the camera at the pivot, not in front of it
+		Host.Start("Level02", () => Engine.RegisterScene("Level02", () =>
+		{
+			Scenes.Level(true);
+			Scenes.Box(Scenes.Obj("Wall", null, 0, 1, -0.1f), new Vector3(10, 4, 0.05f), false);
+		}));
+		Host.Wait(1f);
+		Assert.Equal(0f, LevelStatus.player.tpsCam.currentDistance);
 	}
 
 	[Fact]
@@ -520,6 +528,29 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void WeaponEntryWithoutChangeAndAimWalkClipsSwitchesAndWalks()
+	{
+		Host.StartLevelWith(() =>
+		{
+			foreach (var entry in ((FPSAnimation)Object.FindObjectOfType(typeof(FPSAnimation))).fpsAnims)
+				entry.changeWeaponAnim = entry.walkAimAnim = entry.runAimAnim = null;
+		});
+		Player player = LevelStatus.player;
+		var steps = player.gameObject.AddComponent<Steps>();
+		Host.Press("2");
+		Host.Frame();
+		Assert.False(FPSAnimation.busy);
+		Host.Hold("Vertical", 1.5f);
+		Assert.InRange(steps.count, 3, 12);
+		steps.count = 0;
+		Input.Hold("left shift");
+		Host.Hold("Vertical", 1.5f);
+		Input.Release("left shift");
+		Assert.InRange(steps.count, 2, 12);
+		Assert.DoesNotContain(Engine.TakeLog(), l => l.StartsWith("exception"));
+	}
+
+	[Fact]
 	public void DefusingCrouchesHidesTheWeaponAndRestoresBoth()
 	{
 		Player player = StartFps();
@@ -531,6 +562,21 @@ public class PlayerTests
 		Assert.False(player.fpsAnim.crouch);
 		Assert.True(Rifle(player).gameObject.activeSelf);
 		Assert.False(FPSAnimation.busy);
+		// a third-person player who cannot crouch defuses standing, for the whole time given
+		Host.Start("Level02", () => Engine.RegisterScene("Level02", () =>
+		{
+			Scenes.Level(true);
+			var entry = ((TPSAnimation)Object.FindObjectOfType(typeof(TPSAnimation))).tpsAnims[0];
+			entry.crouchGroup = "";
+			entry.crouchChangeWeapon = Scenes.Clip("slow crouch change", 1.5f);
+		}));
+		Host.Wait(1f);
+		LevelStatus.player.SendMessage("DeactivateBomb", 2f);
+		Host.Wait(1.5f);
+		Assert.False(LevelStatus.player.tpsAnim.crouch);
+		Assert.True(TPSAnimation.busy);
+		Host.Wait(0.7f);
+		Assert.False(TPSAnimation.busy);
 	}
 
 	public class Steps : MonoBehaviour
@@ -599,6 +645,14 @@ public class PlayerTests
 		}
 		Assert.InRange(enemy.transform.position.z, 11f, 11.7f);
 		Assert.True(enemy.GetComponent<Animation>().IsPlaying("enemy walk"));
+		// an unarmed unit has no AIWeapons and plays the first set
+		var unarmed = Scenes.EnemyPrefab();
+		unarmed.GetComponent<AIAnimation>().hasWeapon = false;
+		Object.Destroy(unarmed.GetComponent<AIWeapons>());
+		Host.Frame();
+		var other = (GameObject)Object.Instantiate(unarmed, new Vector3(-10, 0, 10), Quaternion.identity);
+		Host.Wait(0.5f);
+		Assert.True(other.GetComponent<Animation>().IsPlaying("enemy stand"));
 	}
 
 	[Fact]
@@ -650,6 +704,13 @@ public class PlayerTests
 		Input.Release("Vertical");
 		Host.Wait(2f);
 		Assert.True((camera.localPosition - rest).magnitude < 0.01f);
+		// with no head-bob object the camera bobs itself and still looks where the mouse turned it
+		Host.StartLevelWith(() => ((FPSCamera)Object.FindObjectOfType(typeof(FPSCamera))).headBobObject = null);
+		FPSCamera look = LevelStatus.player.fpsCam;
+		Host.Hold("Mouse Y", 0.2f, 0.5f);
+		Host.Wait(1f);
+		Assert.True(Mathf.Abs(look.inertialY) > 1f);
+		Assert.Equal(0f, Mathf.DeltaAngle(look.inertialY, look.transform.eulerAngles.x), 1);
 	}
 
 	[Fact]

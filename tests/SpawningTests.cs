@@ -12,6 +12,16 @@ public class SpawningTests
 		return crate;
 	});
 
+	/// <summary>A mass respawner of example enemies at its own point, checking ten times a second.</summary>
+	static EnemyMassRespawn Wave(float z)
+	{
+		var mass = Scenes.Obj("Wave", null, 0, 0, z).AddComponent<EnemyMassRespawn>();
+		mass.enemyPrefab = new[] { Scenes.EnemyPrefab() };
+		mass.respawnPoint = new[] { mass.gameObject };
+		mass.updateInterval = 0.1f;
+		return mass;
+	}
+
 	[Fact]
 	public void PooledPrefabsAreHandedOutInTurnAndReusedAfterDestroy()
 	{
@@ -76,6 +86,14 @@ public class SpawningTests
 	public void RespawnerSkipsAGroupThatDoesNotFitTheAliveCap()
 	{
 		Host.StartLevelWith(() => ((LevelStatus)Object.FindObjectOfType(typeof(LevelStatus))).maxEnemiesOnLevel = 1);
+		Host.Wait(2f);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
+		// the group is the grid of two, not numberOfEnemies
+		Host.StartLevelWith(() =>
+		{
+			((LevelStatus)Object.FindObjectOfType(typeof(LevelStatus))).maxEnemiesOnLevel = 1;
+			((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).numberOfEnemies = 1;
+		});
 		Host.Wait(2f);
 		Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
 	}
@@ -173,6 +191,33 @@ public class SpawningTests
 		Assert.All(enemies, e => Assert.Equal(77f, e.GetComponent<EnemyAI>().attackRange));
 		Assert.All(enemies, e => Assert.Equal(12f, e.GetComponent<EnemyAI>().shootRange));
 	}
+
+	[Fact]
+	public void SpawnersAtASpecificTimeSpawnOnlyWithinTheirWindow()
+	{
+		EnemyMassRespawn mass = null;
+		Host.StartLevelWith(() =>
+		{
+			var respawn = (EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn));
+			respawn.respawnType = RespawnIf.SpecificTime;
+			respawn.timeFrom = 2;
+			respawn.timeTo = 4;
+			mass = Wave(-20);
+			mass.respawnType = SpawnIf.SpecificTime;
+			mass.timeFrom = 10;
+			mass.timeTo = 20;
+			mass.respawnDelayMin = mass.respawnDelayMax = 0f;
+		});
+		System.Func<int> alive = () => GameObject.FindGameObjectsWithTag("Enemy").Length;
+		Host.Wait(1.5f);
+		Assert.Equal(0, alive());
+		Host.Wait(3f);
+		Assert.Equal(2, alive());
+		Host.Wait(5f);
+		Assert.Equal(2, alive());
+		Host.Wait(1f);
+		Assert.Equal(3, alive());
+	}
 	[Fact]
 	public void MassWaveSpawnsSlowerAtFirstClosesAndReopensAfterThePlayerLeaves()
 	{
@@ -180,14 +225,11 @@ public class SpawningTests
 		Host.StartLevelWith(() =>
 		{
 			((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).enabled = false;
-			mass = Scenes.Obj("Wave", null, 0, 0, -20).AddComponent<EnemyMassRespawn>();
-			mass.enemyPrefab = new[] { Scenes.EnemyPrefab() };
-			mass.respawnPoint = new[] { mass.gameObject };
+			mass = Wave(-20);
 			mass.numberOfEnemies = 3;
 			mass.startRateEnemies = 3;
 			mass.respawnRate = 1f;
 			mass.respawnDelayMin = mass.respawnDelayMax = 0.5f;
-			mass.updateInterval = 0.1f;
 			mass.oneTimeRespawn = false;
 		});
 		System.Func<int> alive = () => GameObject.FindGameObjectsWithTag("Enemy").Length;
@@ -217,13 +259,10 @@ public class SpawningTests
 		Host.StartLevelWith(() =>
 		{
 			((EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn))).enabled = false;
-			var mass = Scenes.Obj("Wave", null, 0, 0, 20).AddComponent<EnemyMassRespawn>();
-			mass.enemyPrefab = new[] { Scenes.EnemyPrefab() };
-			mass.respawnPoint = new[] { mass.gameObject };
+			var mass = Wave(20);
 			mass.numberOfEnemies = 1;
 			mass.respawnDelayMin = mass.respawnDelayMax = 0f;
 			mass.disableRange = 30;
-			mass.updateInterval = 0.1f;
 		});
 		Host.Wait(0.5f);
 		Assert.Single(GameObject.FindGameObjectsWithTag("Enemy"));
