@@ -195,14 +195,13 @@ public class SpawningTests
 	[Fact]
 	public void SpawnersAtASpecificTimeSpawnOnlyWithinTheirWindow()
 	{
-		EnemyMassRespawn mass = null;
 		Host.StartLevelWith(() =>
 		{
 			var respawn = (EnemyRespawn)Object.FindObjectOfType(typeof(EnemyRespawn));
 			respawn.respawnType = RespawnIf.SpecificTime;
 			respawn.timeFrom = 2;
 			respawn.timeTo = 4;
-			mass = Wave(-20);
+			var mass = Wave(-20);
 			mass.respawnType = SpawnIf.SpecificTime;
 			mass.timeFrom = 10;
 			mass.timeTo = 20;
