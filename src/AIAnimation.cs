@@ -3,10 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 [AddComponentMenu("Shooter Engine/Enemy/AI Animation")]
@@ -75,9 +72,9 @@ public class AIAnimation : MonoBehaviour
 				// Clips are renamed per weapon index, e.g. "aiming0", "shoot1", so later lookups
 				// by weaponIndex find them. Layers 2 to 4 let shooting and reloading override
 				// aiming, limited to the spine when one is set.
-				SetupAnimation(aiAnims[i].aimingAnim, RuntimeServices.op_Addition("aiming", i), 2, spine);
-				SetupAnimation(aiAnims[i].shootAnim, RuntimeServices.op_Addition("shoot", i), 3, spine);
-				SetupAnimation(aiAnims[i].reloadAnim, RuntimeServices.op_Addition("reload", i), 4, spine);
+				SetupAnimation(aiAnims[i].aimingAnim, "aiming" + i, 2, spine);
+				SetupAnimation(aiAnims[i].shootAnim, "shoot" + i, 3, spine);
+				SetupAnimation(aiAnims[i].reloadAnim, "reload" + i, 4, spine);
 			}
 		}
 		// A directional set is only usable when all four sides have clips; emptying the front
@@ -121,14 +118,14 @@ public class AIAnimation : MonoBehaviour
 		{
 			for (i = 0; i < aiIdle.idleAnimations.Length; i++) if (aiIdle.idleAnimations[i] != null)
 			{
-				a.AddClip(aiIdle.idleAnimations[i], RuntimeServices.op_Addition("idleAnimation", i));
+				a.AddClip(aiIdle.idleAnimations[i], "idleAnimation" + i);
 				if (aiIdle.idleAnimSpine != null)
 				{
-					a[RuntimeServices.op_Addition("idleAnimation", i)].AddMixingTransform(aiIdle.idleAnimSpine);
-					a[RuntimeServices.op_Addition("idleAnimation", i)].layer = 2;
+					a["idleAnimation" + i].AddMixingTransform(aiIdle.idleAnimSpine);
+					a["idleAnimation" + i].layer = 2;
 				}
-				else if (aiNoLocomotion.hasNoLocomotion) a[RuntimeServices.op_Addition("idleAnimation", i)].layer = 1;
-				a[RuntimeServices.op_Addition("idleAnimation", i)].wrapMode = WrapMode.ClampForever;
+				else if (aiNoLocomotion.hasNoLocomotion) a["idleAnimation" + i].layer = 1;
+				a["idleAnimation" + i].wrapMode = WrapMode.ClampForever;
 			}
 			aiIdle.doWaiting = true;
 		}
@@ -162,11 +159,11 @@ public class AIAnimation : MonoBehaviour
 	{
 		for (int i = 0; i < damageAnimations.Length; i++)
 		{
-			a.AddClip(damageAnimations[i], RuntimeServices.op_Addition(newName, i));
-			a[RuntimeServices.op_Addition(newName, i)].wrapMode = WrapMode.ClampForever;
-			if (additive) a[RuntimeServices.op_Addition(newName, i)].blendMode = AnimationBlendMode.Additive;
+			a.AddClip(damageAnimations[i], newName + i);
+			a[newName + i].wrapMode = WrapMode.ClampForever;
+			if (additive) a[newName + i].blendMode = AnimationBlendMode.Additive;
 			// Layer 100 keeps damage clips above every other layer when there is no leg animator.
-			if (aiNoLocomotion.hasNoLocomotion) a[RuntimeServices.op_Addition(newName, i)].layer = 100;
+			if (aiNoLocomotion.hasNoLocomotion) a[newName + i].layer = 100;
 		}
 	}
 	public virtual void OnEnable()
@@ -285,7 +282,7 @@ public class AIAnimation : MonoBehaviour
 			if ((!waiting && Time.time > aiIdle.idleTimer + aiIdle.idleTimeThreshold) || (waiting && a[aiIdle.waitingAnimation].time >= a[aiIdle.waitingAnimation].length))
 			{
 				int num = UnityEngine.Random.Range(0, aiIdle.idleAnimations.Length);
-				aiIdle.waitingAnimation = a[RuntimeServices.op_Addition("idleAnimation", num)].name;
+				aiIdle.waitingAnimation = a["idleAnimation" + num].name;
 				a[aiIdle.waitingAnimation].time = 0;
 				a.CrossFade(aiIdle.waitingAnimation, 0.3f);
 				// Sounds match clips by index; a clip with no sound stops any sound still playing.
@@ -466,9 +463,9 @@ public class AIAnimation : MonoBehaviour
 		busy = true;
 		// The reload clip exists only when the weapon had one set up; busy stays true for
 		// reloadTime either way.
-		if (a[RuntimeServices.op_Addition("reload", aiWeapons.weaponIndex)] != null) a.CrossFade(RuntimeServices.op_Addition("reload", aiWeapons.weaponIndex), 0.3f);
+		if (a["reload" + aiWeapons.weaponIndex] != null) a.CrossFade("reload" + aiWeapons.weaponIndex, 0.3f);
 		yield return new WaitForSeconds(reloadTime);
-		if (a[RuntimeServices.op_Addition("reload", aiWeapons.weaponIndex)] != null) a.Stop(RuntimeServices.op_Addition("reload", aiWeapons.weaponIndex));
+		if (a["reload" + aiWeapons.weaponIndex] != null) a.Stop("reload" + aiWeapons.weaponIndex);
 		busy = false;
 	}
 	public virtual IEnumerator PlayDamageAnim(DamageInfo damageInfo)
@@ -504,20 +501,20 @@ public class AIAnimation : MonoBehaviour
 		{
 			if (localDisplacement.z > 0)
 			{
-				if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a[RuntimeServices.op_Addition("impactHeavyFront", UnityEngine.Random.Range(0, aiDamage.impactHeavyFront.Length))].clip : a[RuntimeServices.op_Addition("impactFront", UnityEngine.Random.Range(0, aiDamage.impactFront.Length))].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a[RuntimeServices.op_Addition("deathFront", UnityEngine.Random.Range(0, aiDamage.deathFront.Length))].clip;
+				if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a["impactHeavyFront" + UnityEngine.Random.Range(0, aiDamage.impactHeavyFront.Length)].clip : a["impactFront" + UnityEngine.Random.Range(0, aiDamage.impactFront.Length)].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a["deathFront" + UnityEngine.Random.Range(0, aiDamage.deathFront.Length)].clip;
 			}
 			else
 			{
-				if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a[RuntimeServices.op_Addition("impactHeavyBack", UnityEngine.Random.Range(0, aiDamage.impactHeavyBack.Length))].clip : a[RuntimeServices.op_Addition("impactBack", UnityEngine.Random.Range(0, aiDamage.impactBack.Length))].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a[RuntimeServices.op_Addition("deathBack", UnityEngine.Random.Range(0, aiDamage.deathBack.Length))].clip;
+				if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a["impactHeavyBack" + UnityEngine.Random.Range(0, aiDamage.impactHeavyBack.Length)].clip : a["impactBack" + UnityEngine.Random.Range(0, aiDamage.impactBack.Length)].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a["deathBack" + UnityEngine.Random.Range(0, aiDamage.deathBack.Length)].clip;
 			}
 		}
 		else if (localDisplacement.x < 0)
 		{
-			if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a[RuntimeServices.op_Addition("impactHeavyLeft", UnityEngine.Random.Range(0, aiDamage.impactHeavyLeft.Length))].clip : a[RuntimeServices.op_Addition("impactLeft", UnityEngine.Random.Range(0, aiDamage.impactLeft.Length))].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a[RuntimeServices.op_Addition("deathLeft", UnityEngine.Random.Range(0, aiDamage.deathLeft.Length))].clip;
+			if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a["impactHeavyLeft" + UnityEngine.Random.Range(0, aiDamage.impactHeavyLeft.Length)].clip : a["impactLeft" + UnityEngine.Random.Range(0, aiDamage.impactLeft.Length)].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a["deathLeft" + UnityEngine.Random.Range(0, aiDamage.deathLeft.Length)].clip;
 		}
 		else
 		{
-			if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a[RuntimeServices.op_Addition("impactHeavyRight", UnityEngine.Random.Range(0, aiDamage.impactHeavyRight.Length))].clip : a[RuntimeServices.op_Addition("impactRight", UnityEngine.Random.Range(0, aiDamage.impactRight.Length))].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a[RuntimeServices.op_Addition("deathRight", UnityEngine.Random.Range(0, aiDamage.deathRight.Length))].clip;
+			if (cd.hitPoints > 0) aiDamage.damageAnimation = heavy ? a["impactHeavyRight" + UnityEngine.Random.Range(0, aiDamage.impactHeavyRight.Length)].clip : a["impactRight" + UnityEngine.Random.Range(0, aiDamage.impactRight.Length)].clip; else if (aiDamage.deathFront.Length != 0) aiDamage.damageAnimation = a["deathRight" + UnityEngine.Random.Range(0, aiDamage.deathRight.Length)].clip;
 		}
 		AnimationState animState = a[aiDamage.damageAnimation.name];
 		// A dying character reports the death clip length as deathTime; a living one reports zero.
@@ -557,9 +554,9 @@ public class AIAnimation : MonoBehaviour
 		if (a != null && hasWeapon)
 		{
 			BroadcastMessage("WeaponChanged", SendMessageOptions.DontRequireReceiver);
-			a.Stop(RuntimeServices.op_Addition("aiming", aiWeapons.weaponIndex));
-			a.Stop(RuntimeServices.op_Addition("shoot", aiWeapons.weaponIndex));
-			a.Stop(RuntimeServices.op_Addition("reload", aiWeapons.weaponIndex));
+			a.Stop("aiming" + aiWeapons.weaponIndex);
+			a.Stop("shoot" + aiWeapons.weaponIndex);
+			a.Stop("reload" + aiWeapons.weaponIndex);
 		}
 		if (aiDamage.damageAnimation != null) a.Stop(aiDamage.damageAnimation.name);
 		if (a != null && !aiNoLocomotion.hasNoLocomotion) if (!hasWeapon) a.Play(aiAnims[0].locomotionAnim); else a.Play(aiAnims[aiWeapons.weaponIndex].locomotionAnim);

@@ -137,40 +137,40 @@ public class EnemyMassRespawn : MonoBehaviour
 			case SpawnIf.AllCases:
 				// A coroutine is started on every tick the player stays in range; doRespawn keeps
 				// only one of them spawning during each wait.
-				StartCoroutine_Auto(Respawn());
+				StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerHasFirstKey:
 				if (player.hasFirstKey == required)
-					StartCoroutine_Auto(Respawn());
+					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerUsedFirstKey:
 				if (player.firstKeyUsed == required)
-					StartCoroutine_Auto(Respawn());
+					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerHasSecondKey:
 				if (player.hasSecondKey == required)
-					StartCoroutine_Auto(Respawn());
+					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerUsedSecondKey:
 				if (player.secondKeyUsed == required)
-					StartCoroutine_Auto(Respawn());
+					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerHasThirdKey:
 				if (player.hasThirdKey == required)
-					StartCoroutine_Auto(Respawn());
+					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerUsedThirdKey:
 				if (player.thirdKeyUsed == required)
-					StartCoroutine_Auto(Respawn());
+					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.ItemFound:
 				if (GameStatus.itemsFound == foundItemNumber)
-					StartCoroutine_Auto(Respawn());
+					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.SpecificTime:
 				// The window is in seconds since the level was loaded.
 				timeToRespawn = Time.timeSinceLevelLoad >= timeFrom && Time.timeSinceLevelLoad <= timeTo;
-				if (timeToRespawn) StartCoroutine_Auto(Respawn());
+				if (timeToRespawn) StartCoroutine(Respawn());
 				break;
 			}
 		}

@@ -1,5 +1,4 @@
 using System;
-using UnityScript.Lang;
 using UnityEngine;
 
 [Serializable]
@@ -50,7 +49,7 @@ public class Spawner : MonoBehaviour
 			}
 		}
 		GameObject result;
-		if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(objectCache, null))
+		if (objectCache == null)
 		{
 			result = ((GameObject)((UnityEngine.Object)GameObject.Instantiate(prefab, position, rotation)));
 		}

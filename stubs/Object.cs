@@ -324,7 +324,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, at = Time.time + time, repeat = -1f });
 		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
 			Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, at = Time.time + time, repeat = repeatRate });
