@@ -561,18 +561,4 @@ public class AIAnimation : MonoBehaviour
 		if (aiDamage.damageAnimation != null) a.Stop(aiDamage.damageAnimation.name);
 		if (a != null && !aiNoLocomotion.hasNoLocomotion) if (!hasWeapon) a.Play(aiAnims[0].locomotionAnim); else a.Play(aiAnims[aiWeapons.weaponIndex].locomotionAnim);
 	}
-	public virtual void Main()
-	{
-	}
-	public AIAnimation()
-	{
-		aiMovement = new AIMovement();
-		aiNoLocomotion = new AINoLocomotion();
-		aiAnims = new AIAnims[1];
-		aiDamage = new AIDamage();
-		aiJumping = new AIJumping();
-		aiIdle = new AIIdle();
-		aiLeftHand = new AILeftHand();
-		grounded = true;
-	}
 }

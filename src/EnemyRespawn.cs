@@ -637,10 +637,6 @@ public class EnemyRespawn : MonoBehaviour
 		Gizmos.color = Color.blue;
 		Gizmos.DrawRay(this.respawnPoint.transform.position, this.respawnPoint.transform.forward);
 	}
-
-	public virtual void Main()
-	{
-	}
 }
 
 public enum RespawnIf { AllCases, PlayerHasFirstKey, PlayerUsedFirstKey, PlayerHasSecondKey, PlayerUsedSecondKey, PlayerHasThirdKey, PlayerUsedThirdKey, ItemFound, SpecificTime }

@@ -50,8 +50,4 @@ public class GameOver : MonoBehaviour
 		GUI.matrix = Matrix4x4.TRS(new Vector3(0f, 0f, 0f), Quaternion.identity, Vector3.one * this.textScale);
 		GUI.Label(new Rect(0f, (float)Screen.height * 0.5f - (float)Screen.height * 0.05f, (float)Screen.width, (float)Screen.height * 0.1f), "Game Over", this.gameStatus.mainMenu.titlesGuiStyle);
 	}
-
-	public virtual void Main()
-	{
-	}
 }

@@ -11,10 +11,6 @@ public class Spawner : MonoBehaviour
 
 	public System.Collections.Hashtable activeCachedObjects;
 
-	public Spawner()
-	{
-	}
-
 	/// <summary>
 	/// Sums every cache's cacheSize so the active-object table is sized once for all pooled copies.
 	/// Also publishes this instance for the static Spawn and Destroy.

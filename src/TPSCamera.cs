@@ -409,6 +409,4 @@ public class TPSCamera : MonoBehaviour
 		pauseEffect = GetComponent(GameStatus.pauseEffect) as MonoBehaviour;
 		if(pauseEffect != null) pauseEffect.enabled = false;
 	}
-	
-	public virtual void Main () {}
 }
