@@ -57,7 +57,7 @@ public class EnemyMassRespawn : MonoBehaviour
 	private bool wasOutside = true;
 	private bool timeToRespawn = true;
 	private int respawnedEnemies;
-	private List<GameObject> arr = new List<GameObject>();
+	private List<GameObject> spawnedUnits = new List<GameObject>();
 	private int counter;
 	private int randomNumber;
 
@@ -69,7 +69,7 @@ public class EnemyMassRespawn : MonoBehaviour
 			enabled = false;
 			return;
 		}
-		int cnt = 0;
+		int damageablePrefabs = 0;
 		for (int i = 0; i < enemyPrefab.Length; i++)
 		{
 			if (enemyPrefab[i] != null)
@@ -78,7 +78,7 @@ public class EnemyMassRespawn : MonoBehaviour
 				DamageReceiver receiver = enemyPrefab[i].GetComponent<DamageReceiver>();
 				if (damage != null)
 				{
-					cnt++;
+					damageablePrefabs++;
 					// The sign of counter later chooses which LevelStatus alive count and limit
 					// this spawner uses; zero means neither is tracked.
 					if (damage.isEnemy || damage.isBoss) counter++;
@@ -86,7 +86,7 @@ public class EnemyMassRespawn : MonoBehaviour
 				}
 				else if (receiver != null)
 				{
-					cnt++;
+					damageablePrefabs++;
 					if (receiver.isEnemy || receiver.isBoss) counter++;
 					else counter--;
 				}
@@ -102,7 +102,7 @@ public class EnemyMassRespawn : MonoBehaviour
 		// has counter equal to +Length (all enemies), -Length (all friends), or 0 with no
 		// damageable prefabs at all. Example: 3 prefabs, 2 enemies and 1 friend give counter 1,
 		// which fails the check.
-		if ((counter == 0 && cnt != 0) || (counter != 0 && Mathf.Abs(counter) != enemyPrefab.Length))
+		if ((counter == 0 && damageablePrefabs != 0) || (counter != 0 && Mathf.Abs(counter) != enemyPrefab.Length))
 		{
 			Debug.LogError("Use only one of three variants of prefabs - enemies, friends, or without CharacterDamage or DamageReciever scripts", transform);
 			enabled = false;
@@ -126,7 +126,6 @@ public class EnemyMassRespawn : MonoBehaviour
 
 	public virtual void CheckEnemies()
 	{
-		bool required = true;
 		float distance = Vector3.Distance(t.position, target.position);
 		// wasOutside gates spawning, so a new wave starts only after the previous one finished and
 		// the player has left the spawn range again.
@@ -140,27 +139,27 @@ public class EnemyMassRespawn : MonoBehaviour
 				StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerHasFirstKey:
-				if (player.hasFirstKey == required)
+				if (player.hasFirstKey)
 					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerUsedFirstKey:
-				if (player.firstKeyUsed == required)
+				if (player.firstKeyUsed)
 					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerHasSecondKey:
-				if (player.hasSecondKey == required)
+				if (player.hasSecondKey)
 					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerUsedSecondKey:
-				if (player.secondKeyUsed == required)
+				if (player.secondKeyUsed)
 					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerHasThirdKey:
-				if (player.hasThirdKey == required)
+				if (player.hasThirdKey)
 					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.PlayerUsedThirdKey:
-				if (player.thirdKeyUsed == required)
+				if (player.thirdKeyUsed)
 					StartCoroutine(Respawn());
 				break;
 			case SpawnIf.ItemFound:
@@ -174,15 +173,15 @@ public class EnemyMassRespawn : MonoBehaviour
 				break;
 			}
 		}
-		if (arr.Count > 0)
+		if (spawnedUnits.Count > 0)
 		{
-			for (int i = 0; i < arr.Count; i++)
+			for (int i = 0; i < spawnedUnits.Count; i++)
 			{
-				if (arr[i] != null)
+				if (spawnedUnits[i] != null)
 				{
-					float camDistance = Vector3.Distance(arr[i].transform.position, Camera.main.transform.position);
-					CharacterDamage damage = arr[i].GetComponent<CharacterDamage>();
-					DamageReceiver receiver = arr[i].GetComponent<DamageReceiver>();
+					float camDistance = Vector3.Distance(spawnedUnits[i].transform.position, Camera.main.transform.position);
+					CharacterDamage damage = spawnedUnits[i].GetComponent<CharacterDamage>();
+					DamageReceiver receiver = spawnedUnits[i].GetComponent<DamageReceiver>();
 					bool canEnable = true;
 					// An inactive object may always be woken when the matching cap is zero or less;
 					// under a cap, only while it is not yet reached.
@@ -192,39 +191,39 @@ public class EnemyMassRespawn : MonoBehaviour
 						canEnable = LevelStatus.maxFriends <= 0 || (LevelStatus.friendAliveCount < LevelStatus.maxFriends && camDistance > enableMinRange);
 					// Hiding or waking is measured from the main camera, not from this spawner or
 					// the player.
-					if (!(camDistance <= disableRange) && arr[i].activeSelf)
+					if (!(camDistance <= disableRange) && spawnedUnits[i].activeSelf)
 					{
-						arr[i].SetActive(false);
+						spawnedUnits[i].SetActive(false);
 						// Hidden objects are taken off the alive count so distant ones do not use
 						// up the cap.
 						if (counter > 0) LevelStatus.enemyAliveCount--;
 						else if (counter < 0) LevelStatus.friendAliveCount--;
 					}
-					else if (!(camDistance >= disableRange) && !arr[i].activeSelf)
+					else if (!(camDistance >= disableRange) && !spawnedUnits[i].activeSelf)
 					{
 						if (damage != null || receiver != null)
 						{
 							if (canEnable)
 							{
-								arr[i].SetActive(true);
+								spawnedUnits[i].SetActive(true);
 								// Reactivation resets the weapon choice, so it is selected again.
 								if (selectEnemyWeapon)
-									arr[i].BroadcastMessage("SelectWeapon", weaponIndex, SendMessageOptions.DontRequireReceiver);
+									spawnedUnits[i].BroadcastMessage("SelectWeapon", weaponIndex, SendMessageOptions.DontRequireReceiver);
 								if (counter > 0) LevelStatus.enemyAliveCount++;
 								else if (counter < 0) LevelStatus.friendAliveCount++;
 							}
 						}
-						else arr[i].SetActive(true);
+						else spawnedUnits[i].SetActive(true);
 					}
 					// A specific-time spawner checked outside its window destroys its units beyond
 					// disableRange.
-					if (!(camDistance <= disableRange) && !timeToRespawn) Spawner.Destroy(arr[i]);
+					if (!(camDistance <= disableRange) && !timeToRespawn) Spawner.Destroy(spawnedUnits[i]);
 					// Dead entries are dropped after the visibility handling above has run for
 					// them in this pass.
 					if ((damage != null && damage.hitPoints <= 0) || (receiver != null && !(receiver.hitPoints > 0)))
-						arr.RemoveAt(i--);
+						spawnedUnits.RemoveAt(i--);
 				}
-				else arr.RemoveAt(i--);
+				else spawnedUnits.RemoveAt(i--);
 			}
 		}
 		else if (!oneTimeRespawn && !wasOutside && !(distance <= spawnRange)) wasOutside = true;
@@ -252,7 +251,7 @@ public class EnemyMassRespawn : MonoBehaviour
 			{
 				GameObject point = respawnPoint[UnityEngine.Random.Range(0, respawnPoint.Length)];
 				GameObject spawned = Spawner.Spawn(enemyPrefab[UnityEngine.Random.Range(0, enemyPrefab.Length)], point.transform.position, point.transform.rotation);
-				arr.Add(spawned);
+				spawnedUnits.Add(spawned);
 				// The spawned object is given this spawner so it can call RemoveEnemy on it.
 				spawned.SendMessage("SetRespawn", gameObject, SendMessageOptions.DontRequireReceiver);
 				respawnedEnemies++;
@@ -338,33 +337,33 @@ public class EnemyMassRespawn : MonoBehaviour
 
 	public virtual void RemoveEnemy(GameObject enemy)
 	{
-		for (int i = 0; i < arr.Count; i++)
+		for (int i = 0; i < spawnedUnits.Count; i++)
 		{
 			// Removing while moving forward skips the entry right after each removal. This works
 			// for a single match.
-			if (enemy == arr[i]) arr.RemoveAt(i);
+			if (enemy == spawnedUnits[i]) spawnedUnits.RemoveAt(i);
 		}
 	}
 
 	public virtual void OnDisable()
 	{
-		if (arr.Count > 0)
+		if (spawnedUnits.Count > 0)
 		{
-			for (int i = 0; i < arr.Count; i++)
+			for (int i = 0; i < spawnedUnits.Count; i++)
 			{
-				if (arr[i] != null)
+				if (spawnedUnits[i] != null)
 				{
-					if (arr[i].activeSelf)
+					if (spawnedUnits[i].activeSelf)
 					{
 						// Only active entries are subtracted, because hidden ones were already
 						// taken off the count when they were deactivated.
 						if (counter > 0) LevelStatus.enemyAliveCount--;
 						else if (counter < 0) LevelStatus.friendAliveCount--;
 					}
-					Spawner.Destroy(arr[i]);
+					Spawner.Destroy(spawnedUnits[i]);
 				}
 			}
-			arr.Clear();
+			spawnedUnits.Clear();
 		}
 	}
 

@@ -115,7 +115,7 @@ public class EnemyRespawn : MonoBehaviour
 
 	private bool timeToRespawn = true;
 
-	private List<GameObject> arr = new List<GameObject>();
+	private List<GameObject> spawnedUnits = new List<GameObject>();
 
 	private int counter;
 
@@ -130,7 +130,7 @@ public class EnemyRespawn : MonoBehaviour
 		}
 		else
 		{
-			int num = 0;
+			int damageablePrefabs = 0;
 			for (int i = 0; i < enemyPrefab.Length; i++)
 			{
 				if (enemyPrefab[i] == null)
@@ -139,12 +139,12 @@ public class EnemyRespawn : MonoBehaviour
 					base.enabled = false;
 					return;
 				}
-				CharacterDamage component = enemyPrefab[i].GetComponent<CharacterDamage>();
-				DamageReceiver component2 = enemyPrefab[i].GetComponent<DamageReceiver>();
-				if (component != null)
+				CharacterDamage damage = enemyPrefab[i].GetComponent<CharacterDamage>();
+				DamageReceiver receiver = enemyPrefab[i].GetComponent<DamageReceiver>();
+				if (damage != null)
 				{
-					num++;
-					if (component.isEnemy || component.isBoss)
+					damageablePrefabs++;
+					if (damage.isEnemy || damage.isBoss)
 					{
 						this.counter++;
 					}
@@ -153,10 +153,10 @@ public class EnemyRespawn : MonoBehaviour
 						this.counter--;
 					}
 				}
-				else if (component2 != null)
+				else if (receiver != null)
 				{
-					num++;
-					if (component2.isEnemy || component2.isBoss)
+					damageablePrefabs++;
+					if (receiver.isEnemy || receiver.isBoss)
 					{
 						this.counter++;
 					}
@@ -168,10 +168,10 @@ public class EnemyRespawn : MonoBehaviour
 			}
 			// counter gains 1 for each enemy or boss prefab and loses 1 for each friendly one.
 			// Prefabs with neither damage script add nothing. Only two mixes pass: no prefab has a
-			// script (counter 0, num 0), or all are on one side (|counter| equals the prefab
-			// count). For example, 3 enemies give 3 and pass, while 2 enemies and 1 friend give 1
-			// and are rejected.
-			if ((this.counter == 0 && num != 0) || (this.counter != 0 && Mathf.Abs(this.counter) != this.enemyPrefab.Length))
+			// script (counter 0, damageablePrefabs 0), or all are on one side (|counter| equals
+			// the prefab count). For example, 3 enemies give 3 and pass, while 2 enemies and 1
+			// friend give 1 and are rejected.
+			if ((this.counter == 0 && damageablePrefabs != 0) || (this.counter != 0 && Mathf.Abs(this.counter) != this.enemyPrefab.Length))
 			{
 				Debug.LogError("Use only one of three variants of prefabs - enemies, friends, or without CharacterDamage or DamageReciever scripts", base.transform);
 				base.enabled = false;
@@ -206,11 +206,10 @@ public class EnemyRespawn : MonoBehaviour
 	/// </summary>
 	public virtual void CheckEnemies()
 	{
-		bool flag = true;
-		float num = Vector3.Distance(this.t.position, this.target.position);
+		float distance = Vector3.Distance(this.t.position, this.target.position);
 		// wasOutside is cleared only when a spawn actually completes, so one entry into range
 		// gives at most one group.
-		if (this.wasOutside && num < this.spawnRange)
+		if (this.wasOutside && distance < this.spawnRange)
 		{
 			// Each condition is tested only while the player is in range. ItemFound needs the
 			// found count to equal foundItemNumber exactly.
@@ -221,7 +220,7 @@ public class EnemyRespawn : MonoBehaviour
 				base.StartCoroutine(this.Respawn());
 				break;
 			case RespawnIf.PlayerHasFirstKey:
-				if (this.player.hasFirstKey == flag)
+				if (this.player.hasFirstKey)
 				{
 					base.StartCoroutine(this.Respawn());
 				}
@@ -254,60 +253,60 @@ public class EnemyRespawn : MonoBehaviour
 										base.StartCoroutine(this.Respawn());
 									}
 								}
-								else if (this.player.thirdKeyUsed == flag)
+								else if (this.player.thirdKeyUsed)
 								{
 									base.StartCoroutine(this.Respawn());
 								}
 							}
-							else if (this.player.hasThirdKey == flag)
+							else if (this.player.hasThirdKey)
 							{
 								base.StartCoroutine(this.Respawn());
 							}
 						}
-						else if (this.player.secondKeyUsed == flag)
+						else if (this.player.secondKeyUsed)
 						{
 							base.StartCoroutine(this.Respawn());
 						}
 					}
-					else if (this.player.hasSecondKey == flag)
+					else if (this.player.hasSecondKey)
 					{
 						base.StartCoroutine(this.Respawn());
 					}
 				}
-				else if (this.player.firstKeyUsed == flag)
+				else if (this.player.firstKeyUsed)
 				{
 					base.StartCoroutine(this.Respawn());
 				}
 				break;
 			}
 		}
-		if (this.arr.Count > 0)
+		if (this.spawnedUnits.Count > 0)
 		{
-			for (int i = 0; i < this.arr.Count; i++)
+			for (int i = 0; i < this.spawnedUnits.Count; i++)
 			{
-				if (this.arr[i] != null)
+				if (this.spawnedUnits[i] != null)
 				{
-					float num2 = Vector3.Distance(this.arr[i].transform.position, Camera.main.transform.position);
-					CharacterDamage component = this.arr[i].GetComponent<CharacterDamage>();
-					DamageReceiver component2 = this.arr[i].GetComponent<DamageReceiver>();
+					float camDistance = Vector3.Distance(this.spawnedUnits[i].transform.position, Camera.main.transform.position);
+					CharacterDamage damage = this.spawnedUnits[i].GetComponent<CharacterDamage>();
+					DamageReceiver receiver = this.spawnedUnits[i].GetComponent<DamageReceiver>();
 					// Decides whether a deactivated unit may come back. With no cap (max <= 0) it
 					// always may. Under a cap, there must be room for a full group and the unit
 					// must be farther than enableMinRange from the camera, so it does not appear
 					// right in front of the player.
-					bool flag2 = true;
+					bool canEnable = true;
 					if (this.counter > 0)
 					{
-						flag2 = (LevelStatus.maxEnemies <= 0 || (LevelStatus.enemyAliveCount + this.numberOfEnemies <= LevelStatus.maxEnemies && num2 > this.enableMinRange));
+						canEnable = (LevelStatus.maxEnemies <= 0 || (LevelStatus.enemyAliveCount + this.numberOfEnemies <= LevelStatus.maxEnemies && camDistance > this.enableMinRange));
 					}
 					else if (this.counter < 0)
 					{
-						flag2 = (LevelStatus.maxFriends <= 0 || (LevelStatus.friendAliveCount + this.numberOfEnemies <= LevelStatus.maxFriends && num2 > this.enableMinRange));
+						canEnable = (LevelStatus.maxFriends <= 0 || (LevelStatus.friendAliveCount + this.numberOfEnemies <= LevelStatus.maxFriends && camDistance > this.enableMinRange));
 					}
 					// Alive counts only track active units, so every deactivation decrements and
 					// every reactivation increments the matching side.
-					if (num2 > this.disableRange && this.arr[i].activeSelf)
+					if (camDistance > this.disableRange && this.spawnedUnits[i].activeSelf)
 					{
-						this.arr[i].SetActive(false);
+						this.spawnedUnits[i].SetActive(false);
 						if (this.counter > 0)
 						{
 							LevelStatus.enemyAliveCount--;
@@ -317,16 +316,16 @@ public class EnemyRespawn : MonoBehaviour
 							LevelStatus.friendAliveCount--;
 						}
 					}
-					else if (num2 < this.disableRange && !this.arr[i].activeSelf)
+					else if (camDistance < this.disableRange && !this.spawnedUnits[i].activeSelf)
 					{
-						if (component != null || component2 != null)
+						if (damage != null || receiver != null)
 						{
-							if (flag2)
+							if (canEnable)
 							{
-								this.arr[i].SetActive(true);
+								this.spawnedUnits[i].SetActive(true);
 								if (this.selectEnemyWeapon)
 								{
-									this.arr[i].BroadcastMessage("SelectWeapon", this.weaponIndex, SendMessageOptions.DontRequireReceiver);
+									this.spawnedUnits[i].BroadcastMessage("SelectWeapon", this.weaponIndex, SendMessageOptions.DontRequireReceiver);
 								}
 								if (this.counter > 0)
 								{
@@ -340,26 +339,26 @@ public class EnemyRespawn : MonoBehaviour
 						}
 						else
 						{
-							this.arr[i].SetActive(true);
+							this.spawnedUnits[i].SetActive(true);
 						}
 					}
-					if (num2 > this.disableRange && !this.timeToRespawn)
+					if (camDistance > this.disableRange && !this.timeToRespawn)
 					{
-						Spawner.Destroy(this.arr[i]);
+						Spawner.Destroy(this.spawnedUnits[i]);
 					}
 					// Dead units stop being tracked here but are not destroyed.
-					if ((component != null && component.hitPoints <= 0) || (component2 != null && component2.hitPoints <= 0))
+					if ((damage != null && damage.hitPoints <= 0) || (receiver != null && receiver.hitPoints <= 0))
 					{
-						this.arr.RemoveAt(i--);
+						this.spawnedUnits.RemoveAt(i--);
 					}
 				}
 				else
 				{
-					this.arr.RemoveAt(i--);
+					this.spawnedUnits.RemoveAt(i--);
 				}
 			}
 		}
-		else if (!this.oneTimeRespawn && !this.wasOutside && num > this.spawnRange)
+		else if (!this.oneTimeRespawn && !this.wasOutside && distance > this.spawnRange)
 		{
 			this.wasOutside = true;
 		}
@@ -373,18 +372,18 @@ public class EnemyRespawn : MonoBehaviour
 	public virtual IEnumerator Respawn()
 	{
 		yield return new WaitForSeconds(UnityEngine.Random.Range(this.respawnDelayMin, this.respawnDelayMax));
-		bool flag = false;
+		bool limitReached = false;
 		// A grid is gridX times gridY units, whatever numberOfEnemies says.
 		int group = this.spawnInGrid ? this.gridX * this.gridY : this.numberOfEnemies;
 		if (this.counter > 0)
 		{
-			flag = (LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + group > LevelStatus.maxEnemies);
+			limitReached = (LevelStatus.maxEnemies > 0 && LevelStatus.enemyAliveCount + group > LevelStatus.maxEnemies);
 		}
 		else if (this.counter < 0)
 		{
-			flag = (LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + group > LevelStatus.maxFriends);
+			limitReached = (LevelStatus.maxFriends > 0 && LevelStatus.friendAliveCount + group > LevelStatus.maxFriends);
 		}
-		if (!(this.wasOutside && !flag))
+		if (!(this.wasOutside && !limitReached))
 		{
 			yield break;
 		}
@@ -394,11 +393,11 @@ public class EnemyRespawn : MonoBehaviour
 			{
 				// Places units evenly around a circle. For example, 4 units at radius 5 sit at 0,
 				// 90, 180 and 270 degrees around the respawn point.
-				float f = (float)i * 3.14159274f * 2f / (float)this.numberOfEnemies;
-				Vector3 a = new Vector3(Mathf.Cos(f), 0f, Mathf.Sin(f)) * this.radius;
-				Vector3 position = a + this.respawnPoint.transform.position;
+				float angle = (float)i * 3.14159274f * 2f / (float)this.numberOfEnemies;
+				Vector3 offset = new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * this.radius;
+				Vector3 position = offset + this.respawnPoint.transform.position;
 				GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, this.respawnPoint.transform.rotation);
-				this.arr.Add(enemy);
+				this.spawnedUnits.Add(enemy);
 				// Hands this spawner's object to the unit; units without a receiver ignore it.
 				enemy.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
 				if (this.counter > 0)
@@ -431,11 +430,11 @@ public class EnemyRespawn : MonoBehaviour
 					// Grid mode ignores numberOfEnemies and spawns gridX times gridY units; 3 by 2
 					// gives 6, stepping along +X and +Z by spacing, each facing a random
 					// direction.
-					Vector3 a2 = new Vector3((float)k, 0f, (float)j) * this.spacing;
-					Vector3 position2 = a2 + this.respawnPoint.transform.position;
-					GameObject enemy2 = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position2, Quaternion.AngleAxis((float)UnityEngine.Random.Range(0, 360), Vector3.up));
-					this.arr.Add(enemy2);
-					enemy2.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
+					Vector3 offset = new Vector3((float)k, 0f, (float)j) * this.spacing;
+					Vector3 position = offset + this.respawnPoint.transform.position;
+					GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, Quaternion.AngleAxis((float)UnityEngine.Random.Range(0, 360), Vector3.up));
+					this.spawnedUnits.Add(enemy);
+					enemy.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
 					if (this.counter > 0)
 					{
 						LevelStatus.enemyAliveCount++;
@@ -444,14 +443,14 @@ public class EnemyRespawn : MonoBehaviour
 					{
 						LevelStatus.friendAliveCount++;
 					}
-					this.SetParams(enemy2);
+					this.SetParams(enemy);
 					if (this.respawnEffect != null)
 					{
-						Spawner.Spawn(this.respawnEffect, position2, this.respawnPoint.transform.rotation);
+						Spawner.Spawn(this.respawnEffect, position, this.respawnPoint.transform.rotation);
 					}
-					if (this.respawnSound != null && !Physics.Linecast(position2 + Vector3.up, Camera.main.transform.position))
+					if (this.respawnSound != null && !Physics.Linecast(position + Vector3.up, Camera.main.transform.position))
 					{
-						AudioSource.PlayClipAtPoint(this.respawnSound, position2);
+						AudioSource.PlayClipAtPoint(this.respawnSound, position);
 					}
 				}
 			}
@@ -471,109 +470,109 @@ public class EnemyRespawn : MonoBehaviour
 		{
 			enemy.BroadcastMessage("SelectWeapon", this.weaponIndex, SendMessageOptions.DontRequireReceiver);
 		}
-		FriendlyAI component = enemy.GetComponent<FriendlyAI>();
-		EnemyAI component2 = enemy.GetComponent<EnemyAI>();
-		AnimalAI component3 = enemy.GetComponent<AnimalAI>();
-		SentryGun component4 = enemy.GetComponent<SentryGun>();
-		if (component != null)
+		FriendlyAI friendly = enemy.GetComponent<FriendlyAI>();
+		EnemyAI enemyAI = enemy.GetComponent<EnemyAI>();
+		AnimalAI animal = enemy.GetComponent<AnimalAI>();
+		SentryGun sentry = enemy.GetComponent<SentryGun>();
+		if (friendly != null)
 		{
 			if (this.setAttackRange)
 			{
-				component.attackRange = this.attackRange;
+				friendly.attackRange = this.attackRange;
 			}
 			if (this.setShootRange)
 			{
-				component.shootRange = this.shootRange;
+				friendly.shootRange = this.shootRange;
 			}
 			if (this.setBurstIntervalMin)
 			{
-				component.burstIntervalMin = this.burstIntervalMin;
+				friendly.burstIntervalMin = this.burstIntervalMin;
 			}
 			if (this.setBurstIntervalMax)
 			{
-				component.burstIntervalMax = this.burstIntervalMax;
+				friendly.burstIntervalMax = this.burstIntervalMax;
 			}
 			if (this.setBurstTimeMin)
 			{
-				component.burstTimeMin = this.burstTimeMin;
+				friendly.burstTimeMin = this.burstTimeMin;
 			}
 			if (this.setBurstTimeMax)
 			{
-				component.burstTimeMax = this.burstTimeMax;
+				friendly.burstTimeMax = this.burstTimeMax;
 			}
 			if (this.setShoot)
 			{
-				component.shootEnemies = this.shootEnemies;
+				friendly.shootEnemies = this.shootEnemies;
 			}
 			if (this.setMove)
 			{
-				component.moveTowardsEnemies = this.moveTowardsEnemies;
+				friendly.moveTowardsEnemies = this.moveTowardsEnemies;
 			}
 			if (this.setSearch)
 			{
-				component.searchForEnemies = this.searchForEnemies;
+				friendly.searchForEnemies = this.searchForEnemies;
 			}
-			component.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
+			friendly.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
 		}
-		else if (component2 != null)
+		else if (enemyAI != null)
 		{
 			if (this.setAttackRange)
 			{
-				component2.attackRange = this.attackRange;
+				enemyAI.attackRange = this.attackRange;
 			}
 			if (this.setShootRange)
 			{
-				component2.shootRange = this.shootRange;
+				enemyAI.shootRange = this.shootRange;
 			}
 			if (this.setBurstIntervalMin)
 			{
-				component2.burstIntervalMin = this.burstIntervalMin;
+				enemyAI.burstIntervalMin = this.burstIntervalMin;
 			}
 			if (this.setBurstIntervalMax)
 			{
-				component2.burstIntervalMax = this.burstIntervalMax;
+				enemyAI.burstIntervalMax = this.burstIntervalMax;
 			}
 			if (this.setBurstTimeMin)
 			{
-				component2.burstTimeMin = this.burstTimeMin;
+				enemyAI.burstTimeMin = this.burstTimeMin;
 			}
 			if (this.setBurstTimeMax)
 			{
-				component2.burstTimeMax = this.burstTimeMax;
+				enemyAI.burstTimeMax = this.burstTimeMax;
 			}
 			if (this.setShoot)
 			{
-				component2.shootEnemies = this.shootEnemies;
+				enemyAI.shootEnemies = this.shootEnemies;
 			}
 			if (this.setMove)
 			{
-				component2.moveTowardsEnemies = this.moveTowardsEnemies;
+				enemyAI.moveTowardsEnemies = this.moveTowardsEnemies;
 			}
 			if (this.setSearch)
 			{
-				component2.searchForEnemies = this.searchForEnemies;
+				enemyAI.searchForEnemies = this.searchForEnemies;
 			}
-			component2.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
+			enemyAI.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
 		}
-		else if (component3 != null)
+		else if (animal != null)
 		{
 			if (this.setSightRange)
 			{
-				component3.sightRange = this.sightRange;
+				animal.sightRange = this.sightRange;
 			}
 			if (this.setAttackRange)
 			{
-				component3.attackRange = this.attackRange;
+				animal.attackRange = this.attackRange;
 			}
 			if (this.setRetreat)
 			{
-				component3.retreatProbability = this.retreatProbability;
+				animal.retreatProbability = this.retreatProbability;
 			}
-			component3.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
+			animal.waypointsGroupName = this.waypointsGroupName[this.randomNumber];
 		}
-		else if (component4 != null && this.setAttackRange)
+		else if (sentry != null && this.setAttackRange)
 		{
-			component4.attackRange = this.attackRange;
+			sentry.attackRange = this.attackRange;
 		}
 	}
 
@@ -582,11 +581,11 @@ public class EnemyRespawn : MonoBehaviour
 	/// </summary>
 	public virtual void RemoveEnemy(GameObject enemy)
 	{
-		for (int i = 0; i < this.arr.Count; i++)
+		for (int i = 0; i < this.spawnedUnits.Count; i++)
 		{
-			if (enemy == this.arr[i])
+			if (enemy == this.spawnedUnits[i])
 			{
-				this.arr.RemoveAt(i);
+				this.spawnedUnits.RemoveAt(i);
 			}
 		}
 	}
@@ -597,13 +596,13 @@ public class EnemyRespawn : MonoBehaviour
 	/// </summary>
 	public virtual void OnDisable()
 	{
-		if (this.arr.Count > 0)
+		if (this.spawnedUnits.Count > 0)
 		{
-			for (int i = 0; i < this.arr.Count; i++)
+			for (int i = 0; i < this.spawnedUnits.Count; i++)
 			{
-				if (this.arr[i] != null)
+				if (this.spawnedUnits[i] != null)
 				{
-					if (this.arr[i].activeSelf)
+					if (this.spawnedUnits[i].activeSelf)
 					{
 						if (this.counter > 0)
 						{
@@ -614,10 +613,10 @@ public class EnemyRespawn : MonoBehaviour
 							LevelStatus.friendAliveCount--;
 						}
 					}
-					Spawner.Destroy(this.arr[i]);
+					Spawner.Destroy(this.spawnedUnits[i]);
 				}
 			}
-			this.arr.Clear();
+			this.spawnedUnits.Clear();
 		}
 	}
 
