@@ -281,14 +281,14 @@ public class AIAnimation : MonoBehaviour
 			// the current idle clip has played to its end.
 			if ((!waiting && Time.time > aiIdle.idleTimer + aiIdle.idleTimeThreshold) || (waiting && a[aiIdle.waitingAnimation].time >= a[aiIdle.waitingAnimation].length))
 			{
-				int num = UnityEngine.Random.Range(0, aiIdle.idleAnimations.Length);
-				aiIdle.waitingAnimation = a["idleAnimation" + num].name;
+				int idleIndex = UnityEngine.Random.Range(0, aiIdle.idleAnimations.Length);
+				aiIdle.waitingAnimation = a["idleAnimation" + idleIndex].name;
 				a[aiIdle.waitingAnimation].time = 0;
 				a.CrossFade(aiIdle.waitingAnimation, 0.3f);
 				// Sounds match clips by index; a clip with no sound stops any sound still playing.
-				if (num < aiIdle.idleSounds.Length && aiIdle.idleSounds[num] != null)
+				if (idleIndex < aiIdle.idleSounds.Length && aiIdle.idleSounds[idleIndex] != null)
 				{
-					audio.clip = aiIdle.idleSounds[num];
+					audio.clip = aiIdle.idleSounds[idleIndex];
 					audio.volume = vol;
 					audio.Play();
 				}
@@ -307,12 +307,12 @@ public class AIAnimation : MonoBehaviour
 			armIK.arms[0].adjustment = 1;
 		}
 		else if (armIK != null) armIK.arms[0].adjustment = 0;
-		Vector3 vector2;
+		Vector3 localVelocity;
 		if (aiNoLocomotion.hasNoLocomotion)
 		{
 			// A unit without a weapon has no AIWeapons and uses the first set, as locomotion does.
 			int weaponIndex = !hasWeapon ? 0 : aiWeapons.weaponIndex;
-			vector2 = t.InverseTransformDirection(controller.velocity);
+			localVelocity = t.InverseTransformDirection(controller.velocity);
 			if (velocityMagnitude <= aiMovement.minMovementSpeed)
 			{
 				a.CrossFade(aiAnims[weaponIndex].noLocomotionStand.name, 0.3f);
@@ -323,7 +323,7 @@ public class AIAnimation : MonoBehaviour
 				// Playback speed follows actual speed over walkSpeed, clamped to 0.5 to 2, and
 				// turns negative when moving backwards. At walkSpeed 2 and velocity 3 the factor
 				// is 1.5.
-				a[aiAnims[weaponIndex].noLocomotionWalk.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.walkSpeed, 0.5f, 2f) * Mathf.Sign(vector2.z);
+				a[aiAnims[weaponIndex].noLocomotionWalk.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.walkSpeed, 0.5f, 2f) * Mathf.Sign(localVelocity.z);
 				if (grounded && Time.time > aiNoLocomotion.footstepTimer)
 				{
 					// Feet alternate through swapFoot; with no left foot assigned, every step uses
@@ -347,7 +347,7 @@ public class AIAnimation : MonoBehaviour
 			else if (cm.movement.maxForwardSpeed > aiMovement.walkSpeed)
 			{
 				a.CrossFade(aiAnims[weaponIndex].noLocomotionRun.name, 0.3f);
-				a[aiAnims[weaponIndex].noLocomotionRun.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.runSpeed, 0.5f, 2f) * Mathf.Sign(vector2.z);
+				a[aiAnims[weaponIndex].noLocomotionRun.name].speed = aiNoLocomotion.speedMultiplier * Mathf.Clamp(velocityMagnitude / aiMovement.runSpeed, 0.5f, 2f) * Mathf.Sign(localVelocity.z);
 				if (grounded && Time.time > aiNoLocomotion.footstepTimer)
 				{
 					if (aiNoLocomotion.leftFoot != null && aiNoLocomotion.swapFoot)
@@ -373,12 +373,12 @@ public class AIAnimation : MonoBehaviour
 		{
 			// In the air the turn rate is scaled by air over ground acceleration, so turning slows
 			// as much as steering does.
-			float b = !cm.grounded ? aiMovement.maxRotationSpeed * cm.movement.maxAirAcceleration / cm.movement.maxGroundAcceleration : aiMovement.maxRotationSpeed;
-			Vector3 v = ConstantSlerp(t.forward, facingDirection, b * Time.deltaTime);
+			float rotationSpeed = !cm.grounded ? aiMovement.maxRotationSpeed * cm.movement.maxAirAcceleration / cm.movement.maxGroundAcceleration : aiMovement.maxRotationSpeed;
+			Vector3 forward = ConstantSlerp(t.forward, facingDirection, rotationSpeed * Time.deltaTime);
 			// Flattening keeps the character upright when the target direction has a vertical
 			// part.
-			v = ProjectOntoPlane(v, t.up);
-			t.rotation = Quaternion.LookRotation(v, t.up);
+			forward = ProjectOntoPlane(forward, t.up);
+			t.rotation = Quaternion.LookRotation(forward, t.up);
 		}
 	}
 	public virtual Vector3 ProjectOntoPlane(Vector3 v, Vector3 normal)
@@ -434,13 +434,13 @@ public class AIAnimation : MonoBehaviour
 		// is 90 degrees or more away, so the character turns before walking.
 		if (aiMovement.minMovementSpeed > 0)
 		{
-			Vector3 lhs = t.TransformDirection(Vector3.forward);
-			float num = Vector3.Dot(lhs, direction.normalized);
-			num = Mathf.Clamp01(num);
-			cm.movement.maxForwardSpeed = cm.movement.maxForwardSpeed * num;
+			Vector3 forward = t.TransformDirection(Vector3.forward);
+			float speedFactor = Vector3.Dot(forward, direction.normalized);
+			speedFactor = Mathf.Clamp01(speedFactor);
+			cm.movement.maxForwardSpeed = cm.movement.maxForwardSpeed * speedFactor;
 		}
-		Vector3 vector = Vector3.forward;
-		if (vector.magnitude > 1) vector = vector.normalized;
+		Vector3 moveDirection = Vector3.forward;
+		if (moveDirection.magnitude > 1) moveDirection = moveDirection.normalized;
 		// Below the minimum speed the character stops rather than creeping.
 		if (cm.movement.maxForwardSpeed < aiMovement.minMovementSpeed)
 		{
@@ -448,15 +448,15 @@ public class AIAnimation : MonoBehaviour
 		}
 		else
 		{
-			cm.inputMoveDirection = t.TransformDirection(vector);
+			cm.inputMoveDirection = t.TransformDirection(moveDirection);
 		}
 	}
 	public virtual void MoveBackwards(Vector3 direction)
 	{
 		if (aiDamage.noRepeat) return;
-		Vector3 vector = -Vector3.forward;
-		if (vector.magnitude > 1) vector = vector.normalized;
-		cm.inputMoveDirection = t.TransformDirection(vector);
+		Vector3 moveDirection = -Vector3.forward;
+		if (moveDirection.magnitude > 1) moveDirection = moveDirection.normalized;
+		cm.inputMoveDirection = t.TransformDirection(moveDirection);
 	}
 	public virtual IEnumerator Reloading(float reloadTime)
 	{

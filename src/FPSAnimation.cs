@@ -116,49 +116,48 @@ public class FPSAnimation : MonoBehaviour
 		{
 			aim = true;
 		}
-		for (int num = 0; num < fpsAnims.Length; num++)
+		for (int i = 0; i < fpsAnims.Length; i++)
 		{
-			if (!(fpsAnims[num].animatedMesh != null))
+			if (fpsAnims[i].animatedMesh == null)
 			{
 				continue;
 			}
 			// Clip names get the entry index as a suffix, so each weapon entry has its own names.
 			// Layer 2 holds movement loops, layer 3 the jump, and layer 4 the actions that
 			// override them.
-			SetupAnimation(num, fpsAnims[num].standAnim, "stand" + num, 2, standAnimsSpeed);
-			SetupAnimation(num, fpsAnims[num].standAimAnim, "standAim" + num, 2, standAnimsSpeed);
-			SetupAnimation(num, fpsAnims[num].standShootAnim, "standShoot" + num, 4, 1f);
-			SetupAnimation(num, fpsAnims[num].walkAnim, "walk" + num, 2, walkAnimsSpeed);
-			SetupAnimation(num, fpsAnims[num].walkAimAnim, "walkAim" + num, 2, walkAnimsSpeed);
-			SetupAnimation(num, fpsAnims[num].walkShootAnim, "walkShoot" + num, 4, 1f);
-			SetupAnimation(num, fpsAnims[num].runAnim, "run" + num, 2, runAnimsSpeed);
-			SetupAnimation(num, fpsAnims[num].runAimAnim, "runAim" + num, 2, runAnimsSpeed);
-			SetupAnimation(num, fpsAnims[num].runShootAnim, "runShoot" + num, 4, 1f);
-			SetupAnimation(num, fpsAnims[num].reloadAnim, "reload" + num, 4, 1f);
-			SetupAnimation(num, fpsAnims[num].changeWeaponAnim, "changeWeapon" + num, 4, 1f);
-			if (fpsAnims[num].deactivateAnimation != null)
+			SetupAnimation(i, fpsAnims[i].standAnim, "stand" + i, 2, standAnimsSpeed);
+			SetupAnimation(i, fpsAnims[i].standAimAnim, "standAim" + i, 2, standAnimsSpeed);
+			SetupAnimation(i, fpsAnims[i].standShootAnim, "standShoot" + i, 4, 1f);
+			SetupAnimation(i, fpsAnims[i].walkAnim, "walk" + i, 2, walkAnimsSpeed);
+			SetupAnimation(i, fpsAnims[i].walkAimAnim, "walkAim" + i, 2, walkAnimsSpeed);
+			SetupAnimation(i, fpsAnims[i].walkShootAnim, "walkShoot" + i, 4, 1f);
+			SetupAnimation(i, fpsAnims[i].runAnim, "run" + i, 2, runAnimsSpeed);
+			SetupAnimation(i, fpsAnims[i].runAimAnim, "runAim" + i, 2, runAnimsSpeed);
+			SetupAnimation(i, fpsAnims[i].runShootAnim, "runShoot" + i, 4, 1f);
+			SetupAnimation(i, fpsAnims[i].reloadAnim, "reload" + i, 4, 1f);
+			SetupAnimation(i, fpsAnims[i].changeWeaponAnim, "changeWeapon" + i, 4, 1f);
+			if (fpsAnims[i].deactivateAnimation != null)
 			{
-				fpsAnims[num].animatedMesh[fpsAnims[num].deactivateAnimation.name].wrapMode = WrapMode.Loop;
-				fpsAnims[num].animatedMesh[fpsAnims[num].deactivateAnimation.name].layer = 4;
+				fpsAnims[i].animatedMesh[fpsAnims[i].deactivateAnimation.name].wrapMode = WrapMode.Loop;
+				fpsAnims[i].animatedMesh[fpsAnims[i].deactivateAnimation.name].layer = 4;
 			}
-			if (fpsAnims[num].jumpingAnimation != null)
+			if (fpsAnims[i].jumpingAnimation != null)
 			{
-				fpsAnims[num].animatedMesh[fpsAnims[num].jumpingAnimation.name].wrapMode = WrapMode.ClampForever;
-				fpsAnims[num].animatedMesh[fpsAnims[num].jumpingAnimation.name].layer = 3;
+				fpsAnims[i].animatedMesh[fpsAnims[i].jumpingAnimation.name].wrapMode = WrapMode.ClampForever;
+				fpsAnims[i].animatedMesh[fpsAnims[i].jumpingAnimation.name].layer = 3;
 				fpsJumping.doJumping = true;
 			}
-			if (fpsAnims[num].idleAnimations.Length != 0)
+			if (fpsAnims[i].idleAnimations.Length != 0)
 			{
-				AnimationClip[] idleAnimations = fpsAnims[num].idleAnimations;
-				foreach (AnimationClip animationClip in idleAnimations)
+				foreach (AnimationClip animationClip in fpsAnims[i].idleAnimations)
 				{
-					fpsAnims[num].animatedMesh[animationClip.name].wrapMode = WrapMode.ClampForever;
-					fpsAnims[num].animatedMesh[animationClip.name].layer = 2;
+					fpsAnims[i].animatedMesh[animationClip.name].wrapMode = WrapMode.ClampForever;
+					fpsAnims[i].animatedMesh[animationClip.name].layer = 2;
 				}
-				fpsIdle.waitingAnimation = fpsAnims[num].idleAnimations[0].name;
+				fpsIdle.waitingAnimation = fpsAnims[i].idleAnimations[0].name;
 				fpsIdle.doWaiting = true;
 			}
-			fpsAnims[num].animatedMesh.playAutomatically = false;
+			fpsAnims[i].animatedMesh.playAutomatically = false;
 		}
 		StopIdle();
 	}
@@ -216,14 +215,14 @@ public class FPSAnimation : MonoBehaviour
 			}
 			if (directionVector != Vector3.zero)
 			{
-				float num = directionVector.magnitude;
+				float magnitude = directionVector.magnitude;
 				// Splits input into a unit direction and a length, then squares the length (capped
 				// at 1) for a softer response. A stick at 0.5 gives speed 0.25; a keyboard
 				// diagonal of length 1.41 is capped to 1.
-				directionVector /= num;
-				num = Mathf.Min(1f, num);
-				num *= num;
-				directionVector *= num;
+				directionVector /= magnitude;
+				magnitude = Mathf.Min(1f, magnitude);
+				magnitude *= magnitude;
+				directionVector *= magnitude;
 			}
 			// Shift flips whichever mode defaultIsWalk picks, so with defaultIsWalk true, holding
 			// shift runs. Looking down the sight always forces walking.
@@ -383,16 +382,16 @@ public class FPSAnimation : MonoBehaviour
 			// growing past length.
 			if ((!waiting && (LevelStatus.introIsPlaying || Time.time > fpsIdle.idleTimer + fpsIdle.idleTimeThreshold)) || (waiting && fpsAnims[player.currentWeapon].animatedMesh[fpsIdle.waitingAnimation].time >= fpsAnims[player.currentWeapon].animatedMesh[fpsIdle.waitingAnimation].length))
 			{
-				int num = UnityEngine.Random.Range(0, fpsAnims[player.currentWeapon].idleAnimations.Length);
-				fpsIdle.waitingAnimation = fpsAnims[player.currentWeapon].idleAnimations[num].name;
+				int idleIndex = UnityEngine.Random.Range(0, fpsAnims[player.currentWeapon].idleAnimations.Length);
+				fpsIdle.waitingAnimation = fpsAnims[player.currentWeapon].idleAnimations[idleIndex].name;
 				fpsAnims[player.currentWeapon].animatedMesh[fpsIdle.waitingAnimation].time = 0f;
 				fpsAnims[player.currentWeapon].animatedMesh.CrossFade(fpsIdle.waitingAnimation, 0.3f);
 				// idleSounds is indexed with the same random index as idleAnimations. The two
 				// arrays must line up, and idleSounds must be at least as long when it is
 				// non-empty.
-				if (fpsIdle.idleSounds.Length != 0 && fpsIdle.idleSounds[num] != null && !LevelStatus.introIsPlaying)
+				if (fpsIdle.idleSounds.Length != 0 && fpsIdle.idleSounds[idleIndex] != null && !LevelStatus.introIsPlaying)
 				{
-					GetComponent<AudioSource>().clip = fpsIdle.idleSounds[num];
+					GetComponent<AudioSource>().clip = fpsIdle.idleSounds[idleIndex];
 					GetComponent<AudioSource>().volume = vol;
 					GetComponent<AudioSource>().Play();
 				}
@@ -420,7 +419,7 @@ public class FPSAnimation : MonoBehaviour
 			}
 			// Fire is held, either the mouse button or a double tap still held on the fire stick.
 			// It feeds the shoot state for weapon entries with no weapon object.
-			bool arg = Screen.lockCursor && Input.GetButton("Fire1") || (fpsMovement.fireJoystick != null && fpsMovement.fireJoystick.tapCount >= 2 && fpsMovement.fireJoystick.IsFingerDown());
+			bool fireHeld = Screen.lockCursor && Input.GetButton("Fire1") || (fpsMovement.fireJoystick != null && fpsMovement.fireJoystick.tapCount >= 2 && fpsMovement.fireJoystick.IsFingerDown());
 			// The first fire press only raises the weapon. readyToFire stays false, so that same
 			// press does not shoot. A new press while aiming arms it.
 			if (!aim && ((Screen.lockCursor && Input.GetButtonDown("Fire1")) || (fpsMovement.fireJoystick != null && fpsMovement.fireJoystick.tapCount >= 2 && !fpsMovement.fireJoystick.IsFingerDown())))
@@ -452,7 +451,7 @@ public class FPSAnimation : MonoBehaviour
 					readyToFire = true;
 				}
 			}
-			shoot = (player.weapons[player.currentWeapon].weapon == null ? (readyToFire && !busy && arg) : player.weapons[player.currentWeapon].weapon.shoot);
+			shoot = (player.weapons[player.currentWeapon].weapon == null ? (readyToFire && !busy && fireHeld) : player.weapons[player.currentWeapon].weapon.shoot);
 			if (shoot)
 			{
 				if (velocityMagnitude > 0.6f && !run && fpsAnims[player.currentWeapon].walkShootAnim != null)
@@ -513,8 +512,7 @@ public class FPSAnimation : MonoBehaviour
 			{
 				readyToFire = false;
 			}
-			AimWeapons[] array = aimWeapons;
-			foreach (AimWeapons aimWeapon in array)
+			foreach (AimWeapons aimWeapon in aimWeapons)
 			{
 				aimWeapon.on = (noAimWhenBusy ? (aim && !busy) : aim);
 			}
@@ -717,12 +715,12 @@ public class FPSAnimation : MonoBehaviour
 			UpdateFacingDirection(facingDirection);
 			if (distance > minDistance)
 			{
-				Vector3 vector = Vector3.forward;
-				if (vector.magnitude > 1f)
+				Vector3 moveDirection = Vector3.forward;
+				if (moveDirection.magnitude > 1f)
 				{
-					vector = vector.normalized;
+					moveDirection = moveDirection.normalized;
 				}
-				cm.inputMoveDirection = t.TransformDirection(vector);
+				cm.inputMoveDirection = t.TransformDirection(moveDirection);
 			}
 			else
 			{
@@ -740,9 +738,9 @@ public class FPSAnimation : MonoBehaviour
 			// In the air, turn speed scales by the air-to-ground acceleration ratio, so turning is
 			// slower mid-jump.
 			float angle = ((!cm.grounded) ? (fpsMovement.maxRotationSpeed * cm.movement.maxAirAcceleration / cm.movement.maxGroundAcceleration) : fpsMovement.maxRotationSpeed) * Time.deltaTime;
-			Vector3 vector = ConstantSlerp(t.forward, facingDirection, angle);
-			vector = ProjectOntoPlane(vector, t.up);
-			t.rotation = Quaternion.LookRotation(vector, t.up);
+			Vector3 forward = ConstantSlerp(t.forward, facingDirection, angle);
+			forward = ProjectOntoPlane(forward, t.up);
+			t.rotation = Quaternion.LookRotation(forward, t.up);
 		}
 	}
 

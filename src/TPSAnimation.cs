@@ -504,9 +504,8 @@ public class TPSAnimation : MonoBehaviour
 		if (slidingAnimation != null && cm.IsSliding() && !sliding && grounded)
 		{
 			a.CrossFade(slidingAnimation.name, 0.2f);
-			index = 0;
 			// Turns off head-look while sliding so the slide pose is not twisted.
-			for (; index < headLookControl.segments.Length; index++)
+			for (index = 0; index < headLookControl.segments.Length; index++)
 			{
 				headLookControl.segments[index].effect = 0;
 			}
@@ -721,10 +720,9 @@ public class TPSAnimation : MonoBehaviour
 			groundedWeight = CrossFadeUp(groundedWeight, 0.1f);
 		}
 		float locomotionWeight = 1f;
-		index = 0;
 		// Assumes tpsAnims is at least as long as player.weapons, since it is indexed by weapon
 		// slot.
-		for (; index < player.weapons.Length; index++)
+		for (index = 0; index < player.weapons.Length; index++)
 		{
 			if (index == player.currentWeapon)
 			{
@@ -906,11 +904,9 @@ public class TPSAnimation : MonoBehaviour
 					}
 					if (aimWeapons.Length != 0 && aimWeight == 1f)
 					{
-						AimWeapons[] weaponsToAim = aimWeapons;
-						int i = 0;
-						for (int length = weaponsToAim.Length; i < length; i++)
+						for (int i = 0; i < aimWeapons.Length; i++)
 						{
-							weaponsToAim[i].on = true;
+							aimWeapons[i].on = true;
 						}
 					}
 				}
@@ -942,11 +938,9 @@ public class TPSAnimation : MonoBehaviour
 				}
 				if (aimWeapons.Length != 0)
 				{
-					AimWeapons[] weaponsToRelease = aimWeapons;
-					int i = 0;
-					for (int length2 = weaponsToRelease.Length; i < length2; i++)
+					for (int i = 0; i < aimWeapons.Length; i++)
 					{
-						weaponsToRelease[i].on = false;
+						aimWeapons[i].on = false;
 					}
 				}
 				if (!busy && groundedWeight == 1f && !waiting && !deactivate)
@@ -1112,17 +1106,17 @@ public class TPSAnimation : MonoBehaviour
 		if (!crouch)
 		{
 			controller.height = crouchedControllerHeight;
-			Vector3 center = controller.center;
-			center.y = crouchedControllerCenterY;
-			controller.center = center;
+			Vector3 crouchedCenter = controller.center;
+			crouchedCenter.y = crouchedControllerCenterY;
+			controller.center = crouchedCenter;
 			playerObjectPos = crouchedPlayerObjectY;
 			crouch = true;
 			return;
 		}
 		controller.height = currControllerHeight;
-		Vector3 center2 = controller.center;
-		center2.y = currControllerCenterY;
-		controller.center = center2;
+		Vector3 standingCenter = controller.center;
+		standingCenter.y = currControllerCenterY;
+		controller.center = standingCenter;
 		playerObjectPos = currPlayerObjectY;
 		crouch = false;
 	}
@@ -1159,20 +1153,20 @@ public class TPSAnimation : MonoBehaviour
 			{
 				break;
 			}
-			Vector3 normalized = direction;
-			if (!(normalized.magnitude <= 1f))
+			Vector3 facingDirection = direction;
+			if (!(facingDirection.magnitude <= 1f))
 			{
-				normalized = normalized.normalized;
+				facingDirection = facingDirection.normalized;
 			}
-			UpdateFacingDirection(normalized);
-			normalized = Vector3.forward;
-			if (!(normalized.magnitude <= 1f))
+			UpdateFacingDirection(facingDirection);
+			Vector3 moveDirection = Vector3.forward;
+			if (!(moveDirection.magnitude <= 1f))
 			{
-				normalized = normalized.normalized;
+				moveDirection = moveDirection.normalized;
 			}
 			if (!(distance <= minDistance))
 			{
-				cm.inputMoveDirection = t.TransformDirection(normalized);
+				cm.inputMoveDirection = t.TransformDirection(moveDirection);
 			}
 			else
 			{
