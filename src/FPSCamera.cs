@@ -157,16 +157,15 @@ public class FPSCamera : MonoBehaviour
 				float multRotX = Mathf.Sin(Time.time * 2 * headBobSpeed + Mathf.PI / 2);
 				float multRotY = Mathf.Sin(Time.time * headBobSpeed);
 
-				// The yPos values drive the local x axis, and the xPos values drive y.
-				float yPosA = initialLocalPos.x + headBobDistance.x * multPosX;
+				float xPosA = initialLocalPos.x + headBobDistance.x * multPosX;
 				// Blends from rest to full bob, e.g. rest 0, distance 0.1, sine 1 and speedMul 0.5
 				// give 0.05.
-				float yPosB = initialLocalPos.x * (1 - speedMul) + yPosA * speedMul;
-				headBobObject.localPosition = new Vector3(yPosB, headBobObject.localPosition.y, headBobObject.localPosition.z);
+				float xPosB = initialLocalPos.x * (1 - speedMul) + xPosA * speedMul;
+				headBobObject.localPosition = new Vector3(xPosB, headBobObject.localPosition.y, headBobObject.localPosition.z);
 
-				float xPosA = initialLocalPos.y + headBobDistance.y * multPosY;
-				float xPosB = initialLocalPos.y * (1 - speedMul) + xPosA * speedMul;
-				headBobObject.localPosition = new Vector3(headBobObject.localPosition.x, xPosB, headBobObject.localPosition.z);
+				float yPosA = initialLocalPos.y + headBobDistance.y * multPosY;
+				float yPosB = initialLocalPos.y * (1 - speedMul) + yPosA * speedMul;
+				headBobObject.localPosition = new Vector3(headBobObject.localPosition.x, yPosB, headBobObject.localPosition.z);
 
 				float zPosA = initialLocalPos.z + headBobDistance.z * multPosY;
 				float zPosB = initialLocalPos.z * (1 - speedMul) + zPosA * speedMul;

@@ -125,12 +125,12 @@ else
 {
 if (enemySpawns.Length > 0)
 {
-int i=0;
-int j=0;
+int enemyPrefabCount=0;
+int bossPrefabCount=0;
 foreach (EnemyRespawn enemy in enemySpawns)
 {
-i=0;
-j=0;
+enemyPrefabCount=0;
+bossPrefabCount=0;
 foreach (GameObject enemyPrefab in enemy.enemyPrefab)
 if (enemyPrefab!=null)
 {
@@ -141,36 +141,36 @@ DamageReceiver damageReceiver = enemyPrefab.GetComponent<DamageReceiver>();
 if (characterDamage!=null)
 {
 if (characterDamage.isEnemy==true)
-i+=1;
+enemyPrefabCount+=1;
 if (characterDamage.isBoss==true)
-j+=1;
+bossPrefabCount+=1;
 }
 else if (damageReceiver!=null)
 {
 if (damageReceiver.isEnemy==true)
-i+=1;
+enemyPrefabCount+=1;
 if (damageReceiver.isBoss==true)
-j+=1;
+bossPrefabCount+=1;
 }
 }
 
 // A spawner adds its whole numberOfEnemies once if any of its prefabs is an enemy, however many
 // prefabs it lists; a spawner with both enemy and boss prefabs counts toward both totals.
-if (i>0)
+if (enemyPrefabCount>0)
 enemiesInSpawns+=enemy.numberOfEnemies;
-if (j>0)
+if (bossPrefabCount>0)
 bossesInSpawns+=enemy.numberOfEnemies;
 }
 }
 
 if (enemyMassSpawns.Length > 0)
 {
-int k=0;
-int l=0;
+int enemyPrefabCount=0;
+int bossPrefabCount=0;
 foreach (EnemyMassRespawn enemyMass in enemyMassSpawns)
 {
-k=0;
-l=0;
+enemyPrefabCount=0;
+bossPrefabCount=0;
 foreach (GameObject enemyPrefab in enemyMass.enemyPrefab)
 if (enemyPrefab!=null)
 {
@@ -179,22 +179,22 @@ DamageReceiver damageReceiver = enemyPrefab.GetComponent<DamageReceiver>();
 if (characterDamage!=null)
 {
 if (characterDamage.isEnemy==true)
-k+=1;
+enemyPrefabCount+=1;
 if (characterDamage.isBoss==true)
-l+=1;
+bossPrefabCount+=1;
 }
 else if (damageReceiver!=null)
 {
 if (damageReceiver.isEnemy==true)
-k+=1;
+enemyPrefabCount+=1;
 if (damageReceiver.isBoss==true)
-l+=1;
+bossPrefabCount+=1;
 }
 }
 
-if (k>0)
+if (enemyPrefabCount>0)
 enemiesInSpawns+=enemyMass.numberOfEnemies;
-if (l>0)
+if (bossPrefabCount>0)
 bossesInSpawns+=enemyMass.numberOfEnemies;
 }
 }
@@ -302,21 +302,21 @@ if (isLoading)
 if (intro.introGuiSkin != null)
 GUI.skin = intro.introGuiSkin;
 GUI.color = intro.introGuiColor;
-float asyncLoadLevel = Application.GetStreamProgressForLevel(intro.introNextLevel);
+float loadProgress = Application.GetStreamProgressForLevel(intro.introNextLevel);
 
 if (intro.progressBar != null)
 {
 intro.progressBarGUI.enabled = true;
 // The bar width grows from the original left edge in proportion to stream progress. Example:
 // original width 200 at 0.5 progress gives a right edge 100 pixels past the original xMin.
-intro.progressBarGUI.pixelInset = new Rect(intro.progressBarGUI.pixelInset.x, intro.progressBarGUI.pixelInset.y, intro.originalPixelRect.xMin + asyncLoadLevel * intro.originalPixelRect.width - intro.progressBarGUI.pixelInset.x, intro.progressBarGUI.pixelInset.height);
+intro.progressBarGUI.pixelInset = new Rect(intro.progressBarGUI.pixelInset.x, intro.progressBarGUI.pixelInset.y, intro.originalPixelRect.xMin + loadProgress * intro.originalPixelRect.width - intro.progressBarGUI.pixelInset.x, intro.progressBarGUI.pixelInset.height);
 }
 
-GUI.Label(new Rect(0, Screen.height * 0.5f, Screen.width, 20), "Loaded " + Mathf.RoundToInt(asyncLoadLevel * 100).ToString() + "%", intro.loadingTextGuiStyle);
+GUI.Label(new Rect(0, Screen.height * 0.5f, Screen.width, 20), "Loaded " + Mathf.RoundToInt(loadProgress * 100).ToString() + "%", intro.loadingTextGuiStyle);
 
 // Loading starts only once the level is fully streamed; isLoading is cleared so the fade is
 // requested just once.
-if (asyncLoadLevel == 1 && Application.CanStreamedLevelBeLoaded(intro.introNextLevel))
+if (loadProgress == 1 && Application.CanStreamedLevelBeLoaded(intro.introNextLevel))
 {
 if (intro.progressBar != null)
 intro.progressBarGUI.enabled = false;

@@ -7,7 +7,7 @@ public class PauseMenuGUI : MonoBehaviour
     public bool isMainMenu;
     private Page currentPage;
     private GameStatus gameStatus;
-    private LevelStatus levelStateMachine;
+    private LevelStatus levelStatus;
     private Player player;
     private MonoBehaviour pauseEffect;
     private float savedTimeScale;
@@ -31,10 +31,10 @@ public class PauseMenuGUI : MonoBehaviour
         GameStatus.savedRes.width = Screen.width;
         GameStatus.savedRes.height = Screen.height;
         gameStatus = Object.FindObjectOfType(typeof(GameStatus)) as GameStatus;
-        levelStateMachine = Object.FindObjectOfType(typeof(LevelStatus)) as LevelStatus;
+        levelStatus = Object.FindObjectOfType(typeof(LevelStatus)) as LevelStatus;
         // player is read only when a LevelStatus exists, so it stays null in scenes without one,
         // and the in-game menu then stays hidden.
-        if (levelStateMachine != null)
+        if (levelStatus != null)
             player = LevelStatus.player;
         // The scroll start is a fixed offset built from the menu size. It is shared by the level
         // list and the resolution list.

@@ -168,17 +168,17 @@ public virtual void Update ()
 			{
 				if (!played)
 				{
-					FriendlyAI sc = friend.transform.root.GetComponent<FriendlyAI>();
+					FriendlyAI friendAI = friend.transform.root.GetComponent<FriendlyAI>();
 					
-					if (sc != null)
+					if (friendAI != null)
 					{
-						if (sc.conversationSound.Length != 0 || sc.conversationTransmit.Length != 0)
+						if (friendAI.conversationSound.Length != 0 || friendAI.conversationTransmit.Length != 0)
 						{
 							// The same index is passed to the friend so both sides use matching
 							// lines; the friend gets this clip's length as its timing.
-							int num = Random.Range(0, conversationSound.Length);
-							StartCoroutine(IndexedSpeak(conversationSound[num], 0));
-							sc.Conversation(num, conversationSound[num].length);
+							int lineIndex = Random.Range(0, conversationSound.Length);
+							StartCoroutine(IndexedSpeak(conversationSound[lineIndex], 0));
+							friendAI.Conversation(lineIndex, conversationSound[lineIndex].length);
 							played = true;
 						}
 					}
@@ -196,18 +196,17 @@ public virtual void Update ()
 		{
 			if (friendDetectionSound.Length != 0 && !wasDetected && Time.time > friendDetectionTimer)
 			{	
-				bool playSound = false;
+				bool alreadyDetected = false;
 				
-				// playSound is true when this friend was already greeted; the greeting plays only
-				// for new friends, and in the first friendDetectionInterval seconds friends are
-				// recorded silently.
+				// The greeting plays only for new friends, and in the first friendDetectionInterval
+				// seconds friends are recorded silently.
 				foreach (GameObject obj in detectedFriends)
 				{
 					if (friend.gameObject == obj)
-						playSound = true;
+						alreadyDetected = true;
 				}
 				
-				if (!playSound || Time.timeSinceLevelLoad < friendDetectionInterval)
+				if (!alreadyDetected || Time.timeSinceLevelLoad < friendDetectionInterval)
 				{
 					detectedFriends.Add(friend.gameObject);
 					

@@ -109,9 +109,8 @@ public class Radar : MonoBehaviour
 		else
 		{
 			radarCam.enabled = true;
-			int index = 0;
 			radarCam.orthographicSize = cameraSize * radarScale;
-			index = 0;
+			int index = 0;
 			for (; index < objectScales.Length; index++)
 			{
 				radarCamera.GetChild(index).localScale = objectScales[index] * radarScale;
@@ -266,8 +265,7 @@ public class Radar : MonoBehaviour
 			friendPositions = new List<Vector3>();
 			GameObject[] friends = GameObject.FindGameObjectsWithTag("Friend");
 			int index = 0;
-			int length = friends.Length;
-			while (index < length)
+			while (index < friends.Length)
 			{
 				// Range example: orthographicSize 40 × effectiveArea 0.75 = 30 units. It grows
 				// with radarScale because the size does.
@@ -280,16 +278,15 @@ public class Radar : MonoBehaviour
 			}
 			enemyPositions = new List<Vector3>();
 			GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
-			int index2 = 0;
-			int length2 = enemies.Length;
-			while (index2 < length2)
+			index = 0;
+			while (index < enemies.Length)
 			{
-				if (Vector3.Distance(enemies[index2].transform.position, playerObject.position) < radarCam.orthographicSize * effectiveArea)
+				if (Vector3.Distance(enemies[index].transform.position, playerObject.position) < radarCam.orthographicSize * effectiveArea)
 				{
-					Vector3 screenPosition = radarCam.WorldToScreenPoint(enemies[index2].transform.position);
+					Vector3 screenPosition = radarCam.WorldToScreenPoint(enemies[index].transform.position);
 					enemyPositions.Add(screenPosition);
 				}
-				index2++;
+				index++;
 			}
 		}
 	}

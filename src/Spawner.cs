@@ -18,13 +18,13 @@ public class Spawner : MonoBehaviour
 	public virtual void Awake()
 	{
 		spawner = this;
-		var num = 0;
+		var totalCacheSize = 0;
 		for (var i = 0; i < caches.Length; i++)
 		{
 			caches[i].Initialize();
-			num += caches[i].cacheSize;
+			totalCacheSize += caches[i].cacheSize;
 		}
-		activeCachedObjects = new System.Collections.Hashtable(num);
+		activeCachedObjects = new System.Collections.Hashtable(totalCacheSize);
 	}
 
 	/// <summary>

@@ -50,7 +50,7 @@ public class Trigger : MonoBehaviour
 
 	private float timeout;
 
-	private LevelStatus levelStateMachine;
+	private LevelStatus levelStatus;
 
 	private Player player;
 
@@ -72,8 +72,8 @@ public class Trigger : MonoBehaviour
 	{
 		t = transform;
 		// Without a LevelStatus in the scene, the player is found by tag and by type instead.
-		levelStateMachine = (LevelStatus)((UnityEngine.Object)FindObjectOfType(typeof(LevelStatus)));
-		if (levelStateMachine != null)
+		levelStatus = (LevelStatus)FindObjectOfType(typeof(LevelStatus));
+		if (levelStatus != null)
 		{
 			target = LevelStatus.playerObject.transform;
 			player = LevelStatus.player;
@@ -85,36 +85,35 @@ public class Trigger : MonoBehaviour
 		}
 		if (actionObject != null)
 		{
-			if ((bool)actionObject.audio)
+			if (actionObject.audio)
 			{
 				currentvolume = actionObject.audio.volume;
 			}
 		}
-		var enum1 = triggerType;
-		if (enum1 == TriggerType.ActionKey)
+		if (triggerType == TriggerType.ActionKey)
 		{
 			actionkey = true;
 		}
-		else if (enum1 == TriggerType.OnCollide)
+		else if (triggerType == TriggerType.OnCollide)
 		{
 			oncollide = true;
 		}
-		else if (enum1 == TriggerType.FromStart)
+		else if (triggerType == TriggerType.FromStart)
 		{
 			// Start is a coroutine, so Update keeps running during this wait (15 seconds by
 			// default).
 			yield return new WaitForSeconds(fromStartDelay);
 			StartCoroutine(Action());
 		}
-		else if (enum1 == TriggerType.OnDamage)
+		else if (triggerType == TriggerType.OnDamage)
 		{
 			StartCoroutine(OnDamage());
 		}
-		else if (enum1 == TriggerType.OnDetonate)
+		else if (triggerType == TriggerType.OnDetonate)
 		{
 			ondetonate = true;
 		}
-		else if (enum1 == TriggerType.PlayerDetectedEnemy)
+		else if (triggerType == TriggerType.PlayerDetectedEnemy)
 		{
 			playerSpeech = player.GetComponent<PlayerSpeech>();
 		}
@@ -132,50 +131,49 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		var enum2 = triggerType;
-		if (enum2 == TriggerType.PlayerHasFirstKey)
+		if (triggerType == TriggerType.PlayerHasFirstKey)
 		{
 			if (player.hasFirstKey == true)
 			{
 				StartCoroutine(Action());
 			}
 		}
-		else if (enum2 == TriggerType.PlayerUsedFirstKey)
+		else if (triggerType == TriggerType.PlayerUsedFirstKey)
 		{
 			if (player.firstKeyUsed == true)
 			{
 				StartCoroutine(Action());
 			}
 		}
-		else if (enum2 == TriggerType.PlayerHasSecondKey)
+		else if (triggerType == TriggerType.PlayerHasSecondKey)
 		{
 			if (player.hasSecondKey == true)
 			{
 				StartCoroutine(Action());
 			}
 		}
-		else if (enum2 == TriggerType.PlayerUsedSecondKey)
+		else if (triggerType == TriggerType.PlayerUsedSecondKey)
 		{
 			if (player.secondKeyUsed == true)
 			{
 				StartCoroutine(Action());
 			}
 		}
-		else if (enum2 == TriggerType.PlayerHasThirdKey)
+		else if (triggerType == TriggerType.PlayerHasThirdKey)
 		{
 			if (player.hasThirdKey == true)
 			{
 				StartCoroutine(Action());
 			}
 		}
-		else if (enum2 == TriggerType.PlayerUsedThirdKey)
+		else if (triggerType == TriggerType.PlayerUsedThirdKey)
 		{
 			if (player.thirdKeyUsed == true)
 			{
 				StartCoroutine(Action());
 			}
 		}
-		else if (enum2 == TriggerType.ItemFound)
+		else if (triggerType == TriggerType.ItemFound)
 		{
 			// Fires only while the count equals foundItemNumber exactly, not once it is exceeded.
 			if (GameStatus.itemsFound == foundItemNumber)
@@ -183,7 +181,7 @@ public class Trigger : MonoBehaviour
 				StartCoroutine(Action());
 			}
 		}
-		else if (enum2 == TriggerType.PlayerDetectedEnemy)
+		else if (triggerType == TriggerType.PlayerDetectedEnemy)
 		{
 			// Fires only when detection starts. Once the player is no longer detected and the
 			// trigger is unused, it rearms for the next detection.
@@ -279,9 +277,9 @@ public class Trigger : MonoBehaviour
 			yield break;
 		}
 		busy = true;
-		if ((bool)audio)
+		if (audio)
 		{
-			if ((bool)triggerSound)
+			if (triggerSound)
 			{
 				audio.clip = triggerSound;
 				audio.Play();
@@ -291,10 +289,9 @@ public class Trigger : MonoBehaviour
 		{
 			yield return new WaitForSeconds(actionDelay);
 		}
-		var enum3 = actionType;
-		if (enum3 == ActionType.PlayAudio)
+		if (actionType == ActionType.PlayAudio)
 		{
-			if ((bool)actionObject.audio)
+			if (actionObject.audio)
 			{
 				if (!actionObject.audio.isPlaying)
 				{
@@ -302,9 +299,9 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.StopAudio)
+		else if (actionType == ActionType.StopAudio)
 		{
-			if ((bool)actionObject.audio)
+			if (actionObject.audio)
 			{
 				if (actionObject.audio.isPlaying)
 				{
@@ -312,9 +309,9 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.AudioPlayStopTrigger)
+		else if (actionType == ActionType.AudioPlayStopTrigger)
 		{
-			if ((bool)actionObject.audio)
+			if (actionObject.audio)
 			{
 				if (!actionObject.audio.isPlaying)
 				{
@@ -326,9 +323,9 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.AudioPlayPauseTrigger)
+		else if (actionType == ActionType.AudioPlayPauseTrigger)
 		{
-			if ((bool)actionObject.audio)
+			if (actionObject.audio)
 			{
 				if (!actionObject.audio.isPlaying)
 				{
@@ -340,11 +337,11 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.AudioChangeVolTrigger)
+		else if (actionType == ActionType.AudioChangeVolTrigger)
 		{
 			// Toggles between the volume captured in Start and audioNewVolume; a stopped clip is
 			// only started, with its volume left unchanged.
-			if ((bool)actionObject.audio)
+			if (actionObject.audio)
 			{
 				if (!actionObject.audio.isPlaying)
 				{
@@ -360,9 +357,9 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.PlayAnimation)
+		else if (actionType == ActionType.PlayAnimation)
 		{
-			if ((bool)actionObject.animation)
+			if (actionObject.animation)
 			{
 				if (!actionObject.animation.isPlaying)
 				{
@@ -370,9 +367,9 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.StopAnimation)
+		else if (actionType == ActionType.StopAnimation)
 		{
-			if ((bool)actionObject.animation)
+			if (actionObject.animation)
 			{
 				if (actionObject.animation.isPlaying)
 				{
@@ -380,9 +377,9 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.AnimationPlayStopTrigger)
+		else if (actionType == ActionType.AnimationPlayStopTrigger)
 		{
-			if ((bool)actionObject.animation)
+			if (actionObject.animation)
 			{
 				if (!actionObject.animation.isPlaying)
 				{
@@ -394,15 +391,15 @@ public class Trigger : MonoBehaviour
 				}
 			}
 		}
-		else if (enum3 == ActionType.SetActive)
+		else if (actionType == ActionType.SetActive)
 		{
 			actionObject.SetActive(true);
 		}
-		else if (enum3 == ActionType.SetInactive)
+		else if (actionType == ActionType.SetInactive)
 		{
 			actionObject.SetActive(false);
 		}
-		else if (enum3 == ActionType.ActiveInactiveTrigger)
+		else if (actionType == ActionType.ActiveInactiveTrigger)
 		{
 			if (actionObject.activeSelf == true)
 			{
@@ -413,51 +410,51 @@ public class Trigger : MonoBehaviour
 				actionObject.SetActive(true);
 			}
 		}
-		else if (enum3 == ActionType.BroadcastMsgDetonate)
+		else if (actionType == ActionType.BroadcastMsgDetonate)
 		{
 			actionObject.BroadcastMessage("Detonate");
 			used = true;
 		}
-		else if (enum3 == ActionType.DestroyObject)
+		else if (actionType == ActionType.DestroyObject)
 		{
 			Spawner.Destroy(actionObject);
 			used = true;
 		}
-		else if (enum3 == ActionType.InfoText)
+		else if (actionType == ActionType.InfoText)
 		{
 			player.InfoText(infoText);
 		}
-		else if (enum3 == ActionType.GameOver)
+		else if (actionType == ActionType.GameOver)
 		{
 			player.InfoText(infoText);
 			// Leaves the message on screen for 3 seconds before the game-over screen.
 			yield return new WaitForSeconds(3);
 			((PauseMenuGUI)FindObjectOfType(typeof(PauseMenuGUI))).GameOver();
 		}
-		else if (enum3 == ActionType.PlayIntroMovie)
+		else if (actionType == ActionType.PlayIntroMovie)
 		{
-			levelStateMachine.StartCoroutine(levelStateMachine.PlayIntroMovie());
+			levelStatus.StartCoroutine(levelStatus.PlayIntroMovie());
 		}
-		else if (enum3 == ActionType.PlayIntroCamera)
+		else if (actionType == ActionType.PlayIntroCamera)
 		{
-			levelStateMachine.StartCoroutine(levelStateMachine.PlayIntroCamera());
+			levelStatus.StartCoroutine(levelStatus.PlayIntroCamera());
 		}
-		else if (enum3 == ActionType.OpenLevelStatusGate)
+		else if (actionType == ActionType.OpenLevelStatusGate)
 		{
-			levelStateMachine.StartCoroutine(levelStateMachine.OpenGate());
+			levelStatus.StartCoroutine(levelStatus.OpenGate());
 		}
-		else if (enum3 == ActionType.AnimatedCamera)
+		else if (actionType == ActionType.AnimatedCamera)
 		{
 			player.InfoText(infoText);
 			// Switching cameras needs the LevelStatus.
-			if ((bool)actionObject.camera && levelStateMachine != null)
+			if (actionObject.camera && levelStatus != null)
 			{
 				var currCamera = player.GetComponentInChildren<Camera>().gameObject;
-				levelStateMachine.ChangeCamera(actionObject);
+				levelStatus.ChangeCamera(actionObject);
 				player.HideGUI(true);
 				// The camera stays for the animation clip's length, or 2 seconds if the object has
 				// no clip.
-				this.timeout = !((bool)actionObject.animation && (bool)actionObject.animation.clip) ? 2 : actionObject.animation.clip.length;
+				timeout = !(actionObject.animation && actionObject.animation.clip) ? 2 : actionObject.animation.clip.length;
 				while (timeout > 0)
 				{
 					timeout -= Time.deltaTime;
@@ -467,16 +464,16 @@ public class Trigger : MonoBehaviour
 				if (!player.isDead)
 				{
 					player.HideGUI(false);
-					levelStateMachine.ChangeCamera(currCamera);
+					levelStatus.ChangeCamera(currCamera);
 				}
 			}
 		}
-		else if (enum3 == ActionType.LevelCompleted)
+		else if (actionType == ActionType.LevelCompleted)
 		{
 			player.LevelCompleted();
 			used = true;
 		}
-		else if (enum3 == ActionType.SetNewRadarTarget)
+		else if (actionType == ActionType.SetNewRadarTarget)
 		{
 			radar = (Radar)FindObjectOfType(typeof(Radar));
 			if (actionObject != null)
