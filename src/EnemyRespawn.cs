@@ -393,7 +393,7 @@ public class EnemyRespawn : MonoBehaviour
 			{
 				// Places units evenly around a circle. For example, 4 units at radius 5 sit at 0,
 				// 90, 180 and 270 degrees around the respawn point.
-				float angle = (float)i * 3.14159274f * 2f / (float)this.numberOfEnemies;
+				float angle = i * Mathf.PI * 2f / this.numberOfEnemies;
 				Vector3 offset = new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * this.radius;
 				Vector3 position = offset + this.respawnPoint.transform.position;
 				GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, this.respawnPoint.transform.rotation);
@@ -430,9 +430,9 @@ public class EnemyRespawn : MonoBehaviour
 					// Grid mode ignores numberOfEnemies and spawns gridX times gridY units; 3 by 2
 					// gives 6, stepping along +X and +Z by spacing, each facing a random
 					// direction.
-					Vector3 offset = new Vector3((float)k, 0f, (float)j) * this.spacing;
+					Vector3 offset = new Vector3(k, 0f, j) * this.spacing;
 					Vector3 position = offset + this.respawnPoint.transform.position;
-					GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, Quaternion.AngleAxis((float)UnityEngine.Random.Range(0, 360), Vector3.up));
+					GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, Quaternion.AngleAxis(UnityEngine.Random.Range(0, 360), Vector3.up));
 					this.spawnedUnits.Add(enemy);
 					enemy.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
 					if (this.counter > 0)

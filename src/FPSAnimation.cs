@@ -195,7 +195,7 @@ public class FPSAnimation : MonoBehaviour
 			// With a water probe, the probe's raycast point is tested against the water level.
 			// Without one, the top of the capsule (position + half height + center offset) is
 			// used.
-			underWater = ((!(waterScript != null)) ? (t.position.y + controller.height * 0.5f + controller.center.y < underwaterScript.waterLevel) : (waterScript.raycastPos.y < underwaterScript.waterLevel));
+			underWater = ((waterScript == null) ? (t.position.y + controller.height * 0.5f + controller.center.y < underwaterScript.waterLevel) : (waterScript.raycastPos.y < underwaterScript.waterLevel));
 			if (footprintsScript != null)
 			{
 				footprintsScript.underWater = underWater;
@@ -566,7 +566,7 @@ public class FPSAnimation : MonoBehaviour
 			// rad/s. This reads the walkAim clip even when the plain walk clip is playing, and the
 			// walk clip when there is no walkAim clip.
 			float walkLength = fpsAnims[player.currentWeapon].animatedMesh[(fpsAnims[player.currentWeapon].walkAimAnim != null ? "walkAim" : "walk") + player.currentWeapon].length;
-			fpsCam.headBobSpeed = walkAnimsSpeed * 3.1415927f / (0.5f * walkHeadBobMultiplier * walkLength);
+			fpsCam.headBobSpeed = walkAnimsSpeed * Mathf.PI / (0.5f * walkHeadBobMultiplier * walkLength);
 			if (grounded && !(Time.time <= footstepTimer))
 			{
 				if (leftFoot != null && swapFoot)
@@ -603,7 +603,7 @@ public class FPSAnimation : MonoBehaviour
 				fpsAnims[player.currentWeapon].animatedMesh.CrossFade("runAim" + player.currentWeapon, 0.2f);
 			}
 			float runLength = fpsAnims[player.currentWeapon].animatedMesh[(fpsAnims[player.currentWeapon].runAimAnim != null ? "runAim" : "run") + player.currentWeapon].length;
-			fpsCam.headBobSpeed = runAnimsSpeed * 3.1415927f / (0.5f * runHeadBobMultiplier * runLength);
+			fpsCam.headBobSpeed = runAnimsSpeed * Mathf.PI / (0.5f * runHeadBobMultiplier * runLength);
 			if (grounded && !(Time.time <= footstepTimer))
 			{
 				if (leftFoot != null && swapFoot)

@@ -48,6 +48,6 @@ public class GameOver : MonoBehaviour
 		// The scale applies to the label's position as well as its size. At scale 1 the label is a
 		// full-width band, 10% of the screen tall, centred vertically.
 		GUI.matrix = Matrix4x4.TRS(new Vector3(0f, 0f, 0f), Quaternion.identity, Vector3.one * this.textScale);
-		GUI.Label(new Rect(0f, (float)Screen.height * 0.5f - (float)Screen.height * 0.05f, (float)Screen.width, (float)Screen.height * 0.1f), "Game Over", this.gameStatus.mainMenu.titlesGuiStyle);
+		GUI.Label(new Rect(0f, Screen.height * 0.5f - Screen.height * 0.05f, Screen.width, Screen.height * 0.1f), "Game Over", this.gameStatus.mainMenu.titlesGuiStyle);
 	}
 }

@@ -212,7 +212,7 @@ public class Radar : MonoBehaviour
 		{
 			arrow.gameObject.SetActive((target != null) ? true : false);
 		}
-		if (radarCam.enabled && !(arrow == null) && !(target == null))
+		if (radarCam.enabled && arrow != null && target != null)
 		{
 			// The arrow mesh points along its local -z. The target is flattened to the arrow's
 			// height so it only turns about y.
@@ -243,17 +243,17 @@ public class Radar : MonoBehaviour
 			{
 				// Screen y grows upward but GUI y grows downward, hence the Screen.height flip.
 				// Icons are centred on the point.
-				GUI.DrawTexture(new Rect(position.x - (float)((Texture) friendsTexture).width * 0.5f, (float) Screen.height - position.y - (float)((Texture) friendsTexture).height * 0.5f, (float) ((Texture) friendsTexture).width, (float) ((Texture) friendsTexture).height), (Texture) friendsTexture);
+				GUI.DrawTexture(new Rect(position.x - friendsTexture.width * 0.5f, Screen.height - position.y - friendsTexture.height * 0.5f, friendsTexture.width, friendsTexture.height), friendsTexture);
 			}
 			foreach (Vector3 position in enemyPositions)
 			{
-				GUI.DrawTexture(new Rect(position.x - (float)((Texture) enemiesTexture).width * 0.5f, (float) Screen.height - position.y - (float)((Texture) enemiesTexture).height * 0.5f, (float) ((Texture) enemiesTexture).width, (float) ((Texture) enemiesTexture).height), (Texture) enemiesTexture);
+				GUI.DrawTexture(new Rect(position.x - enemiesTexture.width * 0.5f, Screen.height - position.y - enemiesTexture.height * 0.5f, enemiesTexture.width, enemiesTexture.height), enemiesTexture);
 			}
 			if ((targetTexture != null) && (target != null) && Vector3.Distance(target.position, playerObject.position) < radarCam.orthographicSize * effectiveArea)
 			{
 				Vector3 screenPosition = radarCam.WorldToScreenPoint(target.position);
 				// This icon is anchored by its bottom edge rather than its centre.
-				GUI.DrawTexture(new Rect(screenPosition.x - (float)((Texture) targetTexture).width * 0.5f, (float) Screen.height - screenPosition.y - (float)((Texture) targetTexture).height, (float) ((Texture) targetTexture).width, (float) ((Texture) targetTexture).height), (Texture) targetTexture);
+				GUI.DrawTexture(new Rect(screenPosition.x - targetTexture.width * 0.5f, Screen.height - screenPosition.y - targetTexture.height, targetTexture.width, targetTexture.height), targetTexture);
 			}
 		}
 	}

@@ -34,7 +34,7 @@ public class Spawner : MonoBehaviour
 	public static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation)
 	{
 		ObjectCache objectCache = null;
-		if ((bool)spawner)
+		if (spawner)
 		{
 			for (var i = 0; i < spawner.caches.Length; i++)
 			{
@@ -47,7 +47,7 @@ public class Spawner : MonoBehaviour
 		GameObject result;
 		if (objectCache == null)
 		{
-			result = ((GameObject)((UnityEngine.Object)GameObject.Instantiate(prefab, position, rotation)));
+			result = (GameObject)GameObject.Instantiate(prefab, position, rotation);
 		}
 		else
 		{
@@ -67,7 +67,7 @@ public class Spawner : MonoBehaviour
 	/// </summary>
 	public static void Destroy(GameObject objectToDestroy)
 	{
-		if ((bool)spawner && spawner.activeCachedObjects.ContainsKey(objectToDestroy))
+		if (spawner && spawner.activeCachedObjects.ContainsKey(objectToDestroy))
 		{
 			objectToDestroy.SetActive(false);
 			spawner.activeCachedObjects[objectToDestroy] = false;

@@ -383,8 +383,8 @@ public class TPSAnimation : MonoBehaviour
 		// The combined mouse and stick input is clamped to [-1,1] per frame before sensitivity is
 		// applied, which caps the turn speed. For example, with a mouse delta of 3, fovMultiplier
 		// 1 and sensitivity 2, the turn is 2 degrees, not 6.
-		inputX += Mathf.Clamp((tpsCam.useKeyboard ? Input.GetAxis("Mouse X") + Input.GetAxis("Horizontal2") : 0f) + ((!(tpsCam.cameraJoystick != null)) ? 0f : tpsCam.cameraJoystick.position.x), -1f, 1f) * tpsCam.fovMultiplier * GameStatus.mouseSensitivityX;
-		inputY -= Mathf.Clamp((tpsCam.useKeyboard ? Input.GetAxis("Mouse Y") + Input.GetAxis("Vertical2") : 0f) + ((!(tpsCam.cameraJoystick != null)) ? 0f : tpsCam.cameraJoystick.position.y), -1f, 1f) * tpsCam.fovMultiplier * GameStatus.mouseSensitivityY;
+		inputX += Mathf.Clamp((tpsCam.useKeyboard ? Input.GetAxis("Mouse X") + Input.GetAxis("Horizontal2") : 0f) + ((tpsCam.cameraJoystick == null) ? 0f : tpsCam.cameraJoystick.position.x), -1f, 1f) * tpsCam.fovMultiplier * GameStatus.mouseSensitivityX;
+		inputY -= Mathf.Clamp((tpsCam.useKeyboard ? Input.GetAxis("Mouse Y") + Input.GetAxis("Vertical2") : 0f) + ((tpsCam.cameraJoystick == null) ? 0f : tpsCam.cameraJoystick.position.y), -1f, 1f) * tpsCam.fovMultiplier * GameStatus.mouseSensitivityY;
 		// Pitch only is clamped. Yaw may grow without bound, and the code below wraps it with
 		// Repeat.
 		inputY = ClampAngle(inputY, tpsCam.yMinLimit, tpsCam.yMaxLimit);
@@ -426,11 +426,11 @@ public class TPSAnimation : MonoBehaviour
 			{
 				if (tpsMovement.movementJoystick != null)
 				{
-					moveDirection = ((!cm.ladderClimbing) ? new Vector3(tpsMovement.movementJoystick.position.x, tpsMovement.movementJoystick.position.y, 0f) : new Vector3(0f, 0f, 0f - tpsMovement.movementJoystick.position.y));
+					moveDirection = ((!cm.ladderClimbing) ? new Vector3(tpsMovement.movementJoystick.position.x, tpsMovement.movementJoystick.position.y, 0f) : new Vector3(0f, 0f, -tpsMovement.movementJoystick.position.y));
 				}
 				if (tpsMovement.useKeyboard)
 				{
-					moveDirection = ((!cm.ladderClimbing) ? new Vector3(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"), 0f) : new Vector3(0f, 0f, 0f - Input.GetAxis("Vertical")));
+					moveDirection = ((!cm.ladderClimbing) ? new Vector3(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"), 0f) : new Vector3(0f, 0f, -Input.GetAxis("Vertical")));
 				}
 			}
 			// Squares the input length for finer control near the centre. For example, a stick at
@@ -914,11 +914,11 @@ public class TPSAnimation : MonoBehaviour
 				{
 					if (headLookControl.segments[index].useForAiming)
 					{
-						headLookControl.segments[index].effect = ((!(player.weapons[player.currentWeapon].weapon != null)) ? notAimWeight : aimWeight);
+						headLookControl.segments[index].effect = ((player.weapons[player.currentWeapon].weapon == null) ? notAimWeight : aimWeight);
 					}
 					else
 					{
-						headLookControl.segments[index].effect = ((!(player.weapons[player.currentWeapon].weapon != null)) ? aimWeight : notAimWeight);
+						headLookControl.segments[index].effect = ((player.weapons[player.currentWeapon].weapon == null) ? aimWeight : notAimWeight);
 					}
 				}
 				// Runs every frame while aiming. CrossFadeMaxSpeed returns at once when the value
@@ -1359,7 +1359,7 @@ public class TPSAnimation : MonoBehaviour
 				bool heavyImpact;
 				if (damageInfo.heavyDamage)
 				{
-					heavyImpact = !(tpsDamage.impactHeavyFront.Length == 0);
+					heavyImpact = tpsDamage.impactHeavyFront.Length != 0;
 				}
 				else
 				{
@@ -1367,7 +1367,7 @@ public class TPSAnimation : MonoBehaviour
 					heavyImpact = tpsDamage.impactFront.Length == 0;
 					if (heavyImpact)
 					{
-						heavyImpact = !(tpsDamage.impactHeavyFront.Length == 0);
+						heavyImpact = tpsDamage.impactHeavyFront.Length != 0;
 					}
 				}
 				if (heavyImpact)

@@ -25,7 +25,7 @@ public class TimedFadeText : MonoBehaviour
 	{
 		gui = GetComponent<GUIText>();
 		// The fade writes alpha into the material colour, so a material is required.
-		if (!(bool) gui.material)
+		if (!gui.material)
 		{
 			Debug.Log("TimedFadeText script requires a material assigned to GUIText component!");
 			enabled = false;
