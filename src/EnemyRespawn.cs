@@ -125,8 +125,8 @@ public class EnemyRespawn : MonoBehaviour
 	{
 		if (enemyPrefab.Length == 0)
 		{
-			Debug.LogError("Enemy Prefab was not assigned!", base.transform);
-			base.enabled = false;
+			Debug.LogError("Enemy Prefab was not assigned!", transform);
+			enabled = false;
 		}
 		else
 		{
@@ -135,8 +135,8 @@ public class EnemyRespawn : MonoBehaviour
 			{
 				if (enemyPrefab[i] == null)
 				{
-					Debug.LogError("Enemy Prefab was not assigned!", base.transform);
-					base.enabled = false;
+					Debug.LogError("Enemy Prefab was not assigned!", transform);
+					enabled = false;
 					return;
 				}
 				CharacterDamage damage = enemyPrefab[i].GetComponent<CharacterDamage>();
@@ -173,12 +173,12 @@ public class EnemyRespawn : MonoBehaviour
 			// friend give 1 and are rejected.
 			if ((this.counter == 0 && damageablePrefabs != 0) || (this.counter != 0 && Mathf.Abs(this.counter) != this.enemyPrefab.Length))
 			{
-				Debug.LogError("Use only one of three variants of prefabs - enemies, friends, or without CharacterDamage or DamageReciever scripts", base.transform);
-				base.enabled = false;
+				Debug.LogError("Use only one of three variants of prefabs - enemies, friends, or without CharacterDamage or DamageReciever scripts", transform);
+				enabled = false;
 			}
 			else
 			{
-				this.t = base.transform;
+				this.t = transform;
 				this.target = LevelStatus.playerObject.transform;
 				this.player = LevelStatus.player;
 				// Keeps the re-enable distance below the disable distance; a disableRange of 200
@@ -195,7 +195,7 @@ public class EnemyRespawn : MonoBehaviour
 				this.randomNumber = UnityEngine.Random.Range(0, this.waypointsGroupName.Length);
 				// A random first delay spreads many spawners' checks across the interval.
 				float time = UnityEngine.Random.Range(0f, this.updateInterval);
-				base.InvokeRepeating("CheckEnemies", time, this.updateInterval);
+				InvokeRepeating("CheckEnemies", time, this.updateInterval);
 			}
 		}
 	}
@@ -217,12 +217,12 @@ public class EnemyRespawn : MonoBehaviour
 			switch (respawnIf)
 			{
 			case RespawnIf.AllCases:
-				base.StartCoroutine(this.Respawn());
+				StartCoroutine(this.Respawn());
 				break;
 			case RespawnIf.PlayerHasFirstKey:
 				if (this.player.hasFirstKey)
 				{
-					base.StartCoroutine(this.Respawn());
+					StartCoroutine(this.Respawn());
 				}
 				break;
 			default:
@@ -244,38 +244,38 @@ public class EnemyRespawn : MonoBehaviour
 											this.timeToRespawn = Time.timeSinceLevelLoad >= this.timeFrom && Time.timeSinceLevelLoad <= this.timeTo;
 											if (this.timeToRespawn)
 											{
-												base.StartCoroutine(this.Respawn());
+												StartCoroutine(this.Respawn());
 											}
 										}
 									}
 									else if (GameStatus.itemsFound == this.foundItemNumber)
 									{
-										base.StartCoroutine(this.Respawn());
+										StartCoroutine(this.Respawn());
 									}
 								}
 								else if (this.player.thirdKeyUsed)
 								{
-									base.StartCoroutine(this.Respawn());
+									StartCoroutine(this.Respawn());
 								}
 							}
 							else if (this.player.hasThirdKey)
 							{
-								base.StartCoroutine(this.Respawn());
+								StartCoroutine(this.Respawn());
 							}
 						}
 						else if (this.player.secondKeyUsed)
 						{
-							base.StartCoroutine(this.Respawn());
+							StartCoroutine(this.Respawn());
 						}
 					}
 					else if (this.player.hasSecondKey)
 					{
-						base.StartCoroutine(this.Respawn());
+						StartCoroutine(this.Respawn());
 					}
 				}
 				else if (this.player.firstKeyUsed)
 				{
-					base.StartCoroutine(this.Respawn());
+					StartCoroutine(this.Respawn());
 				}
 				break;
 			}
@@ -399,7 +399,7 @@ public class EnemyRespawn : MonoBehaviour
 				GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, this.respawnPoint.transform.rotation);
 				this.spawnedUnits.Add(enemy);
 				// Hands this spawner's object to the unit; units without a receiver ignore it.
-				enemy.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
+				enemy.SendMessage("SetRespawn", gameObject, SendMessageOptions.DontRequireReceiver);
 				if (this.counter > 0)
 				{
 					LevelStatus.enemyAliveCount++;
@@ -434,7 +434,7 @@ public class EnemyRespawn : MonoBehaviour
 					Vector3 position = offset + this.respawnPoint.transform.position;
 					GameObject enemy = Spawner.Spawn(this.enemyPrefab[UnityEngine.Random.Range(0, this.enemyPrefab.Length)], position, Quaternion.AngleAxis(UnityEngine.Random.Range(0, 360), Vector3.up));
 					this.spawnedUnits.Add(enemy);
-					enemy.SendMessage("SetRespawn", base.gameObject, SendMessageOptions.DontRequireReceiver);
+					enemy.SendMessage("SetRespawn", gameObject, SendMessageOptions.DontRequireReceiver);
 					if (this.counter > 0)
 					{
 						LevelStatus.enemyAliveCount++;
@@ -623,14 +623,14 @@ public class EnemyRespawn : MonoBehaviour
 	public virtual void OnDrawGizmos()
 	{
 		Gizmos.color = new Color(1f, 1f, 1f, 1f);
-		Gizmos.DrawIcon(base.transform.position, this.gizmoName + ".psd");
+		Gizmos.DrawIcon(transform.position, this.gizmoName + ".psd");
 	}
 
 	public virtual void OnDrawGizmosSelected()
 	{
 		Gizmos.color = new Color(0f, 1f, 1f);
 		// Draws the trigger radius; respawnPoint must be assigned for the rays below.
-		Gizmos.DrawWireSphere(base.transform.position, this.spawnRange);
+		Gizmos.DrawWireSphere(transform.position, this.spawnRange);
 		Gizmos.color = Color.yellow;
 		Gizmos.DrawRay(this.respawnPoint.transform.position, Vector3.up * 2f);
 		Gizmos.color = Color.blue;

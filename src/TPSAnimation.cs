@@ -166,8 +166,8 @@ public class TPSAnimation : MonoBehaviour
 
 	public virtual void Start()
 	{
-		t = base.transform;
-		a = base.animation;
+		t = transform;
+		a = animation;
 		controller = GetComponent<CharacterController>();
 		cm = GetComponent<CharacterMotor>();
 		player = GetComponent<Player>();
@@ -202,7 +202,7 @@ public class TPSAnimation : MonoBehaviour
 		currControllerCenterY = controller.center.y;
 		currPlayerObjectY = playerObject.localPosition.y;
 		playerObjectPos = currPlayerObjectY;
-		vol = base.audio.volume;
+		vol = audio.volume;
 		if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
 		{
 			tpsMovement.useKeyboard = false;
@@ -549,7 +549,7 @@ public class TPSAnimation : MonoBehaviour
 					tpsJumping.jump = true;
 					if (tpsJumping.jumpingSound != null)
 					{
-						base.audio.PlayOneShot(tpsJumping.jumpingSound, vol);
+						audio.PlayOneShot(tpsJumping.jumpingSound, vol);
 					}
 					a.CrossFade(tpsJumping.jumpingAnimation.name, 0.1f);
 					// The clip starts at jumpTimeStart to skip the crouch-up part. ClampForever
@@ -572,7 +572,7 @@ public class TPSAnimation : MonoBehaviour
 					{
 						if (tpsJumping.landingSound != null && !inWater && !underWater)
 						{
-							base.audio.PlayOneShot(tpsJumping.landingSound, vol);
+							audio.PlayOneShot(tpsJumping.landingSound, vol);
 						}
 						tpsJumping.landSound = false;
 					}
@@ -664,13 +664,13 @@ public class TPSAnimation : MonoBehaviour
 				// or empty.
 				if (tpsIdle.idleSounds.Length != 0 && tpsIdle.idleSounds[idleIndex] != null && !LevelStatus.introIsPlaying)
 				{
-					base.audio.clip = tpsIdle.idleSounds[idleIndex];
-					base.audio.volume = vol;
-					base.audio.Play();
+					audio.clip = tpsIdle.idleSounds[idleIndex];
+					audio.volume = vol;
+					audio.Play();
 				}
 				else
 				{
-					base.audio.Stop();
+					audio.Stop();
 				}
 				waiting = true;
 			}
@@ -1128,7 +1128,7 @@ public class TPSAnimation : MonoBehaviour
 			a.Stop(tpsIdle.waitingAnimation);
 			if (tpsIdle.idleSounds.Length != 0)
 			{
-				base.audio.Stop();
+				audio.Stop();
 			}
 		}
 		tpsIdle.idleTimer = Time.time;
