@@ -36,8 +36,7 @@ public class Droppable : MonoBehaviour
 		}
 		// Spawn position is above self plus some from bounced direction
 		Vector3 dropPosition = transform.TransformPoint(Vector3.up * 0.5f) + direction * 0.5f;
-		DroppableMover dropped = null;
-		dropped = Spawner.Spawn(dropPrefab.gameObject, dropPosition, Quaternion.identity).GetComponent<DroppableMover>();
+		DroppableMover dropped = Spawner.Spawn(dropPrefab.gameObject, dropPosition, Quaternion.identity).GetComponent<DroppableMover>();
 		// The bounce strength factor ranges from 0.2 to 1.2.
 		dropped.Bounce(direction * (UnityEngine.Random.value + 0.2f));
 	}

@@ -457,7 +457,6 @@ public class EnemyRespawn : MonoBehaviour
 		}
 		// Blocks further spawns until CheckEnemies rearms the spawner.
 		this.wasOutside = false;
-		yield break;
 	}
 
 	/// <summary>

@@ -52,7 +52,7 @@ public class FPSCamera : MonoBehaviour
     [System.NonSerialized]
     public static bool downSight = false;
     [System.NonSerialized]
-    public static bool downsight;
+    public static bool downSightToggled;
     [System.NonSerialized]
     public static float fovMultiplier = 1.0f;
     private MonoBehaviour pauseEffect;
@@ -108,10 +108,10 @@ public class FPSCamera : MonoBehaviour
         fovMultiplier = Mathf.Abs(currentFOV - c.fieldOfView) <= 0.1f ? 1.0f : c.fieldOfView / currentFOV;
         if (Input.GetButton("Zoom") && !downSight) c.fieldOfView = Mathf.Lerp(c.fieldOfView, zoomFOV, Time.deltaTime * smoothSpeed);
         
-        // Fire2 counts only with keyboard input; the toggled downsight flag works either way. It
+        // Fire2 counts only with keyboard input; the downSightToggled flag works either way. It
         // also needs a weapon with a sight target, no busy animation and, when aiming is animated,
         // an acquired aim target.
-        downSight = (useKeyboard && Input.GetButton("Fire2") || downsight) && player.weapons[player.currentWeapon].weapon != null && player.weapons[player.currentWeapon].weapon.sightTarget != null && !FPSAnimation.busy && (!fpsAnim.aim || (fpsAnim.aim && CameraAimTargets.aimed)) ? true : false;
+        downSight = (useKeyboard && Input.GetButton("Fire2") || downSightToggled) && player.weapons[player.currentWeapon].weapon != null && player.weapons[player.currentWeapon].weapon.sightTarget != null && !FPSAnimation.busy && (!fpsAnim.aim || (fpsAnim.aim && CameraAimTargets.aimed)) ? true : false;
 
         // Mouse, keys and stick are summed and then clamped to [-1, 1], so combined sources never
         // turn faster than one full-speed input.
@@ -276,7 +276,7 @@ public class FPSCamera : MonoBehaviour
     public virtual void DownSight()
     {
         // A sticky request that stays set until called again, whatever Fire2 does.
-        downsight = !downsight;
+        downSightToggled = !downSightToggled;
     }
 
     public static float ClampAngle(float angle, float min, float max)

@@ -239,14 +239,14 @@ public class PauseMenuGUI : MonoBehaviour
             if (hasTpsCam)
                 TPSCamera.downSight = true;
             else
-                FPSCamera.downsight = true;
+                FPSCamera.downSightToggled = true;
         }
         else if (inSight && GUILayout.Button(new GUIContent(menu.outOfSight), menu.buttonsGuiStyle))
         {
             if (hasTpsCam)
                 TPSCamera.downSight = false;
             else
-                FPSCamera.downsight = false;
+                FPSCamera.downSightToggled = false;
         }
 
         bool hasTpsAnim = player.tpsAnim != null;
